@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using BrisaVo.App.Logs;
+using BrisaVo.App.Models;
+using BrisaVo.Core.Formula;
+
+namespace BrisaVo.Core.Calibration
+{
+    /// <summary>
+    /// Find steady sequence in session for pressure calculations
+    /// </summary>
+    public interface ISteadyFramesFinder
+    {
+        /// <summary>
+        /// Find steady frame sequence by formula mask info
+        /// </summary>
+        IList<Range> Find(IFormulaPack pack, IStructuredLogger logger);
+
+        /// <summary>
+        /// Check if frame is presented in any resulted Range
+        /// </summary>
+        bool Find(IFormulaPack pack, int frameNo, IStructuredLogger logger);
+    }
+}

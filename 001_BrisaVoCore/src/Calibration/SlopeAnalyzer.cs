@@ -1,0 +1,173 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using BrisaVo.Core.Extensions;
+using BrisaVo.SDK.Calibration;
+using BrisaVo.SDK.Models;
+
+namespace BrisaVo.Core.Calibration
+{
+
+    /// <summary>
+    /// Заменяет точки, не удовлетворяющие по крутизне и монотонности
+    /// </summary>
+    public class SlopeAnalyzer
+    {
+
+        private readonly SteepnessAnalyzer steepnessAnalyzer;
+        private readonly MonotonocityAnalyzer monotonocityAnalyzer;
+        private readonly PerimeterAnalyzer perimeterAnalyzer;
+
+        public SlopeAnalyzer(
+            SteepnessAnalyzer steepnessAnalyzer,
+            MonotonocityAnalyzer monotonocityAnalyzer,
+            PerimeterAnalyzer perimeterAnalyzer
+        )
+        {
+            this.steepnessAnalyzer = steepnessAnalyzer;
+            this.monotonocityAnalyzer = monotonocityAnalyzer;
+            this.perimeterAnalyzer = perimeterAnalyzer;
+        }
+
+        /// <summary>
+        /// Возвращает новый набор калибровочных кадров без антидефектов
+        /// </summary>
+        /// <param name="allFrames">Исходный набор калибровочных кадров с антидефектами</param>
+        /// <param name="defectPointsSaver">Позволяет опционально сохранить список точек, признанных нерегулярными.</param>
+        /// <returns></returns>
+        public IList<ICalibrationFrame> Fix(
+            IList<ICalibrationFrame> allFrames,
+            IDefectPointsSaver defectPointsSaver
+        )
+        {
+            // Only Common and OutFilter frames are analysed, and clones of them are worked on and
+            // then put back through Replace.
+            var commonFrames = allFrames.FilterAndClone(CalibrationFrameType.Common, CalibrationFrameType.OutFilter);
+            var frameMask = allFrames.GetActiveMask();
+            var perimeter = allFrames.GetPerimeter();
+            IList<Point> defectPoints = FindDefectPoints(frameMask, perimeter, commonFrames);
+
+            // Saving is optional: a null saver skips it.
+            defectPointsSaver?.Save(defectPoints, frameMask, commonFrames.First().Size);
+
+            var result = allFrames.Replace(new[]
+            {
+                CalibrationFrameType.Common,
+                CalibrationFrameType.OutFilter
+            }, commonFrames);
+            return result;
+        }
+
+        //находит среднее значение по кадрам
+        private double[] CalcAveragesByFrames(IList<ICalibrationFrame> frames)
+        {
+            var result = new double[frames.Count];
+            for (var i = 0; i < frames.Count; i++)
+            {
+                // Each entry is the mean of all points of one frame, one value per frame.
+                result[i] = frames[i].ToArray().Average(x => x);
+            }
+
+            return result;
+        }
+
+        private void ProcessEveryPixel(System.Action<Point> apply, Size size)
+        {
+            var point = new Point();
+            for (point.Y = 0; point.Y < size.Height; point.Y++)
+                for (point.X = 0; point.X < size.Width; point.X++)
+                {
+                    apply(point);
+                }
+        }
+
+        /// <summary>
+        /// Cell-wise AND of two masks, which must be of the same size.
+        /// </summary>
+        private bool[,] IntersectIfNoMask(bool[,] sm, bool[,] ppm)
+        {
+            int rowCount = sm.GetLength(0);
+            int colCount = sm.GetLength(1);
+            var result = new bool[rowCount, colCount];
+
+            for (int col = 0; col < colCount; col++)
+                for (int row = 0; row < rowCount; row++)
+                {
+                    result[row, col] = sm[row, col] && ppm[row, col];
+                }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Ищет точки, не удовлетворяющие по крутизне и монотонности.
+        /// </summary>
+        /// <param name="activeMask">Активная маска</param>
+        /// <param name="perimeter">Периметр</param>
+        /// <param name="frames">Кадры, из которых ищутся точки</param>
+        private IList<Point> FindDefectPoints(
+            FrameMask activeMask,
+            FrameMask perimeter,
+            IList<ICalibrationFrame> frames
+        )
+        {
+            var size = frames[0].Size;
+            double[] colAverages = CalcAveragesByFrames(frames);
+
+            // The array is indexed [X, Y], so dimension 0 is width. PerimeterAnalyzer's "rows" are
+            // therefore X here.
+            var result = new bool[size.Width, size.Height];
+            ProcessEveryPixel(x => result[x.X, x.Y] = activeMask == null || activeMask.Get(x), size);
+
+            // With no stored perimeter the matrix border is excluded; otherwise the points of the
+            // stored perimeter are excluded.
+            if (perimeter == null)
+                result = IntersectIfNoMask(result, perimeterAnalyzer.ExcludePerimeterPoints(result));
+            else
+                ProcessEveryPixel(x => result[x.X, x.Y] &= !perimeter.Get(x), size);
+
+            // A point stays a defect candidate only if it passes every filter: mask, perimeter,
+            // steepness and monotonicity.
+            result = IntersectIfNoMask(result, steepnessAnalyzer.GetPoints(frames, colAverages));
+            result = IntersectIfNoMask(result, monotonocityAnalyzer.GetPoints(frames));
+
+            // This runs last, so it can only clear points and never add them.
+            DeleteNotIncludedToPerimeter(result, colAverages, frames);
+
+            var defectPoints = new List<Point>();
+            ProcessEveryPixel(x =>
+                {
+                    if (result[x.X, x.Y])
+                        defectPoints.Add(x);
+                },
+                size
+            );
+            return defectPoints;
+        }
+
+        /// <summary>
+        /// Исключает точки, не попадающие в периметр
+        /// </summary>
+        private void DeleteNotIncludedToPerimeter(
+            bool[,] result,
+            double[] colAverages,
+            IList<ICalibrationFrame> frames
+        )
+        {
+            var lastFrame = frames[frames.Count - 1];
+            var lastAverage = colAverages[frames.Count - 1];
+
+            ProcessEveryPixel(x =>
+                {
+                    // A point whose value in the last frame is below that frame's average is
+                    // cleared and is not reported.
+                    if (lastFrame.Get(x) < lastAverage)
+                        result[x.X, x.Y] = false;
+                },
+                frames[0].Size
+            );
+        }
+
+    }
+
+}

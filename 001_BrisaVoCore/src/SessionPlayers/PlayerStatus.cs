@@ -1,0 +1,14 @@
+namespace BrisaVo.Core.SessionPlayers
+{
+    /// <summary>
+    /// Playback state of a session player; zero is the default idle state.
+    /// </summary>
+    public enum PlayerStatus
+    {
+        Idle = 0,
+
+        Record = 1,
+
+        Replay = 2
+    }
+}

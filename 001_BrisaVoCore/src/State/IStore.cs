@@ -1,0 +1,15 @@
+namespace BrisaVo.Core.State
+{
+    internal interface IStore<TState> : IActConsumer
+        where TState : IState
+    {
+        IDispatcher Dispatcher { get; }
+
+        TState GetState();
+
+        /// <summary>
+        /// Registers middleware that the store runs on acts.
+        /// </summary>
+        void Subscribe(IStoreMiddleware stateExecutor);
+    }
+}

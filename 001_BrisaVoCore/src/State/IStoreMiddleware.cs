@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace BrisaVo.Core.State
+{
+    internal interface IStoreMiddleware
+    {
+        /// <summary>
+        /// Receives acts as a batch list, not one at a time.
+        /// </summary>
+        Task Execute(IList<IAct> acts);
+    }
+}

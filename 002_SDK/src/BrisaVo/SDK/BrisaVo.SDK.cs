@@ -1,0 +1,6 @@
+namespace BrisaVo.SDK
+{
+    class NamespaceDoc
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace BrisaVo.SDK.Calibration
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    class BoxCalibrationCsvFile
+    {
+       
+    }
+}

@@ -1,0 +1,12 @@
+using BrisaVo.SDK.Devices;
+
+namespace BrisaVo.SDK.DebugInfoProviders
+{
+    /// <summary>
+    /// Gets line adjustment debug info for a device.
+    /// </summary>
+    internal interface ILineAdjustmentDebugInfoProvider
+    {
+        LineAdjustmentDebugInfo Get(IDevice device);
+    }
+}

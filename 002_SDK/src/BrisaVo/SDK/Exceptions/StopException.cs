@@ -1,0 +1,13 @@
+using System;
+
+namespace BrisaVo.SDK.Exceptions
+{
+    /// <summary>
+    /// Uses a fixed message and code E1000; callers tell it apart by its type.
+    /// </summary>
+    public class StopException : EldedexException
+    {
+        public StopException() : base("Stop Exception")
+        {}
+    }
+}

@@ -1,0 +1,17 @@
+using BrisaVo.SDK.Api;
+using BrisaVo.SDK.Control;
+
+namespace BrisaVo.SDK.Serialization
+{
+    /// <summary>
+    /// Each call returns a new serializer bound to the given delimiter.
+    /// </summary>
+    public class FrameCsvSerializerFactory : IFrameCsvSerializerFactory
+    {
+        public IFrameCsvSerializer Create(char delimiter)
+        {
+            IFrameCsvSerializer result = new FrameCsvSerializer(delimiter);
+            return result;
+        }
+    }
+}

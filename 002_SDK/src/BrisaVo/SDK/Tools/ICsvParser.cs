@@ -1,0 +1,10 @@
+namespace BrisaVo.SDK.Tools
+{
+    /// <summary>
+    /// Splits one CSV line into fields.
+    /// </summary>
+    internal interface ICsvParser
+    {
+        string[] Parse(string line);
+    }
+}

@@ -1,0 +1,16 @@
+namespace BrisaVo.SDK.Tools
+{
+    /// <summary>
+    /// None has the value zero, so it is the default.
+    /// </summary>
+    internal enum LogSeverity
+    {
+        None,
+
+        Error,
+
+        Warning,
+
+        Debug,
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace BrisaVo.SDK.Tools.Logs
+{
+    /// <summary>
+    /// A log entry; Exception may be empty for plain messages.
+    /// </summary>
+    internal interface ILogRecord
+    {
+        LogSeverity Severity { get; }
+
+        Exception Exception { get; }
+
+        string Message { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace BrisaVo.SDK.Zips
+{
+    internal class ZipVersion
+    {
+        public ZipVersion()
+        {
+        }
+    }
+}
