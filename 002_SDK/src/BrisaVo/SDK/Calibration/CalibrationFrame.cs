@@ -5,6 +5,7 @@ using System.Linq;
 using BrisaVo.SDK.Exceptions;
 using BrisaVo.SDK.Models;
 using BrisaVo.SDK.Serialization;
+using BrisaVo.SDK.Tools;
 
 namespace BrisaVo.SDK.Calibration
 {
@@ -147,6 +148,8 @@ namespace BrisaVo.SDK.Calibration
 
         public double? CreepTargetPsi { get => _creepTargetPsi; set => _creepTargetPsi = value; }
 
+        public double? Timer { get; set; }
+
         #endregion
 
         #region GetObjectData
@@ -208,7 +211,7 @@ namespace BrisaVo.SDK.Calibration
             headerIndex = headers["Scale"];
             double scale = double.Parse(values[headerIndex]);
 
-            var csvTable = new CsvTable(new CsvHeaderMap(headers), values);
+            var csvTable = new CsvFieldParser(new CsvHeader(headers), values);
             // Gain and delay are read through CsvTable by name, unlike the direct index lookups
             // above.
             int delay = csvTable.GetInt("Delay");
@@ -304,7 +307,7 @@ namespace BrisaVo.SDK.Calibration
 
                 for (int y = 0; y < size.Height; y++)
                     for (int x = 0; x < size.Width; x++)
-                        newCalibrationFrame.Set(y, x, currentValues[(location.Y + y) * Width + (location.X + x)]);
+                        newCalibrationFrame.Set(x, y, currentValues[(location.Y + y) * Width + (location.X + x)]);
 
                 frame = newCalibrationFrame;
             }

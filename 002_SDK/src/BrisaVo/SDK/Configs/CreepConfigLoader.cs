@@ -27,7 +27,7 @@ namespace BrisaVo.SDK.Configs
         {
             var ini = new ConfigStore();
             // Only the calibration value is written.
-            ini.WriteValue(CONSTS.SECTION_CREEPB, config.Calibration);
+            ini.WriteValue(CONSTS.SECTION_CREEPB, "Calibr", config.Calibration);
         }
     }
 }

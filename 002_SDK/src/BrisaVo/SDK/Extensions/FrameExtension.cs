@@ -89,7 +89,7 @@ namespace BrisaVo.SDK.Extensions
             IFrame<ushort> values = (IFrame<ushort>)frame;
             int num = (mask == null) ? values.Sum() : values.Sum(mask);
             // Convert.ToUInt16 rounds to the nearest value, with ties going to the even number.
-            return Convert.ToUInt16((double)num / (double)AreaMath.GetArea(frame.Size));
+            return Convert.ToUInt16((double)num / (double)frame.Size.Capacity());
         }
 
         public static ushort GetAverage(this IDataFrame frame)

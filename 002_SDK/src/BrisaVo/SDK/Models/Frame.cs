@@ -33,10 +33,14 @@ namespace BrisaVo.SDK.Models
 			: this(size, timestamp, gainDelay)
 		{
 			// Copies exactly Width*Height values, so data must hold at least that many elements.
-			Array.Copy(data, this._data, AreaMath.GetArea(size));
+			Array.Copy(data, this._data, size.Capacity());
 		} 
 
 		public Frame(Size size, ushort[] data): this(size, data, DateTime.Now, GainDelay.Empty)
+		{ }
+
+		public Frame(int width, int height, ushort[] data, DateTime timestamp, int gain, int delay)
+			: this(new Size(width, height), data, timestamp, new GainDelay { Gain = gain, Delay = delay })
 		{ }
 
 		protected Frame(MxSerializationInfo info)
@@ -247,6 +251,13 @@ namespace BrisaVo.SDK.Models
             ushort[] result = (ushort[])_data.Clone();
             return result;
         }
+
+		public void SetAll(Func<ushort, Point, ushort> func)
+		{
+			for (int y = 0; y < this.Height; y++)
+				for (int x = 0; x < this._width; x++)
+					this._data[y * this._width + x] = func(this._data[y * this._width + x], new Point(x, y));
+		}
 
 		public virtual string Info { get; set; }
 

@@ -178,7 +178,7 @@ namespace BrisaVo.SDK.Models
             {
                 dest.data = new bool[source.Height * source.Width];
             }
-            Array.Copy(source.data, dest.data, AreaMath.GetArea(source.Size));
+            Array.Copy(source.data, dest.data, source.Size.Capacity());
         }
 
         public virtual void GetObjectData(MxSerializationInfo info)

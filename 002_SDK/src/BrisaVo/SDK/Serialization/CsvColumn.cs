@@ -73,7 +73,7 @@ namespace BrisaVo.SDK.Serialization
 
         public void FindColumnByName(string[] columnsNames)
         {
-            columnIndex = columnsNames.FindIndex(str => str == this.Name);
+            columnIndex = Array.FindIndex(columnsNames, str => str == this.Name);
         }
     }
 

@@ -10,7 +10,7 @@ namespace BrisaVo.SDK.Serialization
     /// <summary>
     /// Class for CSV serializing of BrisaVo dataframes.
     /// </summary>
-    internal class FrameCsvSerializer
+    internal class FrameCsvSerializer : IFrameCsvSerializer
     {
         /// <summary>
         /// Field delimiter.
@@ -88,7 +88,7 @@ namespace BrisaVo.SDK.Serialization
             var scale = double.Parse( fields[ 4 ] );
             var gain = int.Parse( fields[ 5 ] );
             var delay = int.Parse( fields[ 6 ] );
-            var resFrame = new Frame( new Size( frameWidth, frameHeight ), timeStamp, gain, delay )
+            var resFrame = new Frame( new Size( frameWidth, frameHeight ), timeStamp, new GainDelay { Gain = gain, Delay = delay } )
             {
                 Scale = scale
             };

@@ -1,5 +1,4 @@
 using BrisaVo.SDK.Api;
-using BrisaVo.SDK.Control;
 
 namespace BrisaVo.SDK.Serialization
 {
@@ -10,7 +9,7 @@ namespace BrisaVo.SDK.Serialization
     {
         public IFrameCsvSerializer Create(char delimiter)
         {
-            IFrameCsvSerializer result = new FrameCsvSerializer(delimiter);
+            IFrameCsvSerializer result = new FrameCsvSerializer(delimiter.ToString());
             return result;
         }
     }

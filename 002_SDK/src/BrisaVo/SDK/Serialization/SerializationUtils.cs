@@ -237,7 +237,7 @@ namespace BrisaVo.SDK.Serialization
             if (type.IsInterface && HasSerializationGuid(type))//Interface with serialization guid
                 return SerializedType.SerializableGuidObject2;
 
-            if (type.GetInterface(@"BrisaVo.SDK.Serialization.ISerializable") != null && HasSerializationGuid(type))
+            if (type.GetInterface(@"BrisaVo.SDK.Serialization.IMxSerializable") != null && HasSerializationGuid(type))
                 return SerializedType.SerializableGuidObject2;
 
             // Namespace is null for types in the global namespace, so such types reach StartsWith
