@@ -26,6 +26,14 @@ internal static class AssemblyAttributes
 		return matches;
 	}
 
+	/// <summary>
+	/// A device whose serial number is named by an assembly label is served by this build.
+	/// </summary>
+	public static bool MatchesBuildFlag(string serial)
+	{
+		return serial != null && HasPrimaryAttributeValue(serial);
+	}
+
 	private static bool HasAttributeValue<T>(string value) where T : Attribute, IValueProvider<string>
 	{
 		// Matching ignores case, and any single attribute with an equal value is enough.

@@ -27,5 +27,7 @@ internal sealed class AssemblyTagAttribute : Attribute, IValueProvider<string>
     {
         get { return tagValue; }
     }
+
+    public string GetValue() => Value;
     #endregion
 }

@@ -1,3 +1,4 @@
+using BrisaVo.SDK;
 using BrisaVo.SDK.Models;
 using System;
 using System.Drawing;
@@ -21,7 +22,7 @@ internal sealed class FrameAccumulator
     this.scale = 1.0;
     this.frameCounter = 0;
     this.size = size;
-    this.length = AreaMath.GetArea(this.size);
+    this.length = this.size.Capacity();
     this.sums = new int[this.length];
     this.brisaVoDataUnits = BrisaVoDataUnits.RAW;
     this.dt = dt;

@@ -1,3 +1,4 @@
+using BrisaVo.SDK.Devices;
 using BrisaVo.SDK.Api;
 
 internal class DevicePortFinderFactory : IDevicePortFinderFactory

@@ -22,4 +22,6 @@ internal sealed class AssemblyLabelAttribute : Attribute, IValueProvider<string>
     {
         return this.label;
     }
+
+    public string GetValue() => GetLabel();
 }

@@ -33,7 +33,7 @@ internal sealed class PortFinder: IDevicePortFinder
         };
         try
         {
-            using (var client = new EldedexAcquisitionDevice(settings))
+            using (var client = new EldedexDevice(settings))
             {
                 client.Connect();
                 return new DeviceLocation(settings.Port);

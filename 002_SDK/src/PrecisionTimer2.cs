@@ -1,4 +1,5 @@
 using System.Runtime.InteropServices;
+using BrisaVo.SDK.Devices;
 
 internal sealed class PrecisionTimer2 : AcquisitionTimer
 {

@@ -31,14 +31,14 @@ internal sealed class SettingsValidator
             byte gain;
             // A failed parse leaves 0, which then fails the comparison unless the setting itself
             // is 0.
-            byte.TryParse(device.PcbData.gain.Substring(1), out gain);
+            byte.TryParse(device.PcbData.gain.Substring(nameof(settings.Gain).Length), out gain);
             if (gain != settings.Gain)
                 throw new DeviceErrorException(ErrorCode.E2100_NETWORK_DEVICE_SETTINGS_ARE_INCOMPATIBLE, um, $"Your {nameof(settings.Gain)} is {gain}. Expected {settings.Gain}");
 
             if (!device.PcbData.delay.StartsWith(nameof(settings.Delay)))
                 throw new DeviceErrorException(ErrorCode.E2100_NETWORK_DEVICE_SETTINGS_ARE_INCOMPATIBLE, um, $"Your {nameof(settings.Delay)} is {device.PcbData.delay}. Expected {nameof(settings.Delay)}X");
             byte delay;
-            byte.TryParse(device.PcbData.delay.Substring(1), out delay);
+            byte.TryParse(device.PcbData.delay.Substring(nameof(settings.Delay).Length), out delay);
             if (delay != settings.Delay)
                 throw new DeviceErrorException(ErrorCode.E2100_NETWORK_DEVICE_SETTINGS_ARE_INCOMPATIBLE, um, $"Your {nameof(settings.Delay)} is {delay}. Expected {settings.Delay}");
 

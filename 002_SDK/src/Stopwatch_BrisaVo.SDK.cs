@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using BrisaVo.SDK.Devices;
 
 internal sealed class PrecisionTimer : Stopwatch, AcquisitionTimer
 {

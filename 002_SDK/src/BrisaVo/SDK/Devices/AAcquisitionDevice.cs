@@ -10,7 +10,7 @@ namespace BrisaVo.SDK.Devices
     using System.Linq;
     using System.Threading;
 
-    internal abstract class AAcquisitionDevice : IMxSerializable
+    public abstract class AAcquisitionDevice : IMxSerializable
     {
         private Thread _collectionThread;
 
@@ -96,7 +96,7 @@ namespace BrisaVo.SDK.Devices
             // Can only start from Initialized and in continuous mode. Otherwise -1 is returned and
             // LastError is set rather than an exception being thrown.
             if (DeviceState != AcquisitionDeviceState.Initialized ||
-                this.Settings.ReadingMode != ReadingMode.Continuous)
+                this.Settings.ReadingMode != EldedexReadingMode.Batch)
             {
                 LastError = new ImproperDeviceStateException(DeviceState);
                 return -1;
@@ -170,7 +170,7 @@ namespace BrisaVo.SDK.Devices
 
             if ((DeviceState != AcquisitionDeviceState.Started &&
                 DeviceState != AcquisitionDeviceState.Initialized) ||
-                this.Settings.ReadingMode != ReadingMode.Continuous)
+                this.Settings.ReadingMode != EldedexReadingMode.Batch)
             {
                 throw new ImproperDeviceStateException(DeviceState);
             }
@@ -225,7 +225,7 @@ namespace BrisaVo.SDK.Devices
 
                 if (this.settings.TransformMask != null)
                 {
-                    f = this.settings.TransformMask.apply(f);
+                    f = this.settings.TransformMask.Apply(f);
                 }
 
                 // The frame is cut only when the wanted frame size differs from the full device
@@ -233,7 +233,7 @@ namespace BrisaVo.SDK.Devices
                 // coordinates.
                 if (this.settings.DeviceSize != this.settings.FrameSize)
                 {
-                    f = new FrameOffesetter().ApplyOffsetAndCut(f,
+                    f = new FrameOffsetter().ApplyOffsetAndCut(f,
                         this.settings.FrameLocation,
                         this.settings.FrameSize);
                 }

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.IO.Ports;
 using BrisaVo.SDK.Serialization;
 using BrisaVo.SDK.Exceptions;
+using BrisaVo.SDK.Models;
 
 namespace BrisaVo.SDK.Devices
 {
@@ -13,7 +14,7 @@ namespace BrisaVo.SDK.Devices
     /// </summary>
     [SerializationVersion(1)]
     [SerializationGuid("C0FB79D8-3AB0-40ff-8749-97AC05BEA3A3")]
-    public class EldedexSettings : DeviceSettings, IEldedexSettings, IDeviceSettings
+    public class EldedexSettings : DeviceSettings, IEldedexDeviceSettings, IDeviceSettings
     {
         #region Fields
 
@@ -301,7 +302,7 @@ namespace BrisaVo.SDK.Devices
             // A record without a command code passes null, and the mode is then worked out from
             // the matrix size.
             int? value = info.GetNullableInt32("CommandCode");
-            var mode = new SensorLayout().ResolveMode(value, DeviceSize);
+            var mode = new MmodeRule().ParseMmode(value, DeviceSize);
             return mode;
         }
 

@@ -5,7 +5,7 @@ namespace BrisaVo.SDK.Devices
     /// <summary>
     /// Lists device locations.
     /// </summary>
-    internal interface IDevicePortFinder
+    public interface IDevicePortFinder
     {
         IEnumerable<DeviceLocation> Find();
     }

@@ -5,6 +5,7 @@ using System.Text;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Exceptions;
 using BrisaVo.SDK.Models;
+using BrisaVo.SDK.Properties;
 using BrisaVo.SDK.Serialization;
 
 namespace BrisaVo.SDK.Devices
@@ -245,7 +246,7 @@ namespace BrisaVo.SDK.Devices
             if (frame is CalibrationFrame)
             {
                 var calibrationFrame = (CalibrationFrame)frame;
-                destData = new CalibrationFrame(DestSize, new ushort[DestSize.getArea()], calibrationFrame.Scale,
+                destData = new CalibrationFrame(DestSize, new ushort[DestSize.Capacity()], calibrationFrame.Scale,
                     calibrationFrame.Type, calibrationFrame.Psi, frame.GainDelay) { TimeStamp = calibrationFrame.TimeStamp };
             }
             else

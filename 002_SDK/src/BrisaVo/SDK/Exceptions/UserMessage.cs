@@ -17,6 +17,10 @@ namespace BrisaVo.SDK.Exceptions
             this.message = message ?? "Error occoured";
         }
 
+        public UserMessage(ErrorCode code) : this(code.ToString())
+        {
+        }
+
 		public string Message => this.message;
 
         /// <summary>

@@ -1,11 +1,11 @@
 namespace BrisaVo.SDK.Models
 {
     /// <summary>
-    /// The units of a frame's values. Stored as a number; the numbers are assumed.
+    /// The units of a frame's values. Stored as a number. RAW is 0: a new frame is raw, and the
+    /// frame accumulator only takes raw frames; the other numbers are assumed.
     /// </summary>
     public enum BrisaVoDataUnits
     {
-        Unknown,
         RAW,
         uS,
         PSI,
@@ -13,6 +13,7 @@ namespace BrisaVo.SDK.Models
         atm,
         kPa,
         mmH2O,
-        mmHg
+        mmHg,
+        Unknown
     }
 }

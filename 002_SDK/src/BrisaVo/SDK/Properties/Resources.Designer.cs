@@ -38,5 +38,46 @@ namespace BrisaVo.SDK.Properties
                 resourceCulture = value;
             }
         }
+    
+
+        internal static string ErrorOpenCom1
+        {
+            get
+            {
+                return ResourceManager.GetString("ErrorOpenCom1", resourceCulture);
+            }
+        }
+
+        internal static string ErrorOpenCom2
+        {
+            get
+            {
+                return ResourceManager.GetString("ErrorOpenCom2", resourceCulture);
+            }
+        }
+
+        internal static string ErrorPacketResponse
+        {
+            get
+            {
+                return ResourceManager.GetString("ErrorPacketResponse", resourceCulture);
+            }
+        }
+
+        internal static string ErrorTransform3
+        {
+            get
+            {
+                return ResourceManager.GetString("ErrorTransform3", resourceCulture);
+            }
+        }
+
+        internal static string MessageDifferentSoftVersion
+        {
+            get
+            {
+                return ResourceManager.GetString("MessageDifferentSoftVersion", resourceCulture);
+            }
+        }
     }
 }

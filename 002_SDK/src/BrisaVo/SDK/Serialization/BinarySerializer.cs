@@ -1,9 +1,10 @@
 namespace BrisaVo.SDK.Serialization
 {
     using System.IO;
+    using BrisaVo.SDK.Api;
     using BrisaVo.SDK.Exceptions;
 
-    class BinarySerializer : ISerializeService
+    class BinarySerializer : IBinarySerializer
     {
         public BinarySerializer()
         {

@@ -5,6 +5,7 @@ using BrisaVo.SDK.Api;
 using BrisaVo.SDK.Devices.DataPcb;
 using BrisaVo.SDK.Exceptions;
 using BrisaVo.SDK.Extensions;
+using BrisaVo.SDK.Properties;
 
 namespace BrisaVo.SDK.Devices.Usb
 {
@@ -53,12 +54,12 @@ namespace BrisaVo.SDK.Devices.Usb
 
             // `count` splits one frame's bytes among several devices. Integer division drops any
             // remainder.
-            bytesPerFrame = settings.DeviceSize.getArea() * settings.BytesPerSensel / count;
+            bytesPerFrame = settings.DeviceSize.Capacity() * settings.BytesPerSensel / count;
             bytesPerRequest = bytesPerFrame * settings.FramesPerRequest;
             // The read timeout grows with the number of pixels per request and with Delay, plus a
             // fixed margin of 50 ms. For example, 1 frame of 1000 pixels with Delay 900 gives
             // 900000 / 18000 + 50 = 100 ms.
-            port.ReadTimeout = (settings.FramesPerRequest * settings.DeviceSize.getArea() * settings.Delay) / 18000 + readTimeoutMargin;
+            port.ReadTimeout = (settings.FramesPerRequest * settings.DeviceSize.Capacity() * settings.Delay) / 18000 + readTimeoutMargin;
         }
 
         public void TryClose()
@@ -526,7 +527,7 @@ namespace BrisaVo.SDK.Devices.Usb
 
         public bool WriteSerialNumberToPcb(string serialNumber)
         {
-            return WithConnection(() => TrySend(SerialNumberExtensions.Format(serialNumber)));
+            return WithConnection(() => TrySend(SettingsCommandBuilder.FormatAddressCommand(serialNumber)));
         }
 
         internal DeviceParameters QueryDeviceStatus()

@@ -3,7 +3,7 @@ namespace BrisaVo.SDK.Devices
     /// <summary>
     /// A resettable timer that reports milliseconds.
     /// </summary>
-    internal interface IEldedexTimer
+    internal interface AcquisitionTimer
     {
         void Reset();
         void Start();

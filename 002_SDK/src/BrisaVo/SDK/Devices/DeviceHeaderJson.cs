@@ -20,7 +20,7 @@ namespace BrisaVo.SDK.Devices
     /// layout and must not be reordered.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
-    internal struct NetworkDeviceStatusResponse
+    internal struct DeviceHeaderJson
     {
         /// <summary>
         /// The String fields need marshalling attributes before they have a fixed size in the
@@ -29,19 +29,19 @@ namespace BrisaVo.SDK.Devices
         public String signature;
         public String serial;
         public String firmware;
-        public NetworkDeviceStatus.data_pcb_type data_pcb;
-        public CoreType core;
+        public DeviceHeader.PcbData2 data_pcb;
+        public CoreJson core;
         public byte transform_flag;
         public byte sensorCal_flag;
         public byte boxCal_flag;
         public byte compression_type;
-        public NetworkDeviceStatus.device_type device;
-        public NetworkDeviceStatus.frame_type frame;
+        public DeviceHeader.SensorGeometry device;
+        public DeviceHeader.FrameRegion frame;
         public uint max_pseudo_psi;
         public float max_psi;
 
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
-        public struct CoreType
+        public struct CoreJson
         {
             public byte running;
             public byte error;

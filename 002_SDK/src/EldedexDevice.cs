@@ -18,7 +18,7 @@ using System.Threading;
 
 [SerializationVersion(1)]
 [SerializationGuid("804A7988-F26A-4790-8873-356C01E8AEC2")]
-internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevice, IDisposable, IMemoryDevice
+public partial class EldedexDevice : AAcquisitionDevice, IEldedexDevice, IDisposable, IMemoryDevice
 {
     private DeviceHeader[] _deviceHeaders;
     private long _batchIndex;
@@ -34,22 +34,22 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
     [DebuggerBrowsable(DebuggerBrowsableState.Never)]
     private readonly Memory _memoryDevice;
 
-    public EldedexAcquisitionDevice(EldedexSettings settings)
+    public EldedexDevice(EldedexSettings settings)
         : base(settings)
     {
         this.settings = settings ?? throw new EldedexSerializationException(nameof(settings));
-        SetDeviceState(AcquisitionDeviceState.Uninitialized);
+        DeviceState = AcquisitionDeviceState.Uninitialized;
         _usbDevices = new UsbDeviceGroup(settings);
     }
 
-    public EldedexAcquisitionDevice(EldedexAcquisitionDevice device)
+    public EldedexDevice(EldedexDevice device)
         : base(device)
     {
         _usbDevices = new UsbDeviceGroup(GetSettings());
         FileName = device.FileName;
     }
 
-    public EldedexAcquisitionDevice(MxSerializationInfo info) : base(info) { _usbDevices = new UsbDeviceGroup(GetSettings()); }
+    public EldedexDevice(MxSerializationInfo info) : base(info) { _usbDevices = new UsbDeviceGroup(GetSettings()); }
 
     private void StreamNetwork()
     {
@@ -88,7 +88,7 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
         // not-ready.
         if (!ready && !(LastError is DeviceOverloadException))
         {
-            SetDeviceState(AcquisitionDeviceState.Error);
+            DeviceState = AcquisitionDeviceState.Error;
             OnExceptionInDevice(new DeviceNotReadyException(nameof(StreamNetwork)));
 
             UdpChannel.State = UdpChannel.ReceiveState.Stopped;
@@ -142,7 +142,7 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
 
         if (UdpChannel.State == UdpChannel.ReceiveState.Failed)
         {
-            SetDeviceState(AcquisitionDeviceState.Error);
+            DeviceState = AcquisitionDeviceState.Error;
             if (!(LastError is UnexpectedDeviceResponseException) && !(LastError is DeviceOverloadException))
                 OnExceptionInDevice(new UnexpectedDeviceResponseException(null));
         }
@@ -173,13 +173,13 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
             // acknowledged the close.
             if (!anyDisconnected)
             {
-                SetDeviceState(AcquisitionDeviceState.Uninitialized);
+                DeviceState = AcquisitionDeviceState.Uninitialized;
                 OnExceptionInDevice(null);
             }
 
             if (UdpChannel.State == UdpChannel.ReceiveState.Rejected)
             {
-                SetDeviceState(AcquisitionDeviceState.Error);
+                DeviceState = AcquisitionDeviceState.Error;
                 OnExceptionInDevice(new UnexpectedDeviceResponseException("The System is not prepared to support this client at this moment: " + UdpChannel.RejectedAddresses));
             }
         }
@@ -242,12 +242,12 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
                 bool delay;
                 switch (channels[idx].Compression)
                 {
-                    case CompressionMode.Uncompressed:
+                    case UdpCompressionMode.Uncompressed:
                         // Uncompressed devices stream continuously, so a gap of more than 1 s in
                         // data is reported as a delay.
                         delay = now.Subtract(channels[idx].LastDataReceived).TotalSeconds > 1;
                         break;
-                    case CompressionMode.Compression_1:
+                    case UdpCompressionMode.Compression_1:
                         {
                             // Compressed devices can go quiet while the sensor is idle, so only
                             // the alive signal counts toward delay here, with a 15 s allowance.
@@ -301,7 +301,7 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
         channel.Client.Connect(channel.EndPoint);
         if (channel.Client.Send(data, data.Length) != data.Length)
         {
-            SetDeviceState(AcquisitionDeviceState.Error);
+            DeviceState = AcquisitionDeviceState.Error;
             OnExceptionInDevice(new SocketException());
             return;
         }
@@ -309,15 +309,15 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
         // Compression is used only when the device reports type 1 and processed mode is chosen.
         // Otherwise the raw path runs.
         var compression = _deviceHeaders[channel.Index].GetCompressionType() == 1 && GetSettings().UdpMode == UdpStreamingMode.Processed
-            ? CompressionMode.Compression_1
-            : CompressionMode.Uncompressed;
+            ? UdpCompressionMode.Compression_1
+            : UdpCompressionMode.Uncompressed;
         int timeout;
         switch (compression)
         {
             // Compressed devices may stay silent while idle, so their receive timeout is longer:
             // 30 s against 2 s.
-            case CompressionMode.Uncompressed: timeout = 2000; break;
-            case CompressionMode.Compression_1: timeout = 30000; break;
+            case UdpCompressionMode.Uncompressed: timeout = 2000; break;
+            case UdpCompressionMode.Compression_1: timeout = 30000; break;
             default: throw new NotSupportedException();
         }
 
@@ -335,7 +335,7 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
                 break;
             case UdpChannel.ReceiveState.Starting:
                 UdpChannel.State = UdpChannel.ReceiveState.Receiving;
-                _timer.ElapsedMilliseconds();
+                _timer.Reset();
                 _timer.Start();
                 _startTime = DateTime.Now;
                 UdpChannel.CurrentTimestamp = _startTime.Ticks;
@@ -352,10 +352,10 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
 
         switch (compression)
         {
-            case CompressionMode.Uncompressed:
+            case UdpCompressionMode.Uncompressed:
                 ReceiveRaw(channel, sender, data);
                 break;
-            case CompressionMode.Compression_1:
+            case UdpCompressionMode.Compression_1:
                 ReceiveCompressed(channel, sender, data);
                 break;
             default:
@@ -386,23 +386,23 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
                 {
                     switch (ModeStringCodec.ParseModeBytes(data))
                     {
-                        case ModeStringCodec.PacketType.Init:
+                        case PacketType.StreamInit:
                             // Init resets all three clocks, so the delay checks start counting
                             // from the handshake.
                             channel.LastDataReceived = channel.LastKeepAliveSent = channel.LastAliveReceived = DateTime.Now;
                             break;
-                        case ModeStringCodec.PacketType.Alive:
+                        case PacketType.Parameter:
                             channel.LastAliveReceived = DateTime.Now;
                             break;
-                        case ModeStringCodec.PacketType.Close:
-                        case ModeStringCodec.PacketType.Closed:
+                        case PacketType.StreamStop:
+                        case PacketType.StreamStart:
                             channel.IsStopped = true;
                             break;
-                        case ModeStringCodec.PacketType.Overloaded:
+                        case PacketType.Error:
                             UdpChannel.State = UdpChannel.ReceiveState.Failed;
                             OnExceptionInDevice(new DeviceOverloadException());
                             return;
-                        case ModeStringCodec.PacketType.Connection:
+                        case PacketType.Acknowledge:
                             break;
                         default:
                             throw new NotSupportedException();
@@ -412,9 +412,9 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
                 {
                     try
                     {
-                        var packet = new UdpPacket(data);
+                        var packet = new PacketReceived(data);
                         channel.LastDataReceived = DateTime.Now;
-                        if (packet.isAcknowledged)
+                        if (packet.IsCriticalError)
                         {
                             // An acknowledged flag on a data packet means the device rejected this
                             // client. All receivers stop, and the address is kept for the error
@@ -424,24 +424,24 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
                             break;
                         }
 
-                        long start = packet.sequenceNumber;
-                        long count = packet.payloadLength;
+                        long start = packet.payload_offset;
+                        long count = packet.payload_size;
                         // Bounds are checked before copying so a malformed packet cannot write
                         // outside this channel's slice of the shared buffer.
-                        if (start < 0 || count < 0 || packet.payloadBytes == null || count > packet.payloadBytes.Length || start + count > channel.Length)
+                        if (start < 0 || count < 0 || packet.payload == null || count > packet.payload.Length || start + count > channel.Length)
                         {
                             LogBridge.LogWarning(string.Format("Packet from IP: {0} was ignored because its payload does not fit the frame", sender.Address));
                         }
-                        else if (lastSession <= packet.sessionId)
+                        else if (lastSession <= packet.frame_number)
                         {
-                            Array.Copy(packet.payloadBytes, 0, UdpChannel.Buffer, channel.Offset + packet.sequenceNumber, (int)packet.payloadLength);
-                            if (lastSession < packet.sessionId)
+                            Array.Copy(packet.payload, 0, UdpChannel.Buffer, channel.Offset + packet.payload_offset, (int)packet.payload_size);
+                            if (lastSession < packet.frame_number)
                             {
-                                var timestamp = _startTime.AddMilliseconds(packet.deviceTimestamp);
+                                var timestamp = _startTime.AddMilliseconds(packet.timestamp);
                                 AdvanceTimestamp(timestamp.Ticks);
                             }
 
-                            lastSession = packet.sessionId;
+                            lastSession = packet.frame_number;
                         }
                     }
                     catch (EldedexPacketReceivedException ex) { LogBridge.LogWarning(string.Format("Packet from IP: {0} was ignored because {1}", sender.Address, ex.Message)); }
@@ -492,21 +492,21 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
                 {
                     switch (ModeStringCodec.ParseModeBytes(data))
                     {
-                        case ModeStringCodec.PacketType.Init:
+                        case PacketType.StreamInit:
                             channel.LastDataReceived = channel.LastKeepAliveSent = channel.LastAliveReceived = DateTime.Now;
                             break;
-                        case ModeStringCodec.PacketType.Alive:
+                        case PacketType.Parameter:
                             channel.LastAliveReceived = DateTime.Now;
                             break;
-                        case ModeStringCodec.PacketType.Close:
-                        case ModeStringCodec.PacketType.Closed:
+                        case PacketType.StreamStop:
+                        case PacketType.StreamStart:
                             channel.IsStopped = true;
                             break;
-                        case ModeStringCodec.PacketType.Overloaded:
+                        case PacketType.Error:
                             UdpChannel.State = UdpChannel.ReceiveState.Failed;
                             OnExceptionInDevice(new DeviceOverloadException());
                             return;
-                        case ModeStringCodec.PacketType.Connection:
+                        case PacketType.Acknowledge:
                             break;
                         default:
                             throw new NotSupportedException();
@@ -516,9 +516,9 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
                 {
                     try
                     {
-                        var packet = new UdpPacket(data);
+                        var packet = new PacketReceived(data);
                         channel.LastDataReceived = DateTime.Now;
-                        if (packet.isAcknowledged)
+                        if (packet.IsCriticalError)
                         {
                             UdpChannel.State = UdpChannel.ReceiveState.Rejected;
                             UdpChannel.RejectedAddresses = UdpChannel.RejectedAddresses + sender.Address?.ToString() + Environment.NewLine;
@@ -528,11 +528,11 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
                         // A packet with no payload means the sensor region is empty. The channel
                         // slice is zeroed and time still advances so that blank frames keep
                         // flowing.
-                        if (packet.hasNoPayload)
+                        if (packet.IsEmptyPacket)
                         {
                             Array.Clear(UdpChannel.Buffer, channel.Offset, channel.Length);
                             channel.IsCleared = true;
-                            var timestamp = _startTime.AddMilliseconds(packet.deviceTimestamp);
+                            var timestamp = _startTime.AddMilliseconds(packet.timestamp);
                             // TimeOffset records how far the local read time is ahead of the
                             // device clock. StreamProcessed subtracts it to decide when to
                             // synthesize the next frame.
@@ -545,29 +545,29 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
                             // A higher session id starts a new frame. The staging array is cleared
                             // so sensels missing from this frame read as zero and not as values
                             // from the previous frame.
-                            if (session < packet.sessionId)
+                            if (session < packet.frame_number)
                             {
                                 Array.Clear(source, 0, source.Length);
                                 complete = true;
-                                session = packet.sessionId;
+                                session = packet.frame_number;
                                 received = 0;
                                 UdpChannel.IsSynchronized = false;
                             }
                         }
 
-                        if (session == packet.sessionId)
+                        if (session == packet.frame_number)
                         {
                             // Each compressed entry takes 3 bytes: a 16-bit big-endian sensel
                             // position and one value byte. For example, bytes 0x01 0x02 0x7F put
                             // 0x7F at position 258.
-                            for (int byteOrder = 0, position; byteOrder < packet.payloadLength; byteOrder += 3)
+                            for (int byteOrder = 0, position; byteOrder < packet.payload_size; byteOrder += 3)
                             {
                                 // A truncated triple, an out-of-range row or an out-of-range
                                 // target marks the frame incomplete, and it is then never copied
                                 // into the shared buffer for this session.
-                                if (packet.payloadBytes == null || byteOrder + 2 >= packet.payloadBytes.Length) { complete = false; break; }
+                                if (packet.payload == null || byteOrder + 2 >= packet.payload.Length) { complete = false; break; }
 
-                                position = (packet.payloadBytes[byteOrder] << 8) + packet.payloadBytes[byteOrder + 1];
+                                position = (packet.payload[byteOrder] << 8) + packet.payload[byteOrder + 1];
                                 var column = position % channel.SensorSize.Width;
                                 var row = (position - column) / channel.SensorSize.Width;
                                 if (row >= channel.SensorSize.Height) { complete = false; break; }
@@ -579,19 +579,19 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
                                 var target = (row * channel.SensorSize.Width + column) << shift;
                                 if (target < 0 || target >= source.Length) { complete = false; break; }
 
-                                source[target] = packet.payloadBytes[byteOrder + 2];
+                                source[target] = packet.payload[byteOrder + 2];
                             }
 
-                            received += packet.payloadLength;
+                            received += packet.payload_size;
                             // The staged frame is published only when every byte of the session
                             // has arrived with no bad entry. A session that loses a packet is
                             // dropped as a whole.
-                            if (complete && received == packet.totalLength)
+                            if (complete && received == packet.frame_size)
                             {
                                 Array.Copy(source, 0, UdpChannel.Buffer, channel.Offset, channel.Length);
-                                var span = lastRead.Subtract(_startTime.AddMilliseconds(packet.deviceTimestamp));
+                                var span = lastRead.Subtract(_startTime.AddMilliseconds(packet.timestamp));
                                 UdpChannel.TimeOffset = span.Ticks;
-                                var timestamp = _startTime.AddMilliseconds(packet.deviceTimestamp);
+                                var timestamp = _startTime.AddMilliseconds(packet.timestamp);
                                 AdvanceTimestamp(timestamp.Ticks);
                             }
                         }
@@ -707,7 +707,7 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
                 EnqueueBatch(built);
                 // When exactly one slot is skipped, a frame for the missing slot is built from the
                 // previous frame and the current one, so the batch sequence has no hole.
-                if (index - _batchIndex == 2 && DroppedCount < FrameCount)
+                if (index - _batchIndex == 2 && _totalFramesToUser < _totalFramesReceived)
                 {
                     _accumulator = new FrameAccumulator(settings.DeviceSize, (long)((index - 1) * _batchPeriodTicks));
                     _accumulator.Accumulate(_lastFrame);
@@ -727,15 +727,15 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
 
     private void EnqueueBatch(IDataFrame frame)
     {
-        lock (BatchFrames)
+        lock (_userFrameBuffer)
         {
-            BatchFrames.Enqueue(frame);
+            _userFrameBuffer.Enqueue(frame);
             // The batch queue is capped at BatchModeBufferSize, and the oldest frame is dropped
             // first.
-            if (BatchFrames.Count > GetSettings().BatchModeBufferSize)
-                BatchFrames.Dequeue();
+            if (_userFrameBuffer.Count > GetSettings().BatchModeBufferSize)
+                _userFrameBuffer.Dequeue();
         }
-        DroppedCount++;
+        _totalFramesToUser++;
     }
 
     private void DecodeFrames(byte[] matrix, int byteCount, long from, long to)
@@ -775,15 +775,15 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
                 Delay = GetSettings().Delay
             });
 
-            lock (PendingFrames)
+            lock (_internalFrameBuffer)
             {
-                PendingFrames.Enqueue(frame);
-                // PendingFrames keeps at most the 2000 newest frames.
-                if (PendingFrames.Count > 2000)
-                    PendingFrames.Dequeue();
+                _internalFrameBuffer.Enqueue(frame);
+                // _internalFrameBuffer keeps at most the 2000 newest frames.
+                if (_internalFrameBuffer.Count > 2000)
+                    _internalFrameBuffer.Dequeue();
             }
 
-            FrameCount++;
+            _totalFramesReceived++;
 
             if (GetSettings().ReadingMode == EldedexReadingMode.Batch) AddToBatch(frame);
             timestamp += skips;
@@ -791,7 +791,7 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
         }
     }
 
-    protected override void ConnectCore()
+    protected override void acquireData()
     {
         try
         {
@@ -802,7 +802,7 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
         }
         catch (EldedexException ex)
         {
-            SetDeviceState(AcquisitionDeviceState.Error);
+            DeviceState = AcquisitionDeviceState.Error;
             OnExceptionInDevice(ex);
             return;
         }
@@ -852,10 +852,10 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
 
             if (DeviceState == AcquisitionDeviceState.Started)
             {
-                _timer.ElapsedMilliseconds();
+                _timer.Reset();
                 _timer.Start();
                 _startTime = DateTime.Now;
-                timeStamp = _startTime.AddMilliseconds(_timer.ElapsedMilliseconds()).Ticks;
+                timeStamp = _startTime.AddMilliseconds(_timer.ElapsedMilliseconds).Ticks;
             }
 
             // This loop only exits when the state leaves Started, and then false ends StreamUsb.
@@ -870,7 +870,7 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
                 }
                 else
                 {
-                    var nextTimeStamp = _startTime.AddMilliseconds(_timer.ElapsedMilliseconds()).Ticks;
+                    var nextTimeStamp = _startTime.AddMilliseconds(_timer.ElapsedMilliseconds).Ticks;
                     DecodeFrames(matrix, bytesRead, timeStamp, nextTimeStamp);
                     timeStamp = nextTimeStamp;
                 }
@@ -931,7 +931,7 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
             // A network device left in Error may connect again without an explicit Disconnect.
             if (GetSettings().IsNetworkDevice() && this.DeviceState == AcquisitionDeviceState.Error)
             {
-                SetDeviceState(AcquisitionDeviceState.Uninitialized);
+                DeviceState = AcquisitionDeviceState.Uninitialized;
             }
 
             if (this.DeviceState != AcquisitionDeviceState.Uninitialized)
@@ -940,7 +940,7 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
             }
 
             var eldedexSettings = GetSettings();
-            _frameByteSize = AreaMath.GetArea(GetSettings().DeviceSize) * eldedexSettings.BytesPerSensel;
+            _frameByteSize = GetSettings().DeviceSize.Capacity() * eldedexSettings.BytesPerSensel;
             _usbDevices = new UsbDeviceGroup(GetSettings());
             if (GetSettings().IsNetworkDevice())
                 DiscoverNetworkDevices();
@@ -958,7 +958,7 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
             }
 
             LogBridge.LogErrorWithException(eldedexException, "Outcoming the Connect() method.");
-            SetDeviceState(AcquisitionDeviceState.Uninitialized);
+            DeviceState = AcquisitionDeviceState.Uninitialized;
             OnExceptionInDevice(eldedexException);
             _usbDevices.ReleaseDevices();
             throw eldedexException;
@@ -975,7 +975,7 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
         // Batch period in ticks. For example, 50 fps gives 200,000.
         _batchPeriodTicks = 1e7 / GetSettings().BatchModeFps;
 
-        SetDeviceState(AcquisitionDeviceState.Initialized);
+        DeviceState = AcquisitionDeviceState.Initialized;
     }
 
     private void SelectProtocol()
@@ -998,7 +998,7 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
 
     private void InitializeTimer()
     {
-        _timer = new PrecisionTimer2();
+        _timer = new PrecisionTimer();
         // In single-frame mode timing begins at connect. In batch mode it begins when streaming
         // starts.
         if (GetSettings().ReadingMode == EldedexReadingMode.SingleFrame)
@@ -1013,7 +1013,7 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
         Stop();
         _usbDevices.ReleaseDevices();
         _timer?.Stop();
-        SetDeviceState(AcquisitionDeviceState.Uninitialized);
+        DeviceState = AcquisitionDeviceState.Uninitialized;
     }
 
     public IDataFrame ReadOne()
@@ -1030,11 +1030,11 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
                 throw new EldedexException("Please, set the EldedexSettings.ReadingMode to EldedexReadingMode.SingleFrame before the call Connect() method.");
             }
             var result = GetLastFrame();
-            return ProcessFrame(result);
+            return processFrame(result);
         }
         catch (Exception ex)
         {
-            SetDeviceState(AcquisitionDeviceState.Uninitialized);
+            DeviceState = AcquisitionDeviceState.Uninitialized;
             this.OnExceptionInDevice(ex);
             return null;
         }
@@ -1042,10 +1042,42 @@ internal sealed partial class EldedexAcquisitionDevice : FrameSourceBase, IDevic
 
     private IDataFrame GetLastFrame()
     {
-        // Last() throws when no frame has arrived yet. ReadOne catches this, returns null and
-        // resets the state to Uninitialized.
-        var item = PendingFrames.Last();
+        // One request is read before the last frame is taken. Last() throws when the plate sent
+        // nothing; ReadOne catches this, returns null and resets the state to Uninitialized.
+        if (GetSettings().IsNetworkDevice())
+            ReadNetworkFrame();
+        else
+            ReadUsbFrame();
+        var item = _internalFrameBuffer.Last();
         return item;
+    }
+
+    private void ReadUsbFrame()
+    {
+        var matrix = new byte[_usbDevices.GetTotalBufferedBytes()];
+        var (failed, bytesRead) = _usbDevices.ReadFrames(matrix);
+        if (failed)
+            throw new DeviceErrorException(ErrorCode.E2002, _usbDevices.BuildErrorMessage(ErrorCode.E2002, new object[] { bytesRead }));
+
+        var timeStamp = _startTime.AddMilliseconds(_timer.ElapsedMilliseconds).Ticks;
+        DecodeFrames(matrix, bytesRead, timeStamp, timeStamp);
+    }
+
+    /// <summary>
+    /// Streams until the first frame after the initial empty one has arrived.
+    /// </summary>
+    private void ReadNetworkFrame()
+    {
+        if (_deviceHeaders == null)
+            DiscoverNetworkDevices();
+        int count = _internalFrameBuffer.Count;
+        DeviceState = AcquisitionDeviceState.Started;
+        var thread = new Thread(StreamNetwork) { IsBackground = true };
+        thread.Start();
+        SpinWait.SpinUntil(() => _internalFrameBuffer.Count > count + 1 || !thread.IsAlive, 5000);
+        DeviceState = AcquisitionDeviceState.Initialized;
+        thread.Join();
+        DeviceState = AcquisitionDeviceState.Initialized;
     }
 
     public override void GetObjectData(MxSerializationInfo info)

@@ -1,0 +1,69 @@
+using BrisaVo.SDK;
+using BrisaVo.SDK.Serialization;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
+using BrisaVo.SDK.Models;
+using System.Drawing;
+using System.Linq;
+using BrisaVo.SDK.Devices;
+using BrisaVo.SDK.Exceptions;
+using BrisaVo.SDK.Extensions;
+using System.Net.Sockets;
+using System.Net;
+using BrisaVo.SDK.Calibration;
+using BrisaVo.SDK.Calibration.Creep.Compensators;
+using BrisaVo.SDK.Calibration.Sensor;
+using System.IO;
+using BrisaVo.SDK.Calibration.LineAdjustments;
+using System.Net.NetworkInformation;
+using BrisaVo.SDK.Configs;
+using BrisaVo.SDK.Api;
+using BrisaVo.SDK.Tools;
+using System.Reflection;
+using System.Text;
+using System.Windows.Forms;
+
+internal sealed class AxisRange
+{
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private double minValue;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private double maxValue;
+
+    public AxisRange()
+    {
+    }
+
+    public double GetMinValue()
+    {
+
+        return minValue;
+    }
+
+    public void SetMinValue(double value)
+    {
+
+        minValue = value;
+    }
+
+    public double GetMaxValue()
+    {
+
+        return maxValue;
+    }
+
+    public void SetMaxValue(double value)
+    {
+
+        maxValue = value;
+    }
+
+    public override string ToString()
+    {
+        string result = string.Format(StringPool.GetString(-854588072), GetMinValue(), GetMaxValue());
+        return result;
+    }
+}

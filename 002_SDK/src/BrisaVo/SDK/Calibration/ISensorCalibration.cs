@@ -1,0 +1,41 @@
+using System.Drawing;
+using BrisaVo.SDK.Models;
+
+namespace BrisaVo.SDK.Calibration
+{
+    /// <summary>
+    /// Turns a sensor's µS frames into pressure, from frames recorded at known pressures.
+    /// </summary>
+    public interface ISensorCalibration
+    {
+        string Name { get; set; }
+
+        Size Size { get; }
+
+        Point Location { get; }
+
+        FrameMask ActiveMask { get; }
+
+        FrameMask HealMask { get; }
+
+        CalibrationFrame AreaFrame { get; }
+
+        void Initialize();
+
+        void calibrate(IDataFrame frame);
+
+        void calibrate(IDataFrame frame, Point location);
+
+        void CalculateForce(IDataFrame frame, Point location);
+
+        void CalculateForce(IDataFrame frame, Point location, float singleCellArea);
+
+        ICalibrationFrame[] GetCalFrames();
+
+        void removeFrame(int index);
+
+        void FixZero(IDataFrame frame);
+
+        ISensorCalibration CloneCalibration();
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// An attribute that carries one value.
+/// </summary>
+internal interface IValueProvider<T>
+{
+    T GetValue();
+}
