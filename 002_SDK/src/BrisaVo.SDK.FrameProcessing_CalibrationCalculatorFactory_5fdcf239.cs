@@ -1,12 +1,13 @@
 using BrisaVo.SDK.Api;
 using BrisaVo.SDK.Devices;
+using BrisaVo.SDK.Models;
 
 internal sealed class FrameProcessorFactory : IFrameProcessorFactory
 {
-  public IFrameProcessor Create(DeviceSettings settings, double blankTime, double updateInterval) => (IFrameProcessor) new FrameProcessor(settings, blankTime, updateInterval);
+  public IFrameProcessor Create(DeviceSettings settings, double blankTime, double updateInterval) => (IFrameProcessor) new BrisaVo.SDK.Calibration.FrameProcessor(settings, new ThresholdRange(blankTime, updateInterval), BrisaVoPressureUnits.PSI);
 
   /// <summary>
-  /// Blank time 0 and an update interval of double.MaxValue.
+  /// Pressure in PSI, clipped to 0 .. double.MaxValue.
   /// </summary>
-  public IFrameProcessor Create(DeviceSettings settings) => (IFrameProcessor) new FrameProcessor(settings, 0.0, double.MaxValue);
+  public IFrameProcessor Create(DeviceSettings settings) => (IFrameProcessor) new BrisaVo.SDK.Calibration.FrameProcessor(settings, new ThresholdRange(0.0, double.MaxValue), BrisaVoPressureUnits.PSI);
 }

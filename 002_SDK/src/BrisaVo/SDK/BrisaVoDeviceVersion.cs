@@ -1,5 +1,3 @@
-using BrisaVo.SDK.AutoSyncDrift;
-using BrisaVo.SDK.LightSources;
 
 namespace BrisaVo.SDK
 {

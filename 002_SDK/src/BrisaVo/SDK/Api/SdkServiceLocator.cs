@@ -1,7 +1,7 @@
 using BrisaVo.SDK.Calibration.Box;
 using BrisaVo.SDK.Serialization;
 using BrisaVo.SDK.Tools;
-using BrisaVo.SDK.Tools.Csv;
+
 
 namespace BrisaVo.SDK.Api
 {

@@ -150,6 +150,11 @@ namespace BrisaVo.SDK.Calibration
 
         public double? Timer { get; set; }
 
+        /// <summary>
+        /// The calibration that holds this frame.
+        /// </summary>
+        public ISensorCalibration Owner { get; set; }
+
         #endregion
 
         #region GetObjectData
@@ -256,6 +261,41 @@ namespace BrisaVo.SDK.Calibration
         }
 
         #endregion
+
+        /// <summary>
+        /// Reads a row written by the frame CSV serializer; the header keys are upper-cased column
+        /// names. Values are multiplied back by the scale, except for raw and mask frames, which
+        /// are written unscaled.
+        /// </summary>
+        internal static CalibrationFrame FromString(string row, Dictionary<string, int> headers)
+        {
+            string[] values = row.Split(',');
+            string typeString = values[headers["CALIBRATIONTYPE"]];
+            if (!Enum.TryParse(typeString, true, out CalibrationFrameType type))
+                throw new EldedexSerializationException("Cannot parse type string : " + typeString);
+
+            int width = int.Parse(values[headers["WIDTH"]]);
+            int height = int.Parse(values[headers["HEIGHT"]]);
+            double scale = double.Parse(values[headers["SCALE"]]);
+            var gainDelay = new GainDelay { Gain = int.Parse(values[headers["GAIN"]]), Delay = int.Parse(values[headers["DELAY"]]) };
+            bool unscaled = type == CalibrationFrameType.Mask || Math.Abs(scale - 1) <= 0.00001;
+
+            ushort[] array = new ushort[width * height];
+            int first = headers["M_1_1"];
+            for (int i = 0; i < array.Length; i++)
+                array[i] = Convert.ToUInt16(double.Parse(values[first + i]) * (unscaled ? 1 : scale));
+
+            var frame = new CalibrationFrame(new Size(width, height), array, scale, type, double.Parse(values[headers["TARGETPSI"]]), gainDelay)
+            {
+                TimeStamp = new DateTime(long.Parse(values[headers["TIMECODE"]]))
+            };
+            if (double.TryParse(values[headers["CREEPTARGETPSI"]], out double creepTargetPsi))
+                frame.CreepTargetPsi = creepTargetPsi;
+            if (Math.Abs(frame.Scale - 1) > 0.00001)
+                frame.Units = BrisaVoDataUnits.uS;
+
+            return frame;
+        }
 
         public override IDataFrame Clone()
         {

@@ -2,6 +2,7 @@ using BrisaVo.SDK.Calibration.Creep.Compensators;
 using BrisaVo.SDK.Calibration.Creep.Sources;
 using BrisaVo.SDK.Creep;
 using BrisaVo.SDK.Devices;
+using BrisaVo.SDK.Api;
 using BrisaVo.SDK.Models;
 
 namespace BrisaVo.SDK.Calibration

@@ -12,13 +12,13 @@ namespace BrisaVo.SDK.Calibration
 
         Size Size { get; }
 
-        Point Location { get; }
+        Point Location { get; set; }
 
-        FrameMask ActiveMask { get; }
+        FrameMask ActiveMask { get; set; }
 
-        FrameMask HealMask { get; }
+        FrameMask HealMask { get; set; }
 
-        CalibrationFrame AreaFrame { get; }
+        CalibrationFrame AreaFrame { get; set; }
 
         void Initialize();
 

@@ -26,5 +26,7 @@ namespace BrisaVo.SDK.Calibration
         public List<double> RealTargets { get => this.sensorValuesRealTarget; set => this.sensorValuesRealTarget = value; }
         public List<double> NominalLoads { get => this.sensorValuesNominalLoad; set => this.sensorValuesNominalLoad = value; }
         public List<double> RealLoads { get => this.sensorValuesRealLoad; set => this.sensorValuesRealLoad = value; }
+        // The reading at each nominal load, as the line-adjustment debug table shows it.
+        public List<double> Hysteresis => this.sensorValuesRealLoad;
     }
 }

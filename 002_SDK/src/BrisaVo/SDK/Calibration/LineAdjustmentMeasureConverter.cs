@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BrisaVo.SDK.Models;
 
 namespace BrisaVo.SDK.Calibration
 {
@@ -64,7 +65,7 @@ namespace BrisaVo.SDK.Calibration
             // gives 4), and throws OverflowException below 0 or above 65535, so one out-of-range
             // value aborts the whole set. The gain and delay passed is the key of the group the
             // value came from.
-            double usValue = rawToUsConverter.ConvertRawToUs(Convert.ToUInt16(rawValue), gainDelay, isIntentionallyInputSensorized: true);
+            double usValue = rawToUsConverter.ConvertRawToUs(Convert.ToUInt16(rawValue), gainDelay, inch: true);
             return usValue;
         }
     }

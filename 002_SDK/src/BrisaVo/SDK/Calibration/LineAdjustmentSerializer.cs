@@ -3,6 +3,7 @@ using BrisaVo.SDK.Tools;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using BrisaVo.SDK.Models;
 
 namespace BrisaVo.SDK.Calibration
 {

@@ -27,7 +27,7 @@ namespace BrisaVo.SDK.Calibration
                 yield break;
             }
             yield return "##Calibration set";
-            yield return _csvWriter.Combine(
+            yield return writer.Combine(
                 "Size", set.Size.Width,
                 set.Size.Height
             );
@@ -35,7 +35,7 @@ namespace BrisaVo.SDK.Calibration
             // entries.
             for (int i = 0; i < set.Calibrations.Count; i++)
             {
-                yield return _csvWriter.Combine(
+                yield return writer.Combine(
                     "Loc#", set.Locations[i].X,
                     set.Locations[i].Y
                 );
@@ -60,15 +60,15 @@ namespace BrisaVo.SDK.Calibration
             // The first frame is the time origin; every dt is measured from it.
             var lastCalFrame = calFrames[0];
             yield return "##Sensor calibration";
-            yield return _csvWriter.Combine(
+            yield return writer.Combine(
                 "Name", set.Name
             );
-            yield return _csvWriter.Combine(
+            yield return writer.Combine(
                 "Start time", lastCalFrame.TimeStamp
             );
-            yield return _csvWriter.Combine(
+            yield return writer.Combine(
                 "Index", "dt(s)",
-                _csvSerializer.GetHeader(lastCalFrame, null)
+                serializer.GetHeader(lastCalFrame, null)
             );
             // An empty line separates the header rows from the frame rows.
             yield return string.Empty;
@@ -77,9 +77,9 @@ namespace BrisaVo.SDK.Calibration
                 // Ticks are 100 ns, so dividing by 1e7 gives seconds; a frame 2.5 s after the
                 // first gives 25,000,000 ticks, dt 2.5.
                 double dt = (calFrames[i].TimeStamp - lastCalFrame.TimeStamp).Ticks / 1e7;
-                yield return _csvWriter.Combine(
+                yield return writer.Combine(
                     i, dt,
-                    _csvSerializer.Serialize(calFrames[i], null, false)
+                    serializer.Serialize(calFrames[i], null, false)
                 );
             }
         }

@@ -9,7 +9,7 @@ using BrisaVo.SDK.Calibration.Sensor;
 
 namespace BrisaVo.SDK.Calibration
 {
-    internal class SensorCalibrationCsvSerializer
+    internal partial class SensorCalibrationCsvSerializer
     {
         readonly FrameCsvSerializer serializer;
         readonly CsvWriter          writer;
@@ -39,7 +39,7 @@ namespace BrisaVo.SDK.Calibration
 
         public IEnumerable<string> Serialize(ISensorCalibration calibration)
         {
-            yield break;
+            return Serialize((object)calibration);
         }
 
         //----------------------------------------------------------

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using BrisaVo.SDK.Calibration;
 using System.Linq;
 using BrisaVo.SDK.Devices;
+using BrisaVo.SDK.Calibration.DebugInfoProviders;
+using BrisaVo.SDK.Models;
 
 namespace BrisaVo.SDK.DebugInfoProviders
 {

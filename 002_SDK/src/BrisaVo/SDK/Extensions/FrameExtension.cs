@@ -8,7 +8,7 @@ namespace BrisaVo.SDK.Extensions
     {
         public static double TimeDiffInSec(this IDataFrame frame, IDataFrame secondFrame)
         {
-            double result = DateTimeExtensions.SecondsBetween(frame.TimeStamp, secondFrame.TimeStamp);
+            double result = DateTimeExtension.DifferenceInSec(frame.TimeStamp, secondFrame.TimeStamp);
 
             return result;
         }

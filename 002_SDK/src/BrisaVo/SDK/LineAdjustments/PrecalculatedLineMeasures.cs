@@ -1,10 +1,46 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BrisaVo.SDK.LineAdjustments
 {
     internal class PrecalculatedLineMeasures
     {
+        // One entry a whole µS, from the lowest measured target up to the highest.
+        private readonly List<PrecalculatedLineMeasure> table = new List<PrecalculatedLineMeasure>();
+
+        public PrecalculatedLineMeasures()
+        {
+        }
+
+        /// <summary>
+        /// Interpolates the slope between each pair of neighbouring measures, ordered by target.
+        /// </summary>
+        public PrecalculatedLineMeasures(IEnumerable<PrecalculatedLineMeasure> measures)
+        {
+            PrecalculatedLineMeasure previous = null;
+            foreach (var measure in measures)
+            {
+                if (previous == null)
+                    table.Add(measure);
+                else
+                    table.AddRange(GetItems(previous, measure).Skip(1));
+                previous = measure;
+            }
+        }
+
+        /// <summary>
+        /// The slope at the whole µS nearest the value, held at the first and last measure
+        /// outside them.
+        /// </summary>
+        public double GetSlope(double value)
+        {
+            if (table.Count == 0)
+                return 0;
+            int index = (int)Math.Round(value - table[0].NominalTarget);
+            return table[Math.Max(0, Math.Min(table.Count - 1, index))].SlopeOnIntercept;
+        }
+
         /// <summary>
         /// Rounds both endpoints in place, changing the items the caller passed in, then yields one
         /// item per whole step between them.

@@ -138,6 +138,8 @@ namespace BrisaVo.SDK.Models
             return result;
         }
 
+        public bool IsActive(Point p) => Get(p);
+
         public bool Get(Point p)
         {
             var result = this.data[p.Y * this.width + p.X];

@@ -3,7 +3,7 @@ namespace BrisaVo.SDK.Tools
     /// <summary>
     /// Splits one CSV line into fields.
     /// </summary>
-    internal interface ICsvParser
+    public interface ICsvParser
     {
         string[] Parse(string line);
     }

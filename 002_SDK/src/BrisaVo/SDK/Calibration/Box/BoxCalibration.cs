@@ -8,6 +8,7 @@ using BrisaVo.SDK.Serialization;
 using System;
 using System.IO;
 using BrisaVo.SDK.Calibration.DebugInfoProviders;
+using BrisaVo.SDK.Calibration.Serializers;
 
 namespace BrisaVo.SDK.Calibration.Box
 {
@@ -27,11 +28,10 @@ namespace BrisaVo.SDK.Calibration.Box
         #endregion Constants
 
         #region Members
-        private readonly RawToUsMeasureSerializer _rawToUsConverterProvider;
-        private readonly CalibrationMeasureConverter _lineAdjustmentGainDelayEntityProvider;
+        private readonly RawToUsSerializer _rawToUsConverterProvider;
+        private readonly LineAdjustmentSerializer _lineAdjustmentGainDelayEntityProvider;
 
-        private readonly LineAdjustmentConverter _lineAdjustmentMeasureSetProvider;
-        private readonly CalibrationReportBuilder _csvHeaderProvider;
+        private readonly LineAdjustmentMeasureConverter _lineAdjustmentMeasureSetProvider;
         private readonly LineAdjustmentMeasureSetInOhm _versionOneLineData;
 
         public const int LINE_POSITION_SHIFT = 100;
@@ -46,12 +46,11 @@ namespace BrisaVo.SDK.Calibration.Box
         /// </summary>
         private BoxCalibration()
         {
-            _rawToUsConverterProvider = new RawToUsMeasureSerializer();
-            _csvHeaderProvider = new CalibrationReportBuilder();
-            _lineAdjustmentGainDelayEntityProvider = new CalibrationMeasureConverter();
+            _rawToUsConverterProvider = new RawToUsSerializer();
+            _lineAdjustmentGainDelayEntityProvider = new LineAdjustmentSerializer();
             _rawToUsConverter = new RawToUsConverter();
             _lineAdjuster = new LineAdjuster();
-            _lineAdjustmentMeasureSetProvider = new LineAdjustmentConverter();
+            _lineAdjustmentMeasureSetProvider = new LineAdjustmentMeasureConverter();
         }
 
         /// <summary>
@@ -59,29 +58,29 @@ namespace BrisaVo.SDK.Calibration.Box
         /// </summary>
         public BoxCalibration(RawToUsMeasure rawToUsMeasure, LineAdjustmentMeasureSetInOhm lineData) : this()
         {
-            _rawToUsConverter.LoadMeasure(rawToUsMeasure);
+            _rawToUsConverter.SetData(rawToUsMeasure);
             _versionOneLineData = lineData;
 
             // Converts the ohm values into us
-            var calibrationLine = _lineAdjustmentMeasureSetProvider.ConvertLineAdjustment(lineData, _rawToUsConverter);
-            // Must follow LoadMeasure, since the ohm to microsiemens conversion uses the loaded
+            var calibrationLine = _lineAdjustmentMeasureSetProvider.ConvertToUs(lineData, _rawToUsConverter);
+            // Must follow SetData, since the ohm to microsiemens conversion uses the loaded
             // measure.
-            _lineAdjuster.SetGainFactory(calibrationLine);
+            _lineAdjuster.UpdateMeasures(calibrationLine);
         }
 
         protected BoxCalibration(MxSerializationInfo info) : this()
         {
             // Reads the measure first, then the line data, matching the order GetObjectData writes
             // them.
-            _rawToUsConverter.LoadMeasure(_rawToUsConverterProvider.ReadMeasure(info));
-            _versionOneLineData = _lineAdjustmentGainDelayEntityProvider.ReadCalibration(info);
+            _rawToUsConverter.SetData(_rawToUsConverterProvider.DeserializeFromBinary(info));
+            _versionOneLineData = _lineAdjustmentGainDelayEntityProvider.DeserializeFromBinary(info);
 
             // Converts the ohm values into us
-            var calibrationLine = _lineAdjustmentMeasureSetProvider.ConvertLineAdjustment(_versionOneLineData, _rawToUsConverter);
-            _lineAdjuster.SetGainFactory(calibrationLine);
+            var calibrationLine = _lineAdjustmentMeasureSetProvider.ConvertToUs(_versionOneLineData, _rawToUsConverter);
+            _lineAdjuster.UpdateMeasures(calibrationLine);
         }
 
-        public string Name { get => _rawToUsConverter.GetName(); }
+        public string Name { get => _rawToUsConverter.Name; }
 
 
         /// <summary>
@@ -100,17 +99,17 @@ namespace BrisaVo.SDK.Calibration.Box
         /// </summary>
         public void GetObjectData(MxSerializationInfo info)
         { 
-            RawToUsMeasure rawToUsMeasure = _rawToUsConverter.ExportMeasure(); 
-            _rawToUsConverterProvider.WriteMeasure(info, rawToUsMeasure); 
-            _lineAdjustmentGainDelayEntityProvider.WriteCalibration(info, _versionOneLineData);
+            RawToUsMeasure rawToUsMeasure = _rawToUsConverter.GetData(); 
+            _rawToUsConverterProvider.SerializeToBinary(info, rawToUsMeasure); 
+            _lineAdjustmentGainDelayEntityProvider.SerializeToBinary(info, _versionOneLineData);
         }
         
         
         public void SaveToCsv(string filename)
         {
-            RawToUsMeasure rawToUsMeasure = _rawToUsConverter.ExportMeasure();
-            string metaRows = _csvHeaderProvider.FormatReport(rawToUsMeasure);
-            string body = _lineAdjustmentGainDelayEntityProvider.ExportText(_versionOneLineData, false);
+            RawToUsMeasure rawToUsMeasure = _rawToUsConverter.GetData();
+            string metaRows = _rawToUsConverterProvider.SerializeToCsv(rawToUsMeasure);
+            string body = _lineAdjustmentGainDelayEntityProvider.SerializeToCsv(_versionOneLineData, false);
             // The report rows come first, then a blank line separator via the newline, then the
             // line data table.
             File.WriteAllText(filename, metaRows + Environment.NewLine + body);
@@ -124,8 +123,8 @@ namespace BrisaVo.SDK.Calibration.Box
         /// </summary>
         public LineAdjustmentDebugInfo Get(IDevice device)
         {
-            var line = _lineAdjustmentMeasureSetProvider.ConvertLineAdjustment(_versionOneLineData, _rawToUsConverter);
-            var provider = new LineAdjustmentInfoProvider(line);
+            var line = _lineAdjustmentMeasureSetProvider.ConvertToUs(_versionOneLineData, _rawToUsConverter);
+            var provider = new BrisaVo.SDK.DebugInfoProviders.LineAdjustmentDebugInfoProvider(line);
             LineAdjustmentDebugInfo info = provider.Get(device);
             return info;
         }

@@ -52,7 +52,7 @@ namespace BrisaVo.SDK.Calibration.LineAdjustments
                 // A synthetic frame whose values are group ids is passed through the same mask, so
                 // the points carrying one id after transformation form one group.
                 var frame = CreateFrame(size, mmode);
-                var measurePoints = (mask?.apply(frame) ?? frame);
+                var measurePoints = (mask?.Apply(frame) ?? frame);
                 var dictionary = new Dictionary<int, List<Point>>();
                 measurePoints.ForAll((v, p) =>
                 {

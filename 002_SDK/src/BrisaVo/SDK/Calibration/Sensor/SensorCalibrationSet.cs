@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using BrisaVo.SDK.Calibration.RawToUsConverters;
-using BrisaVo.SDK.DataServices;
 using BrisaVo.SDK.Exceptions;
 using BrisaVo.SDK.Models;
 using BrisaVo.SDK.Serialization;
@@ -89,6 +88,8 @@ namespace BrisaVo.SDK.Calibration.Sensor {
         }
 
         public IList<ISensorCalibration> Calibrations => calibrations;
+
+        public IList<Point> Locations => calibrations.Select(c => c.Location).ToList();
 
         public void AddCalibration(ISensorCalibration cal, Point p) {
             // Throws only when the part overflows in both directions, so a part that overflows in

@@ -8,12 +8,12 @@ using Newtonsoft.Json;
 
 namespace BrisaVo.SDK.Calibration.Serializers {
     public class BoxCalibrationSerializer {
-        readonly CalibrationMeasureConverter measureConverter;
-        readonly CalibrationReportBuilder reportBuilder;
+        readonly LineAdjustmentSerializer measureConverter;
+        readonly RawToUsSerializer reportBuilder;
 
         public BoxCalibrationSerializer() {
-            measureConverter = new CalibrationMeasureConverter();
-            reportBuilder = new CalibrationReportBuilder();
+            measureConverter = new LineAdjustmentSerializer();
+            reportBuilder = new RawToUsSerializer();
         }
 
         /// <summary>
@@ -39,9 +39,9 @@ namespace BrisaVo.SDK.Calibration.Serializers {
         IBoxCalibration DeserializeOld(string path) {
             // The same source is parsed twice, once for the report data and once for the equation
             // data.
-            var source = new FileDataSource(path);
-            var xf = reportBuilder.ParseSource(source);
-            var eq = measureConverter.ImportText(source);
+            var source = new TextFile(path);
+            var xf = reportBuilder.DeserializeFromCsv(source);
+            var eq = measureConverter.DeserializeFromCsv(source);
             IBoxCalibration result = new BoxCalibration(xf, eq);
             return result;
         }

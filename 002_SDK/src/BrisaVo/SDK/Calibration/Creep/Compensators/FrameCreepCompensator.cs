@@ -26,7 +26,7 @@ namespace BrisaVo.SDK.Calibration.Creep.Compensators
         {
             // Frames passed here must be no larger than the reference frame, or the array lookup
             // goes out of range.
-            f.SetAll((value, point) => _sensorCompensators[point.X, point.Y].Compensate(value));
+            f.SetAll((value, point) => _sensorCompensators[point.X, point.Y].Compensate(f.TimeStamp, value).ToClampedUInt16());
         }
 
     }

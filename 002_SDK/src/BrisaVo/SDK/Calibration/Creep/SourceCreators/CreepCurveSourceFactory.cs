@@ -23,7 +23,7 @@ namespace BrisaVo.SDK.Calibration.Creep.SourceCreators
             // "WdInterface" turns creep compensation off.
             if (calibration == null || config.Calibration == "WdInterface") return null;
 
-            var allFrames = calibration.GetCalFrames();
+            var allFrames = calibration.GetCalFrames().Cast<CalibrationFrame>();
 
             var calFrames = GetFramesListAtTargetPsi(allFrames);
 
@@ -63,7 +63,7 @@ namespace BrisaVo.SDK.Calibration.Creep.SourceCreators
             // Frames are sorted by time, so First() below is the earliest recorded positive
             // target.
             var sortedListCalFrames = allFrames.Where(frame => frame.CreepTargetPsi > 0)
-                .OrderBy(frame => frame.Time)
+                .OrderBy(frame => frame.TimeStamp)
                 .ToList();
 
             if (sortedListCalFrames.IsEmpty()) return null;

@@ -90,12 +90,7 @@ namespace BrisaVo.SDK.Calibration.Creep.SourceCreators
 
         private void SetThinStripValues(IList<CreepCalibrationFrame> frames, FrameMask mask)
         {
-            frames.ForEach(
-                frame =>
-                    {
-                        frame.Frame.Data = frame.Frame.Data.RemoveBorders();
-                        mask.SetThinStripValuesMaskTo(frame.Frame);
-                    });
+            frames.ForEachItem(frame => frame.CalcReScaledAverage(mask));
 
             // The first and last frames get no SmoothAverage or Slope, since both need a neighbour
             // on each side. The per-frame pass above must finish first, because frame i reads

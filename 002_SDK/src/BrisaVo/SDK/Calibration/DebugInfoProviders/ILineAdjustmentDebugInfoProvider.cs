@@ -1,6 +1,6 @@
 using BrisaVo.SDK.Devices;
 
-namespace BrisaVo.SDK.DebugInfoProviders
+namespace BrisaVo.SDK.Calibration.DebugInfoProviders
 {
     /// <summary>
     /// Gets line adjustment debug info for a device.

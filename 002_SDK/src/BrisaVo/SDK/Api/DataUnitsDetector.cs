@@ -1,0 +1,6 @@
+namespace BrisaVo.SDK.Api
+{
+    internal class DataUnitsDetector : IDataUnitsDetector
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using BrisaVo.SDK.Calibration;
+
+namespace BrisaVo.SDK.Api
+{
+    public interface ISensorCalibrationSetFactory
+    {
+        ISensorCalibrationSet Create(ISensorCalibration calibration);
+    }
+}
