@@ -10,7 +10,7 @@ using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Calibration.Sensor;
 using BrisaVo.SDK.Configs;
 using BrisaVo.SDK.Models;
-using BrisaVo.SDK.Windows.Extensions;
+using BrisaVo.SDK.Devices;
 
 namespace BrisaVo.Core
 {

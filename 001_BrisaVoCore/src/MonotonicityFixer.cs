@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using BrisaVo.App.Sessions;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Calibration.Sensor;
 using BrisaVo.SDK.Models;

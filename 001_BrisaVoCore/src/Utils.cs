@@ -5,12 +5,8 @@ using System.Collections.Generic;
 using System.Security;
 using System.Security.Cryptography;
 using System.IO.Ports;
-using BrisaVo.App.Models;
-using BrisaVo.App.Sessions;
 using BrisaVo.SDK.Devices;
-using BrisaVo.SDK.Managers;
 using BrisaVo.SDK.Models;
-using BrisaVo.Core.Localization.Lang;
 using System.Windows.Forms;
 using System.Drawing;
 

@@ -2,7 +2,6 @@ namespace BrisaVo.Core.Acts
 {
   using System;
   using System.Diagnostics;
-  using BrisaVo.App.Acts;
 
 
   /// <summary>

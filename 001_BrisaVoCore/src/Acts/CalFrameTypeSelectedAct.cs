@@ -1,11 +1,9 @@
+using Microsoft.DirectX.Direct3D;
 using BrisaVo.Core.Configs;
 using BrisaVo.Core.Devices;
-using BrisaVo.Core.MxTypes;
 using BrisaVo.Core.State;
 using BrisaVo.SDK.Calibration;
-using BrisaVo.SDK.State;
 using BrisaVo.SDK.Models;
-using Microsoft.DirectX.Direct3D;
 
 namespace BrisaVo.Core.Acts
 {

@@ -1,7 +1,6 @@
 namespace BrisaVo.Core.Acts
 {
   using System.Diagnostics;
-  using BrisaVo.App.Acts;
 
 
   /// <summary>

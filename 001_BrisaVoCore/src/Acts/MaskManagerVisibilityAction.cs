@@ -1,9 +1,8 @@
+using Microsoft.DirectX.Direct3D;
 using BrisaVo.Core.Configs;
 using BrisaVo.Core.Devices;
-using BrisaVo.Core.MxTypes;
 using BrisaVo.Core.State;
 using BrisaVo.SDK.Models;
-using Microsoft.DirectX.Direct3D;
 
 namespace BrisaVo.Core.Acts
 {

@@ -1,7 +1,6 @@
 #pragma warning disable 1591
 
 using System;
-using BrisaVo.Core.Apps.Presenters;
 
 namespace BrisaVo.Core.Apps
 {

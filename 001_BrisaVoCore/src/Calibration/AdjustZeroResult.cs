@@ -1,5 +1,4 @@
 using BrisaVo.SDK.Calibration;
-using BrisaVo.SDK.Calibration.Showroom;
 using BrisaVo.SDK.Models;
 
 namespace BrisaVo.Core.Calibration

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using BrisaVo.App.Extensions;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Exceptions;
 using BrisaVo.SDK.Models;

@@ -10,6 +10,7 @@ using BrisaVo.Core.Models;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Configs;
 using BrisaVo.SDK.Models;
+using BrisaVo.SDK.Devices;
 
 namespace BrisaVo.Core.Calibration
 {

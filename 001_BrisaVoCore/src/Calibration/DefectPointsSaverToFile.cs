@@ -1,15 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using BrisaVo.App;
-using BrisaVo.App.Extensions;
 using BrisaVo.Core.Configs;
 using BrisaVo.Core.Files;
 using BrisaVo.Core.Sessions;
 using BrisaVo.SDK.Models;
-using BrisaVo.App.Devices;
-using BrisaVo.App.Calibration;
-using BrisaVo.App.Sessions;
 
 namespace BrisaVo.Core.Calibration
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
-using BrisaVo.App.Extensions;
 using BrisaVo.SDK.Models;
 
 namespace BrisaVo.Core.Calibration

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using BrisaVo.App.Logs;
-using BrisaVo.App.Models;
 using BrisaVo.Core.Formula;
 
 namespace BrisaVo.Core.Calibration

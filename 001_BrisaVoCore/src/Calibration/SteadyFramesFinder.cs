@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BrisaVo.App.Logs;
-using BrisaVo.App.Models;
 using BrisaVo.Core.Formula;
 using CalcFrame = BrisaVo.Core.Formula.Data.IFormulaFrame;
+using BrisaVo.SDK.Models;
 
 namespace BrisaVo.Core.Calibration
 {

@@ -1,5 +1,3 @@
-using BrisaVo.App.Logs;
-using BrisaVo.App.Models;
 using BrisaVo.Core.Formula;
 using BrisaVo.Core.Formula.Data;
 using BrisaVo.SDK.Models;

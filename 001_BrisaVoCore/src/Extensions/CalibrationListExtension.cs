@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using BrisaVo.App.Extensions;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Models;
 

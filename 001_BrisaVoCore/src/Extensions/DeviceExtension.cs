@@ -1,7 +1,6 @@
 using System.IO;
 using BrisaVo.Core.Configs;
 using BrisaVo.SDK.Api;
-using BrisaVo.App.Devices;
 using BrisaVo.SDK.Devices;
 using BrisaVo.SDK.Tools;
 

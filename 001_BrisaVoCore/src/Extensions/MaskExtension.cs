@@ -1,6 +1,6 @@
 using System.Drawing;
-using BrisaVo.App.Masks;
 using BrisaVo.SDK.Models;
+using BrisaVo.Core.Masks;
 
 namespace BrisaVo.Core.Extensions
 {

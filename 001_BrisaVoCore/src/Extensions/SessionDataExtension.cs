@@ -1,5 +1,4 @@
 using System;
-using BrisaVo.App.Sessions;
 
 namespace BrisaVo.Core.Extensions
 {

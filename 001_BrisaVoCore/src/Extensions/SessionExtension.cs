@@ -1,4 +1,3 @@
-using BrisaVo.App.Sessions;
 using BrisaVo.Core.Sessions;
 
 namespace BrisaVo.Core.Extensions

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using BrisaVo.App.Extensions;
 
 namespace BrisaVo.Core.FileSyncs
 {

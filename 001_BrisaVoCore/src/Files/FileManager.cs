@@ -1,23 +1,15 @@
 using System;
 using System.Drawing;
 using System.IO;
-using BrisaVo.App.Devices;
-using BrisaVo.App.Masks;
-using BrisaVo.App.Sessions;
-using BrisaVo.App.Tools;
 using BrisaVo.Core.Configs;
-using BrisaVo.Core.Localization.Lang;
 using BrisaVo.Core.Serialization;
 using BrisaVo.Core.Sessions;
 using BrisaVo.SDK.Api;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Serialization;
 using BrisaVo.SDK.Tools;
-using BrisaVo.SDK.Calibration.Models;
 using BrisaVo.SDK.Calibration.Sensor;
-using BrisaVo.SDK.Serialization.Json;
 using BrisaVo.SDK.Models;
-using Directory = BrisaVo.App.Tools.Environment.Files.Directory;
 
 namespace BrisaVo.Core.Files
 {

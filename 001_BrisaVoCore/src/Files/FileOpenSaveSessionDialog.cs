@@ -1,7 +1,5 @@
 using System.Windows.Forms;
-using BrisaVo.App.Sessions;
-using BrisaVo.App.Tools;
-using BrisaVo.Core.Localization.Lang;
+using BrisaVo.Dialogs;
 
 namespace BrisaVo.Core.Files
 {

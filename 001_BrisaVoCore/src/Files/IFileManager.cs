@@ -2,7 +2,6 @@ using BrisaVo.Core.Sessions;
 using BrisaVo.SDK.Calibration.Sensor;
 using System;
 using BrisaVo.SDK.Calibration;
-using BrisaVo.App.Tools;
 
 namespace BrisaVo.Core.Files
 {

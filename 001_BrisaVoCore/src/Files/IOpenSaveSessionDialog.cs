@@ -1,5 +1,4 @@
 using BrisaVo.Core.Sessions;
-using BrisaVo.App.Tools;
 
 namespace BrisaVo.Core.Files
 {

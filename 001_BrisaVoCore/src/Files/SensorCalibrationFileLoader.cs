@@ -1,19 +1,13 @@
 using System;
 using System.ComponentModel;
 using System.IO;
-using BrisaVo.App;
-using BrisaVo.App.Extensions;
-using BrisaVo.App.Tools.Logging;
-using BrisaVo.Core.Localization.Lang;
 using BrisaVo.Core.Tools;
 using BrisaVo.SDK;
 using BrisaVo.SDK.Api;
 using BrisaVo.SDK.Calibration;
-using BrisaVo.SDK.Calibration.Models;
 using BrisaVo.SDK.Calibration.Sensor;
 using BrisaVo.SDK.Serialization;
 using BrisaVo.SDK.Tools;
-using BrisaVo.SDK.Calibration.Serializers.SensorCalibrations;
 
 namespace BrisaVo.Core.Files
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
-using BrisaVo.App.Sessions;
-using BrisaVo.Core.Localization.Lang;
 using BrisaVo.Core.Serialization;
 using BrisaVo.Core.Sessions;
 using BrisaVo.SDK.Api;

@@ -1,14 +1,10 @@
 using System;
 using System.IO;
-using BrisaVo.App.Exceptions;
-using BrisaVo.App.Extensions;
-using BrisaVo.App.Logs;
-using BrisaVo.App.Tools.Logging;
 using BrisaVo.Core.Configs;
-using BrisaVo.Core.Localization.Lang;
 using BrisaVo.Core.Models;
 using BrisaVo.Core.Sessions;
 using BrisaVo.Core.Tools;
+using BrisaVo.SDK.Tools.Logs;
 
 namespace BrisaVo.Core.Files
 {

@@ -1,4 +1,3 @@
-using BrisaVo.App.Acts;
 using BrisaVo.Core.State;
 using System;
 using System.Windows.Forms;

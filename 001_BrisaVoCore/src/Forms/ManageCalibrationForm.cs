@@ -5,23 +5,14 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using BrisaVo.App;
 using BrisaVo.Core.Extensions;
 using BrisaVo.Core.Files;
 using BrisaVo.Core.ProgressControls;
 using BrisaVo.Core.Tools;
-using BrisaVo.App.Devices;
-using BrisaVo.App.Extensions;
-using BrisaVo.App.Machine;
-using BrisaVo.App.Objects;
 using BrisaVo.SDK;
 using BrisaVo.SDK.Api;
-using BrisaVo.SDK.Api.DeviceExtension;
-using BrisaVo.SDK.Calibration.Boxes;
-using BrisaVo.SDK.Calibration.Boxes.Builders;
 using BrisaVo.SDK.Calibration.Serializers;
 using BrisaVo.SDK.Devices;
-using BrisaVo.SDK.MachineModule;
 
 namespace BrisaVo.Core.Forms
 {

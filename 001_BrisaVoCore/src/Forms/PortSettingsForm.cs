@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using BrisaVo.App.Devices;
 using BrisaVo.Core.Configs;
 using BrisaVo.Core.Devices;
 using BrisaVo.Core.Extensions;

@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using BrisaVo.App.Sessions;
-using BrisaVo.Core.Formula.Calculators;
 using BrisaVo.Core.Formula.Cache;
 
 namespace BrisaVo.Core.Formula

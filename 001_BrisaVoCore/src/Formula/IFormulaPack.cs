@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using BrisaVo.App.Masks;
-using BrisaVo.App.Models;
 using BrisaVo.Core.Formula.Data;
 using BrisaVo.Core.Sessions;
 using BrisaVo.SDK.Models;
+using BrisaVo.Core.Masks;
 
 namespace BrisaVo.Core.Formula
 {

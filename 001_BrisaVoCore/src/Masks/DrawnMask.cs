@@ -6,7 +6,6 @@ using System.Text;
 using BrisaVo.SDK.Exceptions;
 using BrisaVo.SDK.Models;
 using BrisaVo.SDK.Serialization;
-using BrisaVo.SDK.Util;
 
 namespace BrisaVo.Core.Masks
 {

@@ -1,4 +1,3 @@
-using BrisaVo.App.Sessions;
 using BrisaVo.SDK.Models;
 
 namespace BrisaVo.Core.Models

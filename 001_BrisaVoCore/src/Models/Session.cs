@@ -10,6 +10,7 @@ using BrisaVo.SDK;
 using BrisaVo.SDK.Exceptions;
 using BrisaVo.SDK.Models;
 using BrisaVo.SDK.Zips;
+using BrisaVo.SDK.Devices;
 
 namespace BrisaVo.Core.Models
 {

@@ -5,12 +5,12 @@ using System.Drawing;
 using System.Linq;
 using BrisaVo.Core.Devices;
 using BrisaVo.SDK;
-using BrisaVo.Core.Files.Stos;
 using BrisaVo.Core.Masks;
 using BrisaVo.Core.SessionPlayers;
 using BrisaVo.SDK.Exceptions;
 using BrisaVo.SDK.Models;
 using BrisaVo.SDK.Serialization;
+using BrisaVo.SDK.Devices;
 
 namespace BrisaVo.Core.Models
 {

@@ -5,6 +5,7 @@ using BrisaVo.Core.Acts;
 using BrisaVo.Core.Files;
 using BrisaVo.Core.State;
 using BrisaVo.SDK;
+using BrisaVo.Core.Sessions;
 
 namespace BrisaVo.Core.Models
 {

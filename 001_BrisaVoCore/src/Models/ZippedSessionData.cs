@@ -6,13 +6,12 @@ using System.Linq;
 using BrisaVo.Core.Devices;
 using BrisaVo.SDK;
 using BrisaVo.SDK.Exceptions;
-using BrisaVo.SDK.Safes;
-using BrisaVo.Core.Files.Stos;
 using BrisaVo.Core.Masks;
 using BrisaVo.Core.SessionPlayers;
 using BrisaVo.SDK.Models;
 using BrisaVo.SDK.Serialization;
 using BrisaVo.SDK.Zips;
+using BrisaVo.SDK.Devices;
 
 namespace BrisaVo.Core.Models
 {

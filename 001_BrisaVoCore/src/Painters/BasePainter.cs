@@ -1,6 +1,5 @@
 using System.Diagnostics;
 using System.Windows.Forms;
-using BrisaVo.App.Sessions;
 using BrisaVo.Core.Extensions;
 using BrisaVo.Core.SessionPlayers;
 

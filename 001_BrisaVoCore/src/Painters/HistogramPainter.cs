@@ -1,3 +1,4 @@
+using BrisaVo.SDK.Devices;
 namespace BrisaVo.Core.Painters
 {
     using System;

@@ -1,24 +1,19 @@
+using Microsoft.DirectX.Direct3D;
+using Microsoft.DirectX;
 using System;
 using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
-using BrisaVo.App;
-using BrisaVo.App.Acts;
-using BrisaVo.App.Acts.Store;
-using BrisaVo.App.Devices;
-using BrisaVo.App.Extensions;
-using BrisaVo.App.Logs;
-using BrisaVo.App.Settings;
-using BrisaVo.App.Visualization;
 using BrisaVo.Core.Acts;
 using BrisaVo.Core.Forms.SessionPropertyGrid;
 using BrisaVo.SDK.Devices;
 using BrisaVo.SDK.Models;
 using BrisaVo.SDK.Serialization;
-using Microsoft.DirectX.Direct3D;
-using Microsoft.DirectX;
 using BrisaVo.Core.SessionPlayers;
 using Timer = System.Threading.Timer;
+using BrisaVo.Core.State;
+using BrisaVo.Core.Visualization;
+using BrisaVo.SDK.Tools.Logs;
 
 namespace BrisaVo.Core.Painters
 {

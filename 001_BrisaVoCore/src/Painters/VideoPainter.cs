@@ -1,10 +1,10 @@
+using AviFile;
 using System;
 using System.Drawing;
 using System.IO;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using BrisaVo.Core.Acts;
-using BrisaVo.Core.Dialogues;
 using BrisaVo.Core.Extensions;
 using BrisaVo.Core.Formula;
 using BrisaVo.Core.Models;
@@ -13,10 +13,8 @@ using BrisaVo.Core.SessionPlayers;
 using BrisaVo.Core.Video;
 using BrisaVo.SDK.Configs;
 using BrisaVo.SDK.Exceptions;
-using BrisaVo.SDK.Misc;
 using BrisaVo.SDK.Serialization;
-using BrisaVo.SDK.Text;
-using AviFile;
+using BrisaVo.Core.Sessions;
 
 namespace BrisaVo.Core.Painters
 {

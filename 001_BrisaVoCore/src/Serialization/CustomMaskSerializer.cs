@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using BrisaVo.Core.Masks;
 using BrisaVo.SDK.Exceptions;
-using BrisaVo.SDK.Misc;
 using BrisaVo.SDK.Models;
 using BrisaVo.SDK.Serialization;
 using BrisaVo.SDK.Tools;

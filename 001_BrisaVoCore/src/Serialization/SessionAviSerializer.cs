@@ -1,6 +1,6 @@
+using AviFile;
 using System;
 using System.Drawing;
-using BrisaVo.App;
 using BrisaVo.Core.Extensions;
 using BrisaVo.Core.Formula;
 using BrisaVo.Core.Painters.Painter2Ds;
@@ -10,11 +10,7 @@ using BrisaVo.Core.Tools;
 using BrisaVo.SDK.Devices;
 using BrisaVo.SDK.Models;
 using System.IO;
-using AviFile;
-using BrisaVo.App.Extensions;
-using BrisaVo.App.Sessions;
-using BrisaVo.App.Visualization;
-using BrisaVo.Resources;
+using BrisaVo.Core.Visualization;
 
 
 namespace BrisaVo.Core.Serialization

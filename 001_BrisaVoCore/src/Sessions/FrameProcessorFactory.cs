@@ -3,6 +3,7 @@ using BrisaVo.Core.Extensions;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Devices;
 using BrisaVo.SDK.Models;
+using BrisaVo.SDK.Api;
 
 namespace BrisaVo.Core.Sessions
 {

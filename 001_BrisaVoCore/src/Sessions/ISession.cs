@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using BrisaVo.App.Devices;
-using BrisaVo.App.Masks;
-using BrisaVo.App.Models;
-using BrisaVo.App.Sessions;
 using BrisaVo.Core.Formula;
 using BrisaVo.SDK.Models;
+using BrisaVo.SDK.Devices;
 
 namespace BrisaVo.Core.Sessions
 {

@@ -1,9 +1,3 @@
-using BrisaVo.App;
-using BrisaVo.App.Devices;
-using BrisaVo.App.Masks;
-using BrisaVo.App.Models;
-using BrisaVo.App.Sessions;
-using BrisaVo.App.Tools;
 using BrisaVo.Core.Formula;
 using BrisaVo.SDK.Devices;
 using BrisaVo.SDK.Models;

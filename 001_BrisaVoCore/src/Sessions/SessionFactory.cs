@@ -1,7 +1,5 @@
-using BrisaVo.App.Devices;
-using BrisaVo.App.Masks;
-using BrisaVo.App.Sessions;
 using BrisaVo.SDK.Api;
+using BrisaVo.SDK.Devices;
 
 namespace BrisaVo.Core.Sessions
 {

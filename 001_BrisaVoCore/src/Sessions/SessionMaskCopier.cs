@@ -1,5 +1,3 @@
-using BrisaVo.App.Masks;
-using BrisaVo.App.Sessions;
 using BrisaVo.SDK.Devices;
 using System.Linq;
 

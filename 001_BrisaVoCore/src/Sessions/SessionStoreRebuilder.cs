@@ -2,6 +2,7 @@ using BrisaVo.Core.Devices;
 using BrisaVo.Core.Masks;
 using BrisaVo.Core.Models;
 using BrisaVo.SDK.Calibration;
+using BrisaVo.SDK.Devices;
 
 namespace BrisaVo.Core.Sessions
 {

@@ -1,4 +1,3 @@
-using BrisaVo.App.Acts.Store;
 
 namespace BrisaVo.Core.State
 {

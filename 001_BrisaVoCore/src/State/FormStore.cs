@@ -1,6 +1,3 @@
-using BrisaVo.App;
-using BrisaVo.App.Acts;
-using BrisaVo.App.Acts.Store;
 using System;
 
 namespace BrisaVo.Core.State

@@ -1,5 +1,4 @@
 using System;
-using BrisaVo.App.Acts.Store;
 
 namespace BrisaVo.Core.State
 {

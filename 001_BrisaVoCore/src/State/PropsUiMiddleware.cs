@@ -1,5 +1,3 @@
-using BrisaVo.App.Acts;
-using BrisaVo.App.Acts.Store;
 using System;
 using System.Collections.Generic;
 

@@ -1,11 +1,8 @@
-using BrisaVo.App.Acts;
-using BrisaVo.App.Acts.Store;
-using BrisaVo.App.Extensions;
-using BrisaVo.App.Logs;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using BrisaVo.SDK.Tools.Logs;
 
 namespace BrisaVo.Core.State
 {

@@ -1,7 +1,7 @@
+using Microsoft.Practices.ObjectBuilder2;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Microsoft.Practices.ObjectBuilder2;
 
 namespace BrisaVo.Core.State
 {

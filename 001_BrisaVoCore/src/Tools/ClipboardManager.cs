@@ -1,4 +1,3 @@
-using BrisaVo.App.Localization;
 using BrisaVo.Core.SessionPlayers;
 using BrisaVo.SDK.Api;
 using BrisaVo.SDK.Models;

@@ -1,5 +1,3 @@
-using BrisaVo.App.Tools.Logs;
-using BrisaVo.Core.Localization.Lang;
 using BrisaVo.SDK.Exceptions;
 using System;
 using System.ComponentModel;

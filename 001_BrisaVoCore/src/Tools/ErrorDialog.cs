@@ -1,11 +1,9 @@
-using BrisaVo.App.Logs;
-using BrisaVo.App.Tools.Logs;
 using BrisaVo.Core.Configs;
-using BrisaVo.Core.Localization.Lang;
 using BrisaVo.SDK.Exceptions;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using BrisaVo.SDK.Tools.Logs;
 
 namespace BrisaVo.Core.Tools
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BrisaVo.App.Extensions;
 using BrisaVo.SDK.Models;
 
 namespace BrisaVo.Core.Tools

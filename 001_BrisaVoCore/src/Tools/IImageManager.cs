@@ -1,5 +1,5 @@
-using BrisaVo.App.Masks;
 using BrisaVo.SDK.Models;
+using BrisaVo.Core.Masks;
 
 namespace BrisaVo.Core.Tools
 {

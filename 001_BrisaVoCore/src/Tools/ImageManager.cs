@@ -2,12 +2,10 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using BrisaVo.App.Managers;
-using BrisaVo.App.Masks;
-using BrisaVo.App.Settings;
-using BrisaVo.App.Visualization;
 using BrisaVo.Core.Painters.Painter2Ds;
 using BrisaVo.SDK.Models;
+using BrisaVo.Core.Masks;
+using BrisaVo.Core.Visualization;
 
 namespace BrisaVo.Core.Tools
 {

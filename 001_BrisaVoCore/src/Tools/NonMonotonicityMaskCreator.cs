@@ -1,8 +1,4 @@
 using System.Drawing;
-using BrisaVo.App;
-using BrisaVo.App.Extensions;
-using BrisaVo.App.Masks;
-using BrisaVo.App.Sessions;
 using BrisaVo.Core.SessionPlayers;
 using BrisaVo.SDK.Calibration;
 

@@ -4,14 +4,10 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Text;
-using BrisaVo.App.Models;
-using BrisaVo.App.Visualization;
 using BrisaVo.Core.Visualization;
 using BrisaVo.SDK.Models;
-using BrisaVo.App.Settings;
 using BrisaVo.Core;
 using System.Windows.Forms;
-using ColorPalette = BrisaVo.App.Visualization.ColorPalette;
 
 namespace BrisaVo.Core.Tools
 {

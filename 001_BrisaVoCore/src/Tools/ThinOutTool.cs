@@ -1,6 +1,4 @@
 using System.Windows.Forms;
-using BrisaVo.App.Models;
-using BrisaVo.Core.Localization.Lang;
 using BrisaVo.Core.ProgressControls;
 using BrisaVo.Core.Sessions;
 

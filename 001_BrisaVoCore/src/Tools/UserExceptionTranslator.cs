@@ -1,8 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Net.Sockets;
-using BrisaVo.App.Tools.Logs;
-using BrisaVo.Core.Localization.Lang;
 using BrisaVo.SDK.Exceptions;
 
 namespace BrisaVo.Core.Tools

@@ -4,8 +4,6 @@ using System.Drawing;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using BrisaVo.App;
-using BrisaVo.App.Logs;
 using BrisaVo.Core.Configs;
 using System.Drawing.Imaging;
 

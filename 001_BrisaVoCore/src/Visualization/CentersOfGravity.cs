@@ -1,6 +1,6 @@
+using BrisaVo.Core.Models;
 namespace BrisaVo.Core.Visualization
 {
-    using BrisaVo.App.Sessions;
 
     /// <summary>
     /// One slot per session frame; a slot stays null until a track is stored for it.

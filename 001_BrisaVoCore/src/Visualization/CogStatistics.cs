@@ -1,6 +1,6 @@
+using BrisaVo.SDK.Models;
 namespace BrisaVo.Core.Visualization
 {
-    using BrisaVo.App.Models;
 
     /// <summary>
     /// Keeps the X/Y range of centre-of-gravity points and the factors that convert sensor cells

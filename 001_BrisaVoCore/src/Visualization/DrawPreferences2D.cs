@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using BrisaVo.Core.Quadrants;
 using BrisaVo.SDK.Devices;
 using BrisaVo.SDK.Models;
 using BrisaVo.SDK.Properties;

@@ -1,6 +1,6 @@
+using BrisaVo.SDK.Models;
 namespace BrisaVo.Core.Visualization
 {
-    using BrisaVo.App.Models;
     using System.Collections.Generic;
 
     /// <summary>

@@ -1,6 +1,5 @@
 namespace BrisaVo.Core.Visualization
 {
-    using BrisaVo.App.Extensions;
 
     public class SenselStat
     {

@@ -1,4 +1,5 @@
 using BrisaVo.Core.Models;
+using BrisaVo.Core.Sessions;
 
 namespace BrisaVo.Dialogs
 {

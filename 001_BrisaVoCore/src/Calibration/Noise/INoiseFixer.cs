@@ -1,4 +1,3 @@
-using BrisaVo.App.Calibration;
 using BrisaVo.SDK.Models;
 
 namespace BrisaVo.Core.Calibration.Noise

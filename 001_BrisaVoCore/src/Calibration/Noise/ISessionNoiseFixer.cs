@@ -1,5 +1,3 @@
-using BrisaVo.App.Calibration;
-using BrisaVo.App.Logs;
 using BrisaVo.Core.Sessions;
 
 namespace BrisaVo.Core.Calibration.Noise

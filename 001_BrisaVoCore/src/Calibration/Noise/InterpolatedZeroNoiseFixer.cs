@@ -1,8 +1,5 @@
 using System.Drawing;
 using System.Linq;
-using BrisaVo.App;
-using BrisaVo.App.Calibration;
-using BrisaVo.App.Extensions;
 using BrisaVo.Core.Calibration.Zero;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Models;

@@ -1,4 +1,3 @@
-using BrisaVo.App.Models;
 using BrisaVo.Core.Formula;
 using BrisaVo.Core.Sessions;
 using BrisaVo.Core.Tools.FootPrints;

@@ -1,4 +1,3 @@
-using BrisaVo.App;
 using BrisaVo.Core.Configs;
 
 namespace BrisaVo.Core.Calibration.Noise

@@ -1,4 +1,3 @@
-using BrisaVo.App.Calibration;
 using BrisaVo.Core.Calibration.Zero;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Models;

@@ -1,8 +1,4 @@
-using BrisaVo.App.Calibration;
-using BrisaVo.App.Logs;
-using BrisaVo.App.Models;
 using BrisaVo.Core.Calibration.Zero;
-using BrisaVo.Core.Exceptions;
 using BrisaVo.Core.Formula;
 using BrisaVo.Core.Sessions;
 using BrisaVo.Core.Tools;

@@ -1,7 +1,4 @@
-using BrisaVo.App.Calibration;
-using BrisaVo.App.Masks;
 using BrisaVo.Core.Calibration.Zero;
-using BrisaVo.Core.Exceptions;
 using BrisaVo.Core.Sessions;
 using BrisaVo.SDK.Api;
 using BrisaVo.SDK.Calibration;

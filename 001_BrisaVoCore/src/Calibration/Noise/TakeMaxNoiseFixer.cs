@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using BrisaVo.App.Calibration;
 using BrisaVo.Core.Calibration.Zero;
-using BrisaVo.Core.Exceptions;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Models;
 

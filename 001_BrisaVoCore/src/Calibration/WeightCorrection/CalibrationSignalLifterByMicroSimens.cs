@@ -1,6 +1,4 @@
 using System.Linq;
-using BrisaVo.App.Calibration;
-using BrisaVo.App.Extensions;
 using BrisaVo.SDK.Calibration;
 
 namespace BrisaVo.Core.Calibration.WeightCorrection

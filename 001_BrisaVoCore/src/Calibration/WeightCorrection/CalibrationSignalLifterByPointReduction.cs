@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using BrisaVo.App.Extensions;
-using BrisaVo.App.ImgLib.Indicators;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Models;
 

@@ -1,8 +1,5 @@
 namespace BrisaVo.Core.Calibration.WeightCorrection
 {
-    using App.Logs;
-    using App.Models;
-    using App.Sessions;
     using Sessions;
     using System;
     using System.Collections.Generic;

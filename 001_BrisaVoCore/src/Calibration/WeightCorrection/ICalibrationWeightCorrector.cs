@@ -1,4 +1,3 @@
-using BrisaVo.App.Logs;
 using BrisaVo.Core.Sessions;
 
 namespace BrisaVo.Core.Calibration.WeightCorrection

@@ -1,7 +1,5 @@
 namespace BrisaVo.Core.Calibration.WeightCorrection
 {
-    using App.Logs;
-    using App.Models;
     using Sessions;
     using System.Collections.Generic;
     using System.Linq;

@@ -1,6 +1,5 @@
 namespace BrisaVo.Core.Calibration.Zero
 {
-    using App.Extensions;
     using System.Collections.Generic;
     using System.Linq;
     using SDK.Calibration;

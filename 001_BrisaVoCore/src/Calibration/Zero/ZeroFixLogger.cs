@@ -1,9 +1,6 @@
+using BrisaVo.SDK.Tools.Logs;
 namespace BrisaVo.Core.Calibration.Zero
 {
-    using App.Extensions;
-    using App.Logs;
-    using App.Masks;
-    using App.Models;
     using Core.Extensions;
     using Core.Tools;
     using SDK.Models;

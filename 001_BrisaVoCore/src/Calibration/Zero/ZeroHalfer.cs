@@ -1,7 +1,5 @@
 namespace BrisaVo.Core.Calibration.Zero
 {
-    using App.Extensions;
-    using App.Models;
     using SDK.Calibration;
     using SDK.Models;
     using System.Linq;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using BrisaVo.App.Devices;
-using BrisaVo.App.Extensions;
 using BrisaVo.Core.Apps;
 using BrisaVo.Core.Extensions;
 using BrisaVo.Core.Forms.SessionPropertyGrid;

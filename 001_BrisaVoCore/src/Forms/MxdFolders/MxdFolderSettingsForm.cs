@@ -1,4 +1,3 @@
-using BrisaVo.App.Extensions;
 using System;
 using System.Windows.Forms;
 

@@ -1,11 +1,8 @@
-using BrisaVo.App;
-using BrisaVo.App.Acts.Store;
-using BrisaVo.App.Extensions;
 using BrisaVo.Core.Apps;
-using BrisaVo.Core.Configs.MxdFolders;
 using BrisaVo.Core.Tools;
 using System;
 using System.IO;
+using BrisaVo.Core.State;
 
 namespace BrisaVo.Core.Forms.MxdFolders
 {

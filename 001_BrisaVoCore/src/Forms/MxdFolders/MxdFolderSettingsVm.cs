@@ -1,4 +1,3 @@
-using BrisaVo.Core.Configs.MxdFolders;
 
 namespace BrisaVo.Core.Forms.MxdFolders
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
-using BrisaVo.App.Extensions;
 using BrisaVo.SDK.Devices;
 
 namespace BrisaVo.Core.Forms.PropLinks

@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using BrisaVo.App.Settings;
+using BrisaVo.Core.Visualization;
 
 namespace BrisaVo.Core.Forms.SessionPropertyGrid
 {

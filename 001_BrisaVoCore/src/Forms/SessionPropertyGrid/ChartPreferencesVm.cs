@@ -1,8 +1,8 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
-using BrisaVo.App.Settings;
 using BrisaVo.SDK.Exceptions;
+using BrisaVo.Core.Visualization;
 
 namespace BrisaVo.Core.Forms.SessionPropertyGrid
 {

@@ -4,7 +4,6 @@ using System.Configuration;
 using System.Diagnostics;
 using System.Drawing;
 using System.Threading;
-using BrisaVo.App.Settings;
 using BrisaVo.SDK;
 using BrisaVo.SDK.Exceptions;
 using BrisaVo.SDK.Devices;

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
-using BrisaVo.App.Settings;
+using BrisaVo.Core.Visualization;
 
 namespace BrisaVo.Core.Forms.SessionPropertyGrid
 {

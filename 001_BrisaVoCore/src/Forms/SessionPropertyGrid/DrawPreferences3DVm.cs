@@ -1,9 +1,9 @@
+using BrisaVo.Core.Visualization;
 namespace BrisaVo.Core.Forms.SessionPropertyGrid
 {
     using System;
     using System.ComponentModel;
 
-    using BrisaVo.App.Settings;
 
     /// <summary>
     /// View model for the 3D drawing settings page. Values are copied from the stored settings when

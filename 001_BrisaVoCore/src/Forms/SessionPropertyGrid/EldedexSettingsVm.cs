@@ -4,7 +4,6 @@ namespace BrisaVo.Core.Forms.SessionPropertyGrid
     using System.ComponentModel;
     using System.IO.Ports;
 
-    using BrisaVo.App.Extensions;
     using BrisaVo.SDK;
     using BrisaVo.SDK.Devices;
 

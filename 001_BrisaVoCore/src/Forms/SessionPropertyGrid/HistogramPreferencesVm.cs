@@ -3,7 +3,6 @@ namespace BrisaVo.Core.Forms.SessionPropertyGrid
     using System;
     using System.ComponentModel;
 
-    using BrisaVo.App.Settings;
     using BrisaVo.Core.Visualization;
 
     /// <summary>

@@ -4,7 +4,6 @@ namespace BrisaVo.Core.Forms.SessionPropertyGrid
     using System.ComponentModel;
     using System.Globalization;
 
-    using BrisaVo.App.Settings;
 
     /// <summary>
     /// Shows the quadrant split points in the grid as readable names. The name strings must match

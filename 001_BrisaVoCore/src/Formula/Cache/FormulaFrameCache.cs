@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using BrisaVo.Core.Formula.Data;
-using BrisaVo.Core.Formula.Imaging;
 
 namespace BrisaVo.Core.Formula.Cache
 {

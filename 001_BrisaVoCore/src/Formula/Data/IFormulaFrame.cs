@@ -1,6 +1,5 @@
-using BrisaVo.Core.Formula.Frames;
-using BrisaVo.App.Models;
 
+using BrisaVo.SDK.Models;
 namespace BrisaVo.Core.Formula.Data
 {
     /// <summary>

@@ -4,8 +4,6 @@ namespace BrisaVo.Core.Painters.Charts
     using System.Collections.Generic;
     using System.Drawing;
     using Core.Formula;
-    using Core.Formula.AveragePressure;
-    using Core.Formula.ChartTime;
     using Core.Masks;
     using Core.Models;
     using SDK.Extensions;

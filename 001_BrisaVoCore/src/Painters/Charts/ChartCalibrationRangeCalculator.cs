@@ -1,6 +1,5 @@
 using System.Linq;
 using BrisaVo.Core.Formula;
-using BrisaVo.App.Models;
 using BrisaVo.SDK.Models;
 
 namespace BrisaVo.Core.Painters.Charts

@@ -1,8 +1,8 @@
-using BrisaVo.App.Settings;
 using BrisaVo.Core.Painters.Charts.Average;
 using BrisaVo.Core.Sessions;
 using BrisaVo.SDK.Devices;
 using ZedGraph;
+using BrisaVo.Core.Visualization;
 
 namespace BrisaVo.Core.Painters.Charts
 {

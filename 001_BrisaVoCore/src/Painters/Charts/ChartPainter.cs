@@ -1,3 +1,4 @@
+using BrisaVo.SDK.Devices;
 namespace BrisaVo.Core.Painters.Charts
 {
     using System;
@@ -8,11 +9,9 @@ namespace BrisaVo.Core.Painters.Charts
     using Core.Devices;
     using Core.Extensions;
     using Core.Formula;
-    using Core.Formula.ChartTime;
     using Core.Forms.SessionPropertyGrid;
     using Core.Masks;
     using Core.Models;
-    using Core.Models.Preferences;
     using Core.SessionPlayers;
     using Core.State;
     using Core.Visualization;

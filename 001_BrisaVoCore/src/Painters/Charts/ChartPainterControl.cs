@@ -4,11 +4,10 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using BrisaVo.App;
-using BrisaVo.App.Acts.Store;
-using BrisaVo.App.Settings;
 using BrisaVo.Core.Configs;
 using ZedGraph;
+using BrisaVo.Core.State;
+using BrisaVo.Core.Visualization;
 
 namespace BrisaVo.Core.Painters.Charts
 {

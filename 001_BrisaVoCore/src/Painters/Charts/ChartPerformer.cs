@@ -4,31 +4,20 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using BrisaVo.App;
-using BrisaVo.App.Acts.Store;
-using BrisaVo.App.Devices;
-using BrisaVo.App.Extensions;
-using BrisaVo.App.Logs;
-using BrisaVo.App.Models;
-using BrisaVo.App.Sessions;
-using BrisaVo.App.Settings;
-using BrisaVo.App.SettingsStorage;
-using BrisaVo.App.Tools;
 using BrisaVo.Core.Acts;
 using BrisaVo.Core.Configs;
 using BrisaVo.Core.Extensions;
 using BrisaVo.Core.Formula;
 using BrisaVo.Core.Forms.SessionPropertyGrid;
-using BrisaVo.Core.Painters.Charts.Drawers;
 using BrisaVo.Core.Painters.Charts.QaProfiles;
 using BrisaVo.Core.SessionPlayers;
 using BrisaVo.Core.Sessions;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Devices;
-using BrisaVo.SDK.Painters;
 using BrisaVo.SDK.Serialization;
 using ZedGraph;
-using Performer = BrisaVo.App.Performer;
+using BrisaVo.Core.State;
+using BrisaVo.SDK.Tools.Logs;
 
 namespace BrisaVo.Core.Painters.Charts
 {

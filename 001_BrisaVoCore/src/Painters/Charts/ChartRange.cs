@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using BrisaVo.App.Models;
 
 namespace BrisaVo.Core.Painters.Charts
 {

@@ -1,6 +1,4 @@
 using System;
-using BrisaVo.App.Extensions;
-using BrisaVo.App.Models;
 using BrisaVo.Core.Formula;
 using BrisaVo.Core.Formula.Data;
 using BrisaVo.Core.SessionPlayers;

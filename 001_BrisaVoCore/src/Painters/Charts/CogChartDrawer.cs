@@ -1,10 +1,10 @@
 using System.Drawing;
 using System.Linq;
-using BrisaVo.App.Settings;
 using BrisaVo.Core.Formula;
 using BrisaVo.Core.Visualization;
 using BrisaVo.SDK.Devices;
 using ZedGraph;
+using BrisaVo.Core.SessionPlayers;
 
 namespace BrisaVo.Core.Painters.Charts
 {

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using BrisaVo.Core.Formula;
-using BrisaVo.Core.Formula.ChartTime;
-using BrisaVo.Core.Formula.DispersionIndex;
 using BrisaVo.Core.Masks;
 using ZedGraph;
 

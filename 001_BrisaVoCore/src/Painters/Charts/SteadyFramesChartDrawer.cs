@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using System.Drawing;
-using BrisaVo.App;
-using BrisaVo.App.Logs;
-using BrisaVo.App.Models;
 using BrisaVo.Core.Calibration;
 using BrisaVo.Core.Formula;
 using BrisaVo.Core.Sessions;

@@ -4,8 +4,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
 using BrisaVo.Core.Formula;
-using BrisaVo.Core.Formula.ChartTime;
-using BrisaVo.Core.Formula.Weight;
 using BrisaVo.Core.Masks;
 using BrisaVo.Core.Models;
 using BrisaVo.SDK.Configs;

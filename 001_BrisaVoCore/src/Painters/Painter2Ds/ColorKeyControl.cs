@@ -1,4 +1,3 @@
-using BrisaVo.App.Extensions;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,9 +1,3 @@
-using BrisaVo.App;
-using BrisaVo.App.Extensions;
-using BrisaVo.App.Masks;
-using BrisaVo.App.Models;
-using BrisaVo.App.Settings;
-using BrisaVo.App.Visualization;
 using BrisaVo.Core.Formula;
 using BrisaVo.SDK.Api;
 using BrisaVo.SDK.Models;
@@ -11,7 +5,8 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using Symbol = BrisaVo.Core.Visualization.Symbol;
+using BrisaVo.Core.Masks;
+using BrisaVo.Core.Visualization;
 
 namespace BrisaVo.Core.Painters.Painter2Ds
 {

@@ -1,4 +1,3 @@
-using BrisaVo.App.Settings;
 using BrisaVo.Core.Visualization;
 using BrisaVo.SDK;
 using BrisaVo.SDK.Api;

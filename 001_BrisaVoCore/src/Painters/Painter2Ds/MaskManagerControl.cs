@@ -3,18 +3,14 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
-using BrisaVo.App;
-using BrisaVo.App.Acts.Store;
-using BrisaVo.App.Masks;
-using BrisaVo.App.Serialization;
-using BrisaVo.App.Extensions;
 using BrisaVo.Core.Acts;
 using BrisaVo.Core.Masks;
-using BrisaVo.Core.Properties;
 using BrisaVo.Core.Sessions;
 using BrisaVo.Core.Tools;
 using System.Drawing;
 using BrisaVo.SDK.Models;
+using BrisaVo.Core.Serialization;
+using BrisaVo.Core.State;
 
 namespace BrisaVo.Core.Painters.Painter2Ds
 {

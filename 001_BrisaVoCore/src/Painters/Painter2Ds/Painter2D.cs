@@ -1,27 +1,11 @@
-using BrisaVo.App.Acts;
-using BrisaVo.App.Acts.DrawActs;
-using BrisaVo.App.Acts.PlaybackActs;
-using BrisaVo.App.Acts.PlaybackRecordActs;
-using BrisaVo.App.Acts.Store;
-using BrisaVo.App.Acts.ViewActs;
-using BrisaVo.App.Devices;
-using BrisaVo.App.Di;
-using BrisaVo.App.Extensions;
-using BrisaVo.App.Masks;
-using BrisaVo.App.Settings;
-using BrisaVo.App.Tools;
-using BrisaVo.App.Visualization;
 using BrisaVo.Core.Acts;
 using BrisaVo.Core.Extensions;
 using BrisaVo.Core.Files;
-using BrisaVo.Core.FrameArithmetics;
 using BrisaVo.Core.Forms;
 using BrisaVo.Core.Formula;
-using BrisaVo.Core.Services;
 using BrisaVo.Core.Sessions;
 using BrisaVo.Core.SessionPlayers;
 using BrisaVo.Core.Tools;
-using BrisaVo.Core.Windows.View;
 using BrisaVo.SDK.Devices;
 using BrisaVo.SDK.Models;
 using BrisaVo.SDK.Serialization;
@@ -31,6 +15,9 @@ using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using System.Threading;
+using BrisaVo.Core.Masks;
+using BrisaVo.Core.State;
+using BrisaVo.Core.Visualization;
 
 namespace BrisaVo.Core.Painters.Painter2Ds
 {

@@ -2,13 +2,9 @@ using System;
 using System.Drawing;
 using System.Globalization;
 using System.Windows.Forms;
-using BrisaVo.App.Extensions;
-using BrisaVo.App.Models;
-using BrisaVo.App.Settings;
-using BrisaVo.Core.FrameStats;
-using BrisaVo.Core.Properties;
 using BrisaVo.Core.Visualization;
 using IDataFrame = BrisaVo.SDK.Models.IDataFrame;
+using BrisaVo.SDK.Models;
 
 namespace BrisaVo.Core.Painters.Painter2Ds
 {

@@ -1,3 +1,5 @@
+using BrisaVo.Core.Visualization;
+using BrisaVo.SDK.Devices;
 namespace BrisaVo.Core.Painters.Statistics
 {
     using System;

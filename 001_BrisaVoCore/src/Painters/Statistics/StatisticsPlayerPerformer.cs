@@ -3,19 +3,14 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.Windows.Forms;
-using BrisaVo.App;
-using BrisaVo.App.Devices;
-using BrisaVo.App.Extensions;
-using BrisaVo.App.Logs;
-using BrisaVo.App.Masks;
-using BrisaVo.App.Settings;
-using BrisaVo.App.Sessions;
 using BrisaVo.Core.Formula;
 using BrisaVo.Core.SessionPlayers;
 using BrisaVo.Core.Visualization;
 using BrisaVo.SDK;
 using BrisaVo.SDK.Devices;
 using BrisaVo.SDK.Models;
+using BrisaVo.Core.Masks;
+using BrisaVo.SDK.Tools.Logs;
 
 namespace BrisaVo.Core.Painters.Statistics
 {

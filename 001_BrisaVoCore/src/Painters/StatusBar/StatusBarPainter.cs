@@ -14,12 +14,11 @@ using BrisaVo.Core.Models;
 using BrisaVo.Core.Painters;
 using BrisaVo.Core.SessionPlayers;
 using BrisaVo.SDK.Extensions;
-using BrisaVo.SDK.Extensions.BitmapEx;
 using BrisaVo.SDK.Models;
 using BrisaVo.SDK.Serialization;
 using BrisaVo.SDK.Tools;
 using BrisaVo.SDK.Configs;
-using BrisaVo.SDK.Windows;
+using BrisaVo.Core.Visualization;
 
 namespace BrisaVo.Core.Painters.StatusBar
 {

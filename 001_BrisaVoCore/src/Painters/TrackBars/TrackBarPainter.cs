@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
-using BrisaVo.Core.Dialogues;
 using BrisaVo.Core.Formula;
 using BrisaVo.Core.SessionPlayers;
 using BrisaVo.Core.State;

@@ -1,5 +1,3 @@
-using BrisaVo.App.Extensions;
-using BrisaVo.App.Models;
 using BrisaVo.Core.Formula.Data;
 using BrisaVo.SDK.Models;
 using System;

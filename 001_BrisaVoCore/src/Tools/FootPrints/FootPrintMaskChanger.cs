@@ -1,9 +1,8 @@
 using System.Drawing;
-using BrisaVo.App.Logs;
-using BrisaVo.App.Masks;
 using BrisaVo.Core.Calibration;
 using BrisaVo.Core.Formula;
 using BrisaVo.SDK.Models;
+using BrisaVo.Core.Masks;
 
 namespace BrisaVo.Core.Tools.FootPrints
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using BrisaVo.App.Extensions;
-using BrisaVo.App.Models;
 using BrisaVo.Core.Formula.Data;
 using BrisaVo.SDK.Models;
 

@@ -7,6 +7,7 @@ namespace BrisaVo.SDK
     public enum UdpStreamingMode
     {
         Unprocessed,
-        Processed
+        Processed,
+        Realtime = Unprocessed
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using BrisaVo.App.Models;
 using BrisaVo.SDK.Models;
 
 namespace BrisaVo.SDK.Models

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Linq;
-using BrisaVo.App.Models;
 using BrisaVo.SDK.Models;
 
 namespace BrisaVo.SDK.Models

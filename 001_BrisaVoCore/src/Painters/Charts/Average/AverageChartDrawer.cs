@@ -1,5 +1,4 @@
 using System.Linq;
-using BrisaVo.App.Settings;
 using BrisaVo.SDK;
 using BrisaVo.SDK.Api;
 using BrisaVo.SDK.Models;

@@ -1,5 +1,5 @@
-using BrisaVo.App.Devices;
 using BrisaVo.Core.Apps;
+using BrisaVo.SDK.Devices;
 
 namespace BrisaVo.Core.Painters.Charts.QaProfiles
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using BrisaVo.App.Extensions;
 
 namespace BrisaVo.Core.Painters.Charts.QaProfiles
 {

@@ -1,13 +1,10 @@
 using BrisaVo.Core.Apps;
 using System.Globalization;
 using JetBrains.Annotations;
-using BrisaVo.App.Acts;
-using BrisaVo.App.Acts.Store;
-using BrisaVo.App.Devices;
-using BrisaVo.App.Extensions;
-using BrisaVo.App.Settings;
 using BrisaVo.Core.Acts;
 using BrisaVo.Core.Extensions;
+using BrisaVo.Core.State;
+using BrisaVo.SDK.Devices;
 
 namespace BrisaVo.Core.Painters.Charts.QaProfiles
 {

@@ -13,6 +13,20 @@ namespace BrisaVo.SDK.Calibration
         Area,
         Mask,
         Heal,
-        CreepV2
+        CreepV2,
+        ANY,
+        ActualCalibration,
+        ActualCalibrationFinal,
+        CREEP,
+        Common,
+        Empty,
+        Negative,
+        OutFilter,
+        PORT,
+        Perimeter,
+        Positive,
+        SESSION_NOISE_MARK,
+        Signal,
+        TOUCH
     }
 }

@@ -7,6 +7,7 @@ namespace BrisaVo.SDK.Devices
     public enum EldedexReadingMode
     {
         Batch,
-        SingleFrame
+        SingleFrame,
+        Single = SingleFrame
     }
 }

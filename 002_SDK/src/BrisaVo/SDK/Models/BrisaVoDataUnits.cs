@@ -2,7 +2,8 @@ namespace BrisaVo.SDK.Models
 {
     /// <summary>
     /// The units of a frame's values. Stored as a number. RAW is 0: a new frame is raw, and the
-    /// frame accumulator only takes raw frames; the other numbers are assumed.
+    /// frame accumulator only takes raw frames; the other numbers are assumed. Raw, Atm,
+    /// POUNDS_PER_SQUARE_INCH and ediuPPSI are the Core's names of RAW, atm and PSI.
     /// </summary>
     public enum BrisaVoDataUnits
     {
@@ -14,6 +15,13 @@ namespace BrisaVo.SDK.Models
         kPa,
         mmH2O,
         mmHg,
-        Unknown
+        Unknown,
+        LogUs,
+        MeasurementUnit,
+        Footpression,
+        Raw = RAW,
+        Atm = atm,
+        POUNDS_PER_SQUARE_INCH = PSI,
+        ediuPPSI = PSI
     }
 }

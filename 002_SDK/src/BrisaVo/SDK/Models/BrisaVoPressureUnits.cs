@@ -1,7 +1,8 @@
 namespace BrisaVo.SDK.Models
 {
     /// <summary>
-    /// The pressure units a frame can be shown in. The numbers are assumed.
+    /// The pressure units a frame can be shown in. The numbers are assumed; MilimetersOfMercury
+    /// and pusPSI are the Core's names of mmHg and PSI.
     /// </summary>
     public enum BrisaVoPressureUnits
     {
@@ -11,6 +12,9 @@ namespace BrisaVo.SDK.Models
         atm,
         kPa,
         mmH2O,
-        mmHg
+        mmHg,
+        bar,
+        MilimetersOfMercury = mmHg,
+        pusPSI = PSI
     }
 }

@@ -3,7 +3,7 @@ namespace BrisaVo.SDK.Models
     /// <summary>
     /// An immutable point with double coordinates, used as a fractional split point.
     /// </summary>
-    internal class PointD
+    public class PointD
     {
         public readonly double Y;
         public readonly double X;
