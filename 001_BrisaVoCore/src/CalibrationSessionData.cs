@@ -11,6 +11,8 @@ using BrisaVo.SDK.Calibration.Sensor;
 using BrisaVo.SDK.Configs;
 using BrisaVo.SDK.Models;
 using BrisaVo.SDK.Devices;
+using BrisaVo.Core.Sessions;
+using BrisaVo.SDK.Api;
 
 namespace BrisaVo.Core
 {
@@ -23,7 +25,7 @@ namespace BrisaVo.Core
 
         private readonly IEldedexDevice _device;
         
-        private readonly List<IDataFrame> _frames = new List<IDataFrame>();
+        private readonly List<ICalibrationFrame> _frames = new List<ICalibrationFrame>();
         
         private string _comments;
         
@@ -87,6 +89,11 @@ namespace BrisaVo.Core
         public IEldedexDevice Device
         {
             get { return _device; }
+        }
+
+        public IDeviceInfo DeviceInfo
+        {
+            get { return _device.GetDeviceInfo(); }
         }
 
         public string Comments
@@ -189,7 +196,7 @@ namespace BrisaVo.Core
                 // location in the set.
                 for (int i = 0; i < set.Calibrations.Count; i++ )
                 {
-                    SensorCalibration sensorCal = set.Calibrations[i];
+                    ISensorCalibration sensorCal = set.Calibrations[i];
                     
                     DrawnMask mask = new DrawnMask(new FrameMask(set.Size, new Rectangle(set.Locations[i], sensorCal.Size)), _selections.getNextColor(), sensorCal.Name)
                     {

@@ -3,6 +3,7 @@ namespace BrisaVo.Core
     using System.ComponentModel;
     using System.Drawing;
     using System.Windows.Forms;
+    using Properties;
 
     public class CommentsControl : UserControl
     {

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using BrisaVo.Core.Localization;
 using BrisaVo.SDK;
 using BrisaVo.SDK.Configs;
 using BrisaVo.SDK.Exceptions;

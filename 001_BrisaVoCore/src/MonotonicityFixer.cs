@@ -4,6 +4,7 @@ using System.Drawing;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Calibration.Sensor;
 using BrisaVo.SDK.Models;
+using BrisaVo.Core.Sessions;
 
 namespace BrisaVo.Core
 {

@@ -11,7 +11,7 @@ namespace BrisaVo.Core
     /// </summary>
     [SerializationVersion(1)]
     [SerializationGuid("3858BDBA-E134-4163-ACAC-9CA84D8B2C48")]
-    internal class SettingsPack : IMxSerializable
+    public class SettingsPack : IMxSerializable
     {
         public SettingsPack()
         {

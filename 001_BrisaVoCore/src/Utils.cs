@@ -9,6 +9,8 @@ using BrisaVo.SDK.Devices;
 using BrisaVo.SDK.Models;
 using System.Windows.Forms;
 using System.Drawing;
+using BrisaVo.Core.Models;
+using BrisaVo.Core.Sessions;
 
 namespace BrisaVo.Core
 {

@@ -48,6 +48,12 @@ internal static class NumericExtensions
         return flag;
     }
 
+    public static bool IsNotZero(this float a, float e)
+    {
+        bool flag = Math.Abs(a) > e;
+        return flag;
+    }
+
     public static bool ExceedsMagnitudeSingle(this float a, float b)
     {
         bool flag = Math.Abs(a) > b;

@@ -2,6 +2,14 @@ using System;
 
 internal static class IntExtensions
 {
+    /// <summary>
+    /// Both bounds included.
+    /// </summary>
+    public static bool IsBetween(this int value, int from, int to)
+    {
+        return value >= from && value <= to;
+    }
+
     public static ushort ToUInt16Saturated(this int value)
     {
         ushort result;

@@ -2,7 +2,6 @@ using BrisaVo.Core.Formula;
 using BrisaVo.Core.Painters;
 using BrisaVo.Core.SessionPlayers;
 using BrisaVo.SDK.Exceptions;
-using BrisaVo.SDK.Painters;
 
 namespace EvnoVan
 {

@@ -5,6 +5,7 @@ using BrisaVo.Core.Masks;
 using BrisaVo.Core.Models;
 using BrisaVo.Core.Painters;
 using BrisaVo.Core.SessionPlayers;
+using BrisaVo.Core.Sessions;
 using BrisaVo.Core.State;
 using BrisaVo.SDK.Configs;
 using BrisaVo.SDK.Devices;
@@ -295,7 +296,7 @@ namespace EvnoVan
 
 			var devices = new DeviceLocalPortFinder().Find().ToList();
 
-			var serialNumbers = devices.Select(deviceLocation => deviceLocation.SerialNumber).ToList();
+			var serialNumbers = devices.Select(deviceLocation => deviceLocation.SerialNumber.ToString()).ToList();
 			// Re-running the port scan here replaces the device list, but the loop keeps iterating
 			// the serial numbers read from the first scan.
 			foreach (var serialNumber in serialNumbers)
@@ -323,7 +324,7 @@ namespace EvnoVan
 				throw new WarningException("No properly configured BrisaVo device found.\nPlease connect properly configured BrisaVo device.");
 			}
 
-			var result = devices.FirstOrDefault(x => x.SerialNumber == snProspect);
+			var result = devices.FirstOrDefault(x => x.SerialNumber.ToString() == snProspect);
 			if (result != null)
 			{
 				return result;
@@ -355,7 +356,7 @@ namespace EvnoVan
 		{
 			try
 			{
-				_device = new MxdLoader().Load<IEldedexDevice>(_fileName);
+				_device = new MxdFileLoader().Load<IEldedexDevice>(_fileName);
 				// Settings are read only from a BrisaVoReader device; any other device type
 				// leaves the previously loaded parameters in place.
 				if (_device.GetType() == typeof(BrisaVoReader))

@@ -2,6 +2,7 @@ using BrisaVo.Core.Calibration;
 using BrisaVo.Core.Extensions;
 using BrisaVo.Core.Models;
 using BrisaVo.Core.SessionPlayers;
+using BrisaVo.Core.Sessions;
 using BrisaVo.SDK.Devices;
 using BrisaVo.SDK.Models;
 using System;
@@ -101,7 +102,7 @@ namespace EvnoVan
                 inputFrames[i] = session.GetFrame(i);
             }
             var curSettings = (EldedexSettings)deviceSettings;
-            var calFrame = new CalibrationFrame(inputFrames, CalibrationFrameType.Empty, 0.0, new BrisaVo.SDK.Calibration.GainDelay()
+            var calFrame = new CalibrationFrame(inputFrames, CalibrationFrameType.Empty, 0.0, new BrisaVo.SDK.Models.GainDelay()
             {
                 Gain = curSettings.Gain,
                 Delay = curSettings.Delay

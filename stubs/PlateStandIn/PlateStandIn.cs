@@ -1,9 +1,11 @@
 // Stand-in for the BrisaVo network pressure plate (a device, not rebuilt). It answers the SDK's
 // own UDP protocol on a local address: the discovery query with a JSON device header, the stream
 // commands with their echoes, and streams raw frames of the device's size, built from the values
-// it is given, in the SDK's 32-byte packet layout.
+// it is given, in the SDK's 32-byte packet layout. It can also write the driver file (.mxd) of a
+// device that reaches it.
 using System;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -11,6 +13,7 @@ using System.Text;
 using System.Threading;
 using BrisaVo.SDK.Configs;
 using BrisaVo.SDK.Devices;
+using BrisaVo.SDK.Serialization;
 using Newtonsoft.Json;
 
 namespace PlateStandIn
@@ -151,20 +154,30 @@ namespace PlateStandIn
         }
 
         /// <summary>
-        /// PlateStandIn.exe address port width height gain delay values, where values is a
-        /// comma-separated list that fills the frame row by row, repeated as needed.
+        /// PlateStandIn.exe address port width height gain delay values [driver.mxd], where values
+        /// is a comma-separated list that fills the frame row by row, repeated as needed. With a
+        /// driver path it first writes a driver file of a device that reaches this stand-in.
         /// </summary>
         public static void Main(string[] args)
         {
-            if (args.Length != 7)
+            if (args.Length != 7 && args.Length != 8)
             {
-                Console.Error.WriteLine("PlateStandIn.exe address port width height gain delay v1,v2,...");
+                Console.Error.WriteLine("PlateStandIn.exe address port width height gain delay v1,v2,... [driver.mxd]");
                 Environment.Exit(2);
             }
 
             var endPoint = new IPEndPoint(IPAddress.Parse(args[0]), int.Parse(args[1]));
+            var size = new Size(int.Parse(args[2]), int.Parse(args[3]));
             var values = args[6].Split(',').Select(ushort.Parse).ToArray();
-            using (new PlateStandIn(endPoint, new Size(int.Parse(args[2]), int.Parse(args[3])), int.Parse(args[4]), int.Parse(args[5]), values))
+            if (args.Length == 8)
+            {
+                var settings = new EldedexSettings { Port = ConnectionNames.CONST_NET_IP + endPoint.Address, DeviceSize = size, Gain = int.Parse(args[4]), Delay = int.Parse(args[5]) };
+                using (var file = File.Create(args[7]))
+                    new BinarySerializer().Serialize(file, new EldedexDevice(settings));
+                Console.WriteLine($"Driver {args[7]} written");
+            }
+
+            using (new PlateStandIn(endPoint, size, int.Parse(args[4]), int.Parse(args[5]), values))
             {
                 Console.WriteLine($"Plate stand-in on udp://{endPoint}");
                 Thread.Sleep(Timeout.Infinite);

@@ -1,7 +1,9 @@
 namespace BrisaVo.Core.Acts
 {
   using System;
+  using System.Collections.Generic;
   using System.Diagnostics;
+  using BrisaVo.Core.Sessions;
 
 
   /// <summary>
@@ -67,6 +69,10 @@ namespace BrisaVo.Core.Acts
     public static readonly string CURRENT_SENSEL_CHANGED = "CURRENT_SENSEL_CHANGED";
 
     public static readonly string PLAYER_STOPPED = "PLAYER_STOPPED";
+
+    public static readonly string CAL_FRAME_TYPE_SELECTED = "CAL_FRAME_TYPE_SELECTED";
+
+    public static readonly string PAINTER_VISIBILITY_CHANGED = "PAINTER_VISIBILITY_CHANGED";
 
     #endregion
 
@@ -159,6 +165,26 @@ namespace BrisaVo.Core.Acts
     public static implicit operator Act(string code)
     {
       var result = new Act(code);
+      return result;
+    }
+
+
+    /// <summary>
+    /// SESSION_LIST_WAS_CHANGED carrying the sessions now on the shelf.
+    /// </summary>
+    public static IAct SessionListWasChanged(IList<ISession> sessions)
+    {
+      var result = new SessionListWasChangedAct(sessions);
+      return result;
+    }
+
+
+    /// <summary>
+    /// CURRENT_SESSION_WAS_CHANGED carrying the new current session (null when there is none).
+    /// </summary>
+    public static IAct CurrentSessionWasChanged(ISession session)
+    {
+      var result = new CurrentSessionWasChangedAct(session);
       return result;
     }
 

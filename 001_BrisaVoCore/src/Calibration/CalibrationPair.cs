@@ -3,6 +3,7 @@ using System.Drawing;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Exceptions;
 using BrisaVo.SDK.Models;
+using BrisaVo.SDK.Extensions;
 
 namespace BrisaVo.Core.Calibration
 {

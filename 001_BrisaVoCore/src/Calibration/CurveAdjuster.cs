@@ -6,7 +6,9 @@ using System.Linq;
 using System.Windows.Forms;
 using BrisaVo.Core.Devices;
 using BrisaVo.Core.Files;
+using BrisaVo.Core.Localization;
 using BrisaVo.Core.Models;
+using BrisaVo.Core.Sessions;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Configs;
 using BrisaVo.SDK.Models;
@@ -141,7 +143,7 @@ namespace BrisaVo.Core.Calibration
         private FrameMask GetZeroFrame(IEnumerable<CalibrationPair> pairs)
         {
             // Uses the first pair carrying a mask; null means no point is excluded later.
-            var firstWithMask = pairs.FirstOrDefault(p => p.Raw.Mask != null);
+            var firstWithMask = pairs.FirstOrDefault(p => p.Raw.Type == CalibrationFrameType.Mask);
             
             return firstWithMask == null ? null : new FrameMask(firstWithMask.Raw);
         }

@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using BrisaVo.Core.Configs;
+using BrisaVo.Core.Devices;
 using BrisaVo.Core.Files;
 using BrisaVo.Core.Sessions;
 using BrisaVo.SDK.Models;
+using BrisaVo.SDK.Extensions;
+using SessionData = BrisaVo.Core.Models.SessionData;
 
 namespace BrisaVo.Core.Calibration
 {
@@ -43,7 +46,7 @@ namespace BrisaVo.Core.Calibration
                 frame.Set(defectivePoint.X, defectivePoint.Y, 1000);
             }
             var deviceEmpty = new DeviceEmpty(frame.Size);
-            var sessionData = new SessionData(deviceEmpty, deviceEmpty.GetDeviceInfo(), EldedexConfig.App.BuildVersion, null, default(BrisaVoDataUnits));
+            var sessionData = new SessionData(deviceEmpty, EldedexConfig.App.BuildVersion, null);
             sessionData.AddFrame(frame);
             sessionData.Name = "core_defects_from_cal";
             fileManager.SaveSession(filePath, new Session(sessionData));

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using BrisaVo.SDK.Models;
+using BrisaVo.SDK;
+using BrisaVo.SDK.Extensions;
 
 namespace BrisaVo.Core.Calibration
 {

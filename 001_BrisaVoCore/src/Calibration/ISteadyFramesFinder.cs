@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using BrisaVo.Core.Formula;
+using BrisaVo.Core.Models;
 
 namespace BrisaVo.Core.Calibration
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using BrisaVo.Core.Calibration.Noise;
 using BrisaVo.Core.Extensions;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Models;
@@ -18,6 +19,9 @@ namespace BrisaVo.Core.Calibration
         private readonly MonotonocityAnalyzer monotonocityAnalyzer;
         private readonly PerimeterAnalyzer perimeterAnalyzer;
 
+        private readonly List<CalibrationPair> pairs;
+        private readonly CalibrationPair adjusterFrame;
+
         public SlopeAnalyzer(
             SteepnessAnalyzer steepnessAnalyzer,
             MonotonocityAnalyzer monotonocityAnalyzer,
@@ -27,6 +31,82 @@ namespace BrisaVo.Core.Calibration
             this.steepnessAnalyzer = steepnessAnalyzer;
             this.monotonocityAnalyzer = monotonocityAnalyzer;
             this.perimeterAnalyzer = perimeterAnalyzer;
+        }
+
+        /// <summary>
+        /// Analyzer for AdjustZero: the calibration frames and the frame recorded on the empty
+        /// plate that the zero is adjusted to.
+        /// </summary>
+        public SlopeAnalyzer(IEnumerable<CalibrationPair> frames, CalibrationPair adjusterFrame)
+            : this(new SteepnessAnalyzer(), new MonotonocityAnalyzer(), new PerimeterAnalyzer())
+        {
+            pairs = frames.ToList();
+            this.adjusterFrame = adjusterFrame;
+        }
+
+        public SlopeAnalyzer(IEnumerable<ICalibrationFrame> calFrames, ICalibrationFrame calFrame)
+            : this(calFrames.Select(f => new CalibrationPair { Raw = f }), new CalibrationPair { Raw = calFrame })
+        {
+        }
+
+        /// <summary>
+        /// Points found defective by the last AdjustZero.
+        /// </summary>
+        public IList<Point> DefectivePoints { get; private set; }
+
+        /// <summary>
+        /// Adjusts the zero of the calibration curve to the empty-plate frame (see ZeroAdjuster) on
+        /// the points of the mask, or on every point when the mask is null, and finds the points
+        /// that stay defective. The curve is worked on in copies; frames that are not part of the
+        /// curve (masks, area) are returned as they were.
+        /// </summary>
+        public SlopeAnalyzerResult AdjustZero(FrameMask zeroFrame)
+        {
+            var curvePairs = pairs.Where(p => CalibrationComponentFrames.IsCurveFrame(p.Frame)).OrderBy(p => p.Psi).ToList();
+            var curve = curvePairs.Select(p => (CalibrationFrame)p.Frame.Clone()).ToList();
+
+            var adjustZeroResult = new ZeroAdjuster().Adjust(adjusterFrame, zeroFrame, curve);
+            curve[0] = adjustZeroResult.NewFirstFrame;
+
+            var adjustedFrames = curvePairs.Select((p, i) => Adjusted(p, curve[i])).ToList();
+            adjustedFrames.AddRange(pairs.Where(p => !CalibrationComponentFrames.IsCurveFrame(p.Frame)));
+
+            var curveFrames = curve.Cast<ICalibrationFrame>().ToList();
+            DefectivePoints = FindDefectPoints(zeroFrame, null, curveFrames);
+
+            var lastFrame = curveFrames[curveFrames.Count - 1];
+            var activeSenselCount = 0;
+            ProcessEveryPixel(x =>
+                {
+                    if ((zeroFrame == null || zeroFrame.Get(x)) && lastFrame.Get(x) > 0)
+                        activeSenselCount++;
+                },
+                lastFrame.Size
+            );
+
+            var result = new SlopeAnalyzerResult
+            {
+                FixedCount = adjustZeroResult.FixedCount,
+                FixedPercentage = adjustZeroResult.FixedPercentage,
+                DefectiveCount = DefectivePoints.Count,
+                ActiveSenselCount = activeSenselCount,
+                AdjustedFrames = adjustedFrames,
+                NewFirstFrame = adjustZeroResult.NewFirstFrame
+            };
+            return result;
+        }
+
+        /// <summary>
+        /// A pair like the given one with the adjusted frame in the place of its frame.
+        /// </summary>
+        private CalibrationPair Adjusted(CalibrationPair pair, ICalibrationFrame frame)
+        {
+            var adjusted = new CalibrationPair { Description = pair.Description };
+            if (pair.Processed != null)
+                adjusted.Processed = frame;
+            else
+                adjusted.Raw = frame;
+            return adjusted;
         }
 
         /// <summary>
@@ -42,7 +122,7 @@ namespace BrisaVo.Core.Calibration
         {
             // Only Common and OutFilter frames are analysed, and clones of them are worked on and
             // then put back through Replace.
-            var commonFrames = allFrames.FilterAndClone(CalibrationFrameType.Common, CalibrationFrameType.OutFilter);
+            var commonFrames = allFrames.FilterAndClone(new[] { CalibrationFrameType.Common, CalibrationFrameType.OutFilter });
             var frameMask = allFrames.GetActiveMask();
             var perimeter = allFrames.GetPerimeter();
             IList<Point> defectPoints = FindDefectPoints(frameMask, perimeter, commonFrames);
@@ -126,10 +206,10 @@ namespace BrisaVo.Core.Calibration
             else
                 ProcessEveryPixel(x => result[x.X, x.Y] &= !perimeter.Get(x), size);
 
-            // A point stays a defect candidate only if it passes every filter: mask, perimeter,
-            // steepness and monotonicity.
-            result = IntersectIfNoMask(result, steepnessAnalyzer.GetPoints(frames, colAverages));
-            result = IntersectIfNoMask(result, monotonocityAnalyzer.GetPoints(frames));
+            // A point of the mask, off the perimeter, is a defect candidate when it fails the
+            // steepness or the monotonicity check (both analyzers mark the points that pass).
+            var regular = IntersectIfNoMask(steepnessAnalyzer.GetPoints(frames, colAverages), monotonocityAnalyzer.GetPoints(frames));
+            ProcessEveryPixel(x => result[x.X, x.Y] &= !regular[x.X, x.Y], size);
 
             // This runs last, so it can only clear points and never add them.
             DeleteNotIncludedToPerimeter(result, colAverages, frames);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using BrisaVo.Core.Localization;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Models;
 
@@ -7,7 +8,7 @@ namespace BrisaVo.Core.Calibration
     /// <summary>
     /// Contains a modified set of <see cref="Frame"/> and related data.
     /// </summary>
-    internal class SlopeAnalyzerResult
+    public class SlopeAnalyzerResult
     {
         #region Properties
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BrisaVo.Core.Formula;
+using BrisaVo.Core.Models;
 using CalcFrame = BrisaVo.Core.Formula.Data.IFormulaFrame;
 using BrisaVo.SDK.Models;
 

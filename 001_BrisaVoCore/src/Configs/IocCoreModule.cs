@@ -1,5 +1,6 @@
 using BrisaVo.Core.SessionPlayers;
 using BrisaVo.Core.Tools;
+using BrisaVo.Core.Formula;
 
 namespace BrisaVo.Core.Configs
 {
@@ -10,6 +11,7 @@ namespace BrisaVo.Core.Configs
             // Each call maps an interface to the concrete type resolved for it.
             Ioc.Set<IThinOutTool, ThinOutTool>();
             Ioc.Set<ISessionRecorder, SessionRecorder>();
+            Ioc.Set<IFormulaPack, FormulaPack>();
         }
     }
 }

@@ -37,6 +37,15 @@ namespace BrisaVo.Core.Devices
 		}
 
 		/// <summary>
+		/// The reader's settings are always EldedexSettings; this gives them that type.
+		/// </summary>
+		public new EldedexSettings Settings
+		{
+			get { return GetSettings(); }
+			set { base.Settings = value; }
+		}
+
+		/// <summary>
 		/// Hides the base Clone; only calls through a BrisaVoReader reference reach this version.
 		/// </summary>
 		public new IEldedexDevice Clone()

@@ -4,6 +4,8 @@ using System.Drawing;
 using BrisaVo.SDK.Devices;
 using BrisaVo.SDK.Models;
 using BrisaVo.SDK.Serialization;
+using BrisaVo.SDK.Api;
+using BrisaVo.SDK.Devices.DataPcb;
 
 namespace BrisaVo.Core.Devices
 {
@@ -77,6 +79,14 @@ namespace BrisaVo.Core.Devices
         public string GetFirmwareVersion()
         {
             return string.Empty;
+        }
+
+        /// <summary>
+        /// A placeholder has no hardware to ask, so its info is the SDK's empty one.
+        /// </summary>
+        public IDeviceInfo GetDeviceInfo()
+        {
+            return DeviceInfo.Empty();
         }
 
 		/// <summary>

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Models;
+using BrisaVo.SDK.Extensions;
 
 namespace BrisaVo.Core.Extensions
 {
@@ -60,7 +61,7 @@ namespace BrisaVo.Core.Extensions
 		/// </summary>
 		public static IList<ICalibrationFrame> FilterAndClone(this IList<ICalibrationFrame> allFrames, IList<CalibrationFrameType> types)
 		{
-			var frames = Filter(allFrames, types).Select(f => f.Clone()).OrderBy(f => f.TimeStamp).ToList();
+			var frames = Filter(allFrames, types).Select(f => (ICalibrationFrame)f.Clone()).OrderBy(f => f.TimeStamp).ToList();
 			return frames;
 		}
 	}

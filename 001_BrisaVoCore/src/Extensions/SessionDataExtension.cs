@@ -1,4 +1,5 @@
 using System;
+using BrisaVo.Core.Sessions;
 
 namespace BrisaVo.Core.Extensions
 {

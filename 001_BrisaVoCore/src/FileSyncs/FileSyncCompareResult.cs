@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using BrisaVo.SDK.Extensions;
 
 namespace BrisaVo.Core.FileSyncs
 {

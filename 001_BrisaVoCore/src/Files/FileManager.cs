@@ -10,6 +10,10 @@ using BrisaVo.SDK.Serialization;
 using BrisaVo.SDK.Tools;
 using BrisaVo.SDK.Calibration.Sensor;
 using BrisaVo.SDK.Models;
+using BrisaVo.Dialogs;
+using BrisaVo.Core.Localization;
+using BrisaVo.Core.Masks;
+using BrisaVo.Core.Models;
 
 namespace BrisaVo.Core.Files
 {
@@ -20,12 +24,12 @@ namespace BrisaVo.Core.Files
         private readonly IFrameOffsetter frameOffsetter;
         private readonly SessionCsvSerializer sessionCsvSerializer;
         private readonly SensorCalibrationFileLoader sensorCalibFileLoader;
-        private readonly SDK.Calibration.Serializers.SensorCalibrations.SensorCalibrationCsvSerializer sensorCalibCsvSerializer;
+        private readonly SDK.Calibration.SensorCalibrationCsvSerializer sensorCalibCsvSerializer;
 
         public FileManager(SessionFile sessionFile,
             SessionCsvSerializer sessionCsvSerializer,
             SensorCalibrationFileLoader sensorCalibFileLoader,
-            SDK.Calibration.Serializers.SensorCalibrations.SensorCalibrationCsvSerializer sensorCalibCsvSerializer)
+            SDK.Calibration.SensorCalibrationCsvSerializer sensorCalibCsvSerializer)
         {
             serializer = SdkServiceLocator.Serializer();
             this.sessionFile = sessionFile;
@@ -79,13 +83,13 @@ namespace BrisaVo.Core.Files
 
             if (FileFormat.IsMxs(file.Path))
             {
-                if (file.ContentType == FileContentType.CutInTab)
+                if (file.ContentType == FileContentType.SessionSelection)
                 {
                     SaveCutSessionToMxs(file.Path, session, sessionFile);
                     return;
                 }
 
-                if (file.ContentType == FileContentType.SensorCalibration)
+                if (file.ContentType == FileContentType.Calibration)
                 {
                     var data = (session.DataRaw ?? session.Data);
                     var calData = (CalibrationSessionData)data;
@@ -99,7 +103,7 @@ namespace BrisaVo.Core.Files
 
             if (FileFormat.IsCsv(file.Path))
             {
-                if (file.ContentType == FileContentType.CutInTab)
+                if (file.ContentType == FileContentType.SessionSelection)
                 {
                     var activeSelection = session.Masks.GetActiveSelection();
                     sessionCsvSerializer.SerializeAndSave(file.Path, session, activeSelection);
@@ -180,9 +184,8 @@ namespace BrisaVo.Core.Files
             device.Settings.FrameLocation = new Point(device.Settings.FrameLocation.X + topLeft.X, device.Settings.FrameLocation.Y + topLeft.Y);
 
             var sessionData = new SessionData(device,
-                sessionShown.Device.GetDeviceInfo(),
                 EldedexConfig.App.BuildVersion,
-                sessionShown.Data.Selections, sessionShown.DataUnits)
+                sessionShown.Data.Selections)
             {
                 Name = sessionShown.Name + "_cut"
             };

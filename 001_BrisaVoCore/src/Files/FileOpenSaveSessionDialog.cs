@@ -1,5 +1,7 @@
 using System.Windows.Forms;
 using BrisaVo.Dialogs;
+using BrisaVo.Core.Sessions;
+using BrisaVo.Core.Localization;
 
 namespace BrisaVo.Core.Files
 {
@@ -32,15 +34,15 @@ namespace BrisaVo.Core.Files
         {
             if (sessionData is CalibrationSessionData)
             {
-                return FileContentType.SensorCalibration;
+                return FileContentType.Calibration;
             }
 
             if (filterIndex == 3 || filterIndex == 4)
             {
-                return FileContentType.CutInTab;
+                return FileContentType.SessionSelection;
             }
 
-            return FileContentType.Full;
+            return FileContentType.Session;
         }
 
         private SaveFileDialog GetSaveFileDialog(Sessions.ISession session)

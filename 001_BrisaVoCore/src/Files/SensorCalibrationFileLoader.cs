@@ -8,6 +8,8 @@ using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Calibration.Sensor;
 using BrisaVo.SDK.Serialization;
 using BrisaVo.SDK.Tools;
+using BrisaVo.SDK.Extensions;
+using BrisaVo.Core.Localization;
 
 namespace BrisaVo.Core.Files
 {

@@ -9,6 +9,7 @@ using BrisaVo.SDK.Api;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Serialization;
 using BrisaVo.SDK.Tools;
+using BrisaVo.Core.Localization;
 
 namespace BrisaVo.Core.Files
 {
@@ -16,6 +17,10 @@ namespace BrisaVo.Core.Files
     {
         private readonly IBinarySerializer serializer;
         private readonly SessionCsvSerializer sessionCsvSerializer;
+
+        public SessionFile() : this(new SessionCsvSerializer())
+        {
+        }
 
         public SessionFile(SessionCsvSerializer sessionCsvSerializer)
         {

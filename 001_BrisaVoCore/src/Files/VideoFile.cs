@@ -5,6 +5,8 @@ using BrisaVo.Core.Models;
 using BrisaVo.Core.Sessions;
 using BrisaVo.Core.Tools;
 using BrisaVo.SDK.Tools.Logs;
+using BrisaVo.SDK.Extensions;
+using BrisaVo.Core.Localization;
 
 namespace BrisaVo.Core.Files
 {
@@ -12,6 +14,10 @@ namespace BrisaVo.Core.Files
     {
         private readonly ILogger logger;
         private readonly IErrorDialog errorDialog;
+
+        public VideoFile() : this(Di.Get<ILogger>(), Di.Get<IErrorDialog>())
+        {
+        }
 
         public VideoFile(ILogger logger, IErrorDialog errorDialog)
         {

@@ -72,7 +72,7 @@ namespace BrisaVo.Core.Forms
         private void UpdateCalFramesTextBox()
         {
             SetCalFrames();
-            SetSensorsDataView();
+            UpdateSensorDataView();
         }
 
         private void SetCalFrames()

@@ -6,11 +6,11 @@ namespace BrisaVo.Core.Formula
 {
     internal partial class FormulaMultiMaskCache<TValue>
     {
-        public IEnumerable<TValue> GetWhenExists(RangesData range, int index)
+        public IEnumerable<TValue> GetWhenExists(FormulaMaskRange range, int index)
         {
             // Throws if no mask list is stored for this index; only the range is clamped, not the
             // index.
-            var masks = this.cachedValues[index];
+            var masks = _cache[index];
             var from = Math.Max(0, range.From);
             // Clamping keeps reads in bounds: range 3..10 over 5 masks yields items 3 to 4.
             var to = Math.Min(range.To, masks.Count - 1);

@@ -4,6 +4,7 @@ using BrisaVo.Core.Formula.Data;
 using BrisaVo.Core.Sessions;
 using BrisaVo.SDK.Models;
 using BrisaVo.Core.Masks;
+using BrisaVo.Core.Models;
 
 namespace BrisaVo.Core.Formula
 {

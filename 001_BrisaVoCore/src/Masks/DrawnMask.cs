@@ -11,7 +11,7 @@ namespace BrisaVo.Core.Masks
 {
     [SerializationGuid("55C86975-6BF1-4c0a-9265-D56E929B6A3F")]
     [SerializationVersion(1)]
-    internal class DrawnMask : FrameMask, IEquatable<DrawnMask>
+    public class DrawnMask : FrameMask, IEquatable<DrawnMask>
     {
         public static Color RegularColor = Color.Black;
         private static readonly Color SENSOR_COLOR = Color.Red;
@@ -19,6 +19,10 @@ namespace BrisaVo.Core.Masks
         private static readonly string FULL_FRAME_NAME = "Full frame";
         public static readonly string HEAL_MASK = "Healing mask";
         public static readonly string ACTIVE_MASK = "Active mask";
+        public static readonly string FEET_PRINT = "Feet print";
+        public static readonly string FIX_ZERO_MASK = "Fix zero mask";
+        public static readonly string NON_MONOTONICITY = "Non-monotonic sensels";
+        public static readonly string SENSEL_MASK = "Sensel mask";
 
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private bool _active;
@@ -42,6 +46,16 @@ namespace BrisaVo.Core.Masks
         public Color Color { get { return _color; } set { _color = value; } }
 
         public bool Shaded { get { return _shaded; } set { _shaded = value; } }
+
+        /// <summary>
+        /// Outline the mask even when it is not shaded.
+        /// </summary>
+        public bool Border { get; set; }
+
+        /// <summary>
+        /// Tag of a mask the program makes for itself, such as SENSEL_MASK; null for user masks.
+        /// </summary>
+        public string Label { get; set; }
 
         public DrawnMask(Size maskSize, Color color, string name)
             : base(maskSize)
@@ -160,6 +174,7 @@ namespace BrisaVo.Core.Masks
             DrawnMask ret = new DrawnMask(maskSize, SENSOR_COLOR, name);
             ret.Set(pos.X, pos.Y, true);
             ret.Active = true;
+            ret.Label = SENSEL_MASK;
 
             return ret;
         }

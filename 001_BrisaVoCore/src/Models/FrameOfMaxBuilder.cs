@@ -1,4 +1,5 @@
 using BrisaVo.SDK.Models;
+using BrisaVo.Core.Sessions;
 
 namespace BrisaVo.Core.Models
 {

@@ -11,6 +11,10 @@ using BrisaVo.SDK.Exceptions;
 using BrisaVo.SDK.Models;
 using BrisaVo.SDK.Serialization;
 using BrisaVo.SDK.Devices;
+using BrisaVo.Core.Sessions;
+using BrisaVo.Core.Extensions;
+using BrisaVo.Core.Files.Stos;
+using BrisaVo.SDK.Api;
 
 namespace BrisaVo.Core.Models
 {
@@ -146,6 +150,11 @@ namespace BrisaVo.Core.Models
         public IEldedexDevice Device
         {
             get { return _device; }
+        }
+
+        public IDeviceInfo DeviceInfo
+        {
+            get { return _device.GetDeviceInfo(); }
         }
 
         public Size FrameSize

@@ -12,6 +12,10 @@ using BrisaVo.SDK.Models;
 using BrisaVo.SDK.Serialization;
 using BrisaVo.SDK.Zips;
 using BrisaVo.SDK.Devices;
+using BrisaVo.Core.Sessions;
+using BrisaVo.Core.Extensions;
+using BrisaVo.Core.Files.Stos;
+using BrisaVo.SDK.Api;
 
 namespace BrisaVo.Core.Models
 {
@@ -156,6 +160,11 @@ namespace BrisaVo.Core.Models
         public IEldedexDevice Device
         {
             get { return _device; }
+        }
+
+        public IDeviceInfo DeviceInfo
+        {
+            get { return _device.GetDeviceInfo(); }
         }
 
         public String Comments

@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using BrisaVo.Core.Extensions;
 using BrisaVo.Core.SessionPlayers;
+using BrisaVo.Core.Sessions;
 
 namespace BrisaVo.Core.Painters
 {

@@ -6,6 +6,8 @@ using BrisaVo.Core.Models;
 using BrisaVo.Core.SessionPlayers;
 using BrisaVo.Core.State;
 using BrisaVo.SDK.Serialization;
+using BrisaVo.Core.Sessions;
+using BrisaVo.Core.Acts;
 
 namespace BrisaVo.Core.Painters
 {
@@ -25,7 +27,7 @@ namespace BrisaVo.Core.Painters
             // directly.
             control.bHide.Click += (s, e) =>
             {
-                d.Execute(new HidePainterCommand(uiName, Painters.Painter.COMMENTS));
+                d.Dispatch(new HidePainterCommand(uiName, Painters.Painter.COMMENTS));
             };
             control.txtComments.TextChanged += TxtComments_TextChanged;
             this.ContentPanel.Controls.Add(this.control);

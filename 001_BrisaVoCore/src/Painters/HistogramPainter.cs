@@ -15,6 +15,7 @@ namespace BrisaVo.Core.Painters
     using State;
     using Visualization;
     using ZedGraph;
+    using BrisaVo.SDK.Extensions;
 
     /// <summary>
     /// The serialization GUID identifies this painter's saved state, so changing it would stop
@@ -22,7 +23,7 @@ namespace BrisaVo.Core.Painters
     /// </summary>
     [SerializationVersion(1)]
     [SerializationGuid("F642306E-143A-4f94-B2F8-5097D50C65F1")]
-    internal class HistogramPainter : BasePainter
+    internal class HistogramPainter : BasePainter, IPainter, IWindowdPainter
     {
         private readonly IDispatcher _dispatcher;
         private readonly ZedGraphControl _hChart;
@@ -263,7 +264,7 @@ namespace BrisaVo.Core.Painters
 
         private void ShowSessionPropertyGrid()
         {
-            var args = new SessionPropertyGrid.SessionPropertyGridArgs
+            var args = new Forms.SessionPropertyGrid.SessionPropertyGridArgs
             {
                 GetModel = (device) => device.SettingsPack.HistogramPrefs,
                 Player = Player

@@ -14,6 +14,8 @@ using Timer = System.Threading.Timer;
 using BrisaVo.Core.State;
 using BrisaVo.Core.Visualization;
 using BrisaVo.SDK.Tools.Logs;
+using BrisaVo.SDK.Extensions;
+using BrisaVo.Core.Extensions;
 
 namespace BrisaVo.Core.Painters
 {
@@ -123,7 +125,7 @@ namespace BrisaVo.Core.Painters
             if (((DrawPreferences) preferences).UseBlur)
             {
                 var mask = ((IDevice) sessionDevice).Settings.Cal?.ActiveMask;
-                new GaussianBlur().UbGaussSmoothing8U(e, blurred, ((DrawPreferences) preferences).BlurCoefficient, mask);
+                new GaussianBlur().ubGaussSmoothing8u(e, blurred, ((DrawPreferences) preferences).BlurCoefficient, mask);
             }
 
             var result = blurred;

@@ -1,3 +1,4 @@
+using BrisaVo.Core.Visualization;
 using BrisaVo.SDK.Devices;
 using BrisaVo.SDK.Models;
 using BrisaVo.SDK.Serialization;

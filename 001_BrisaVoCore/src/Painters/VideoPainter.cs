@@ -89,7 +89,7 @@ namespace BrisaVo.Core.Painters
         return stream;
       }
 
-      var videoFilePath = session.VideoFilePath;
+      var videoFilePath = session.PathToVideo;
       if (videoFilePath == null)
       {
         return null;
@@ -194,10 +194,10 @@ namespace BrisaVo.Core.Painters
 
     string GetVideoFile()
     {
-      // The session's VideoFilePath is overwritten as a side effect.
+      // The session's PathToVideo is overwritten as a side effect.
       var fileName = Path.Combine(Config.Folder.Temp, Path.GetRandomFileName() + ".avi");
 
-      session.VideoFilePath = fileName;
+      session.PathToVideo = fileName;
       return fileName;
     }
 

@@ -81,14 +81,15 @@ namespace BrisaVo.Core.Serialization
       return header;
     }
 
+    /// <summary>
+    /// The mask row: the mask's properties as the column header names them, then its bits row
+    /// by row.
+    /// </summary>
     private IEnumerable<string> GetFrameData(DrawnMask mask)
     {
-      var m = this.GetMaskProperties(mask);
+      var batch = this.csvWriter.Combine(this.batchDescriptor.Select(item => item.Get(mask)));
 
-      foreach (var data in this.frameSerializer.GetMatrixValues(m))
-      {
-        yield return data;
-      }
+      yield return this.csvWriter.Combine(batch, this.csvWriter.Combine(mask.GetArray().Select(bit => bit ? 1 : 0)));
     }
 
     private Dictionary<string, string> GetMaskProperties(DrawnMask mask)
@@ -96,6 +97,7 @@ namespace BrisaVo.Core.Serialization
       // Records the version, comment, size and a creation time in invariant culture for each mask.
       var properties = new Dictionary<string, string>
                 {
+                  {MaskPropertyConstants.Name, mask.Name},
                   {MaskPropertyConstants.Version, MaskPropertyConstants.Version1},
                   {MaskPropertyConstants.Comment, MaskPropertyConstants.Comment1},
                   {MaskPropertyConstants.Width, mask.Width.ToString()},
@@ -106,15 +108,14 @@ namespace BrisaVo.Core.Serialization
       return properties;
     }
 
+    /// <summary>
+    /// The mask's property line: Name first, so the reader knows a new mask begins, then the
+    /// size the following row is read with.
+    /// </summary>
     private string MakeMaskBatch(DrawnMask mask)
     {
-      var batch = this.csvWriter.Combine(this.batchDescriptor.Select(item => item.Update(mask)));
-
-      // The batch row ends with the column indexes 0..Width-1. For example, a width of 3 gives
-      // 0,1,2.
-      var headerFrame = this.csvWriter.Combine(this.GetFrameHeader(mask));
-
-      var combined = this.csvWriter.Combine(batch, headerFrame);
+      var combined = this.csvWriter.Combine(
+        this.GetMaskProperties(mask).Select(item => item.Key + MaskPropertyConstants.Assigner + item.Value));
 
       return combined;
     }
@@ -154,16 +155,16 @@ namespace BrisaVo.Core.Serialization
     {
       using (var sr = new StreamReader(fileName))
       {
-        // FileEnumerable is asked to skip header lines, and Deserialize skips one more line as
-        // well.
-        var lines = new FileEnumerable(sr, skipHeaderLines: true);
+        // FileEnumerable starts at the beginning of the file; Deserialize reads the column header
+        // from its first line.
+        var lines = new FileEnumerable(sr, true);
         return Deserialize(lines).ToList();
       }
     }
 
     public IEnumerable<DrawnMask> Deserialize(IEnumerable<string> lines)
     {
-      // The first line passed in is always treated as the file header and ignored.
+      // The first line passed in is the file header; it gives the columns of the mask properties.
       var first = true;
       Dictionary<string, string> maskDictonary = null;
       var size = Size.Empty;
@@ -174,6 +175,11 @@ namespace BrisaVo.Core.Serialization
         if (first)
         {
           first = false;
+          var columns = this.csvParser.Parse(line);
+          foreach (var descriptor in this.batchDescriptor)
+          {
+            descriptor.FindColumnByName(columns);
+          }
           continue;
         }
 
@@ -187,9 +193,8 @@ namespace BrisaVo.Core.Serialization
             int.Parse(maskDictonary[MaskPropertyConstants.Width]),
             int.Parse(maskDictonary[MaskPropertyConstants.Height]));
 
-          // The separator is appended so that an X marker at the very end of the line is still
-          // found.
-          dataStartIndex = (line + csvParser.Seporator).IndexOf(MaskPropertyConstants.X);
+          // The bits of a mask row follow its property columns.
+          dataStartIndex = this.batchDescriptor.Count;
         }
         else if (maskDictonary != null)
         {

@@ -9,6 +9,13 @@ namespace BrisaVo.Core.SessionPlayers
 
         Record = 1,
 
-        Replay = 2
+        Replay = 2,
+
+        /// <summary>
+        /// Idle under the names the painters read it by.
+        /// </summary>
+        None = Idle,
+
+        Stop = Idle
     }
 }

@@ -13,7 +13,7 @@ namespace BrisaVo.Core.SessionPlayers
     /// </summary>
     [SerializationGuid("2FEF3872-EBBC-45c7-8EB6-2F94A8AF1EEB")]
     [SerializationVersion(1)]
-    internal class SessionPlayerSettings : AbstractSettings
+    public class SessionPlayerSettings : AbstractSettings
     {
         public SessionPlayerSettings()
         {

@@ -11,7 +11,7 @@ namespace BrisaVo.Core.Sessions
     /// Builds frame processors that calibrate frames in place using device settings, the active
     /// threshold range and pressure units.
     /// </summary>
-    internal class FrameProcessorFactory
+    public class FrameProcessorFactory
     {
         public FrameProcessorFactory() { }
 

@@ -4,6 +4,9 @@ using System.Drawing;
 using BrisaVo.Core.Formula;
 using BrisaVo.SDK.Models;
 using BrisaVo.SDK.Devices;
+using BrisaVo.Core.Masks;
+using BrisaVo.Core.Models;
+using BrisaVo.Core.Calibration;
 
 namespace BrisaVo.Core.Sessions
 {
@@ -51,5 +54,10 @@ namespace BrisaVo.Core.Sessions
         ISession Copy(Range range);
 
         void Remove(Range range);
+
+        /// <summary>
+        /// The frames of the device's sensor calibration.
+        /// </summary>
+        ICalibrationComponent GetCalibrationComponent();
     }
 }

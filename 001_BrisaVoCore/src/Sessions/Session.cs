@@ -5,6 +5,9 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
+using BrisaVo.Core.Masks;
+using BrisaVo.Core.Models;
+using BrisaVo.Core.Calibration;
 
 namespace BrisaVo.Core.Sessions
 {
@@ -260,6 +263,11 @@ namespace BrisaVo.Core.Sessions
             {
                 CurrentFrameNo = FramesCount - 1;
             }
+        }
+
+        public ICalibrationComponent GetCalibrationComponent()
+        {
+            return CalibrationComponentFactory.Create(Device.Settings.Cal.GetCalFrames());
         }
 
         public void AcceptFrames(IEnumerable<IDataFrame> frames)

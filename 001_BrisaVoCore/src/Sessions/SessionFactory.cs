@@ -1,5 +1,6 @@
 using BrisaVo.SDK.Api;
 using BrisaVo.SDK.Devices;
+using BrisaVo.Core.Masks;
 
 namespace BrisaVo.Core.Sessions
 {
@@ -19,7 +20,7 @@ namespace BrisaVo.Core.Sessions
 
         public ISession Create(IEldedexDevice device, IDeviceInfo deviceInfo, string name, DrawnMaskCollection masks)
         {
-            var sessionStore = _sessionStoreFactory.Create(device, deviceInfo);
+            var sessionStore = _sessionStoreFactory.Create(device);
             // Masks go into the processed data when the store has it, otherwise into the raw data.
             _sessionMaskCopier.Copy(masks, sessionStore.Data ?? sessionStore.DataRaw);
             var session = new Session(device, sessionStore, name);

@@ -1,5 +1,6 @@
 using BrisaVo.SDK.Devices;
 using System.Linq;
+using BrisaVo.Core.Masks;
 
 namespace BrisaVo.Core.Sessions
 {

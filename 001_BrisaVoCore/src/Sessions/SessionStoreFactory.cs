@@ -7,7 +7,7 @@ using BrisaVo.SDK.Devices;
 
 namespace BrisaVo.Core.Sessions
 {
-    internal class SessionStoreFactory
+    public class SessionStoreFactory
     {
         private readonly FrameProcessorFactory _factory;
 

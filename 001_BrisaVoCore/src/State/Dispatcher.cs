@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using BrisaVo.Core.Acts;
 using BrisaVo.SDK.Configs;
 
@@ -29,6 +30,20 @@ namespace BrisaVo.Core.State
         public void Dispatch(IAct action)
         {
             Dispatch1(action);
+        }
+
+        public Task DispatchAsync(string code)
+        {
+            return DispatchAsync(new Act(code));
+        }
+
+        /// <summary>
+        /// The act joins the current batch; the returned task is complete once it is queued.
+        /// </summary>
+        public Task DispatchAsync(IAct action)
+        {
+            Dispatch1(action);
+            return Task.FromResult(0);
         }
 
         /// <summary>

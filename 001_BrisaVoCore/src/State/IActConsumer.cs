@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace BrisaVo.Core.State
 {
-    internal interface IActConsumer
+    public interface IActConsumer
     {
         /// <summary>
         /// Takes a whole sequence of acts in one asynchronous call.

@@ -1,6 +1,6 @@
 namespace BrisaVo.Core.State
 {
-    internal interface IReducer<T> where T : IState
+    public interface IReducer<T> where T : IState
     {
         T GetInitial();
 

@@ -1,6 +1,6 @@
 namespace BrisaVo.Core.State
 {
-    internal interface IStore<TState> : IActConsumer
+    public interface IStore<TState> : IActConsumer
         where TState : IState
     {
         IDispatcher Dispatcher { get; }

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace BrisaVo.Core.State
 {
-    internal interface IStoreMiddleware
+    public interface IStoreMiddleware
     {
         /// <summary>
         /// Receives acts as a batch list, not one at a time.

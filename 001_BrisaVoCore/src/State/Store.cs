@@ -12,17 +12,19 @@ namespace BrisaVo.Core.State
     /// Holds the state, applies batched acts through the reducer, then runs middlewares in
     /// subscription order.
     /// </summary>
-    internal class Store<TState> : IStore<TState>, IActConsumer where TState : IState
+    public class Store<TState> : IStore<TState>, IActConsumer where TState : IState
     {
         public IDispatcher Dispatcher { get; }
 
         private TState _state;
         private readonly IReducer<TState> _reducer;
         private readonly ConcurrentQueue<IStoreMiddleware> _queue;
+        private readonly ConcurrentQueue<IStoreMiddleware<TState>> _stateQueue;
 
         public Store(IReducer<TState> reducer)
         {
             _queue = new ConcurrentQueue<IStoreMiddleware>();
+            _stateQueue = new ConcurrentQueue<IStoreMiddleware<TState>>();
             _reducer = reducer;
             _state = _reducer.GetInitial();
             Dispatcher = new Dispatcher(this);
@@ -37,6 +39,14 @@ namespace BrisaVo.Core.State
         public void Subscribe(IStoreMiddleware middleware)
         {
             _queue.Enqueue(middleware);
+        }
+
+        /// <summary>
+        /// Middlewares that take the state run after the others, with the state after the batch.
+        /// </summary>
+        public void Subscribe(IStoreMiddleware<TState> middleware)
+        {
+            _stateQueue.Enqueue(middleware);
         }
 
         public Task ConsumeAsync(IEnumerable<IAct> actionsCollection)
@@ -69,6 +79,11 @@ namespace BrisaVo.Core.State
             foreach (var storeMiddleware in _queue)
             {
                 await storeMiddleware.Execute(actions);
+            }
+
+            foreach (var storeMiddleware in _stateQueue)
+            {
+                storeMiddleware.Execute(actions, _state);
             }
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using BrisaVo.SDK.Tools.Logs;
+using Microsoft.Practices.ObjectBuilder2;
 
 namespace BrisaVo.Core.State
 {

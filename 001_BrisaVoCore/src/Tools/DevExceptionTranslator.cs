@@ -1,4 +1,5 @@
 using BrisaVo.SDK.Exceptions;
+using BrisaVo.Core.Localization;
 using System;
 using System.ComponentModel;
 using System.Net.Sockets;

@@ -1,5 +1,7 @@
 using System.Drawing;
+using BrisaVo.Core.Masks;
 using BrisaVo.Core.SessionPlayers;
+using BrisaVo.SDK;
 using BrisaVo.SDK.Calibration;
 
 namespace BrisaVo.Core.Tools
@@ -41,8 +43,10 @@ namespace BrisaVo.Core.Tools
 
 						// Frames are ordered by Psi here, so the check holds whatever order frames
 						// were recorded in.
-						CalibrationFrame left = data.GetFrame(i).Psi < data.GetFrame(i + 1).Psi ? data.GetFrame(i) : data.GetFrame(i + 1);
-						CalibrationFrame right = data.GetFrame(i).Psi < data.GetFrame(i + 1).Psi ? data.GetFrame(i + 1) : data.GetFrame(i);
+						var frame = (CalibrationFrame) data.GetFrame(i);
+						var nextFrame = (CalibrationFrame) data.GetFrame(i + 1);
+						CalibrationFrame left = frame.Psi < nextFrame.Psi ? frame : nextFrame;
+						CalibrationFrame right = frame.Psi < nextFrame.Psi ? nextFrame : frame;
 
 						// Readings are compared in scaled units because frames may differ in
 						// Scale.

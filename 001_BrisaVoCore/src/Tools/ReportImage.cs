@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using BrisaVo.Core.Visualization;
+using ColorPalette = BrisaVo.Core.Visualization.ColorPalette;
 using BrisaVo.SDK.Models;
 using BrisaVo.Core;
 using System.Windows.Forms;
@@ -31,7 +32,7 @@ namespace BrisaVo.Core.Tools
             Stream stream;
             Frame refFrame = new Frame(frm.Size, frm.TimeStamp, frm.GainDelay);
             GaussianBlur gb = new GaussianBlur();
-            gb.UbGaussSmoothing8U(frm, refFrame, drawPreferences2D.BlurCoefficient);
+            gb.ubGaussSmoothing8u(frm, refFrame, drawPreferences2D.BlurCoefficient);
             int x;
             x = 1690;
             int z;
@@ -44,7 +45,7 @@ namespace BrisaVo.Core.Tools
             } else{
                 z = x;
             }
-            bmp = FrameRasterizer.rasterizeToBitmap(frm, drawPreferences2D, new Size(x, z),
+            bmp = FrameRasterizer2D.rasterizeToBitmap(frm, drawPreferences2D, new Size(x, z),
             palette, null);
             stream = File.OpenWrite(imageFile2D);
             bmp.Save(stream, ImageFormat.Bmp);

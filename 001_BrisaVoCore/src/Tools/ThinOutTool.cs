@@ -1,6 +1,8 @@
 using System.Windows.Forms;
 using BrisaVo.Core.ProgressControls;
 using BrisaVo.Core.Sessions;
+using Message = BrisaVo.Core.Localization.Message;
+using BrisaVo.Core.Models;
 
 namespace BrisaVo.Core.Tools
 {

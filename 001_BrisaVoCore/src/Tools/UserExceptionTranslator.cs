@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Net.Sockets;
 using BrisaVo.SDK.Exceptions;
+using BrisaVo.Core.Localization;
 
 namespace BrisaVo.Core.Tools
 {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using BrisaVo.Core.Configs;
+using BrisaVo.SDK.Tools.Logs;
 using System.Drawing.Imaging;
 
 namespace BrisaVo.Core.Video

@@ -29,6 +29,31 @@ namespace BrisaVo.Core.Visualization
         /// Members have no explicit values, so inserting one earlier renumbers the later ones.
         /// </summary>
         [Description("Dispersion Index")]
-        DispersionIndex
+        DispersionIndex,
+
+        /// <summary>
+        /// The chart types of the newer chart performer follow; stored values are ints, so their
+        /// numbers are assumed from this order.
+        /// </summary>
+        [Description("Average Footprint Pressure")]
+        AverageFp,
+
+        [Description("Total Footprint Pressure")]
+        TotalFp,
+
+        [Description("Center of Gravity")]
+        Cog,
+
+        [Description("Heatmap")]
+        Heatmap,
+
+        [Description("Footprint")]
+        Footprint,
+
+        [Description("Steady Frames")]
+        SteadyFrames,
+
+        [Description("Circular")]
+        Circular
     }
 }

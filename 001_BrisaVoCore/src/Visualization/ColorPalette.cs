@@ -15,7 +15,7 @@ namespace BrisaVo.Core.Visualization
     [SerializationVersion(1)]
     [TypeConverter(typeof(ColorPaletteConverter))]
     [Description("Expand to see the color palette used options.")]
-    internal abstract class ColorPalette : IMxSerializable
+    public abstract class ColorPalette : IMxSerializable
     {
         public abstract int getArgbColor(double pressure);
         public abstract ColorPalette getCopy();

@@ -10,7 +10,7 @@ namespace BrisaVo.Core.Visualization
     /// </summary>
     [SerializationVersion(1)]
     [SerializationGuid("DB7AE83B-78EE-4d5c-9540-BBA3778C792B")]
-    internal abstract class DrawPreferences : AbstractSettings
+    public abstract class DrawPreferences : AbstractSettings
     {
         #region Конструкторы
 

@@ -11,7 +11,7 @@ namespace BrisaVo.Core.Visualization
     /// </summary>
     [SerializationVersion(1)]
     [SerializationGuid("2BC20633-8DB4-48c0-9B56-4F2F7E0DF4D6")]
-    internal class DrawPreferences2D : DrawPreferences
+    public class DrawPreferences2D : DrawPreferences
     {
         #region Constructors
 

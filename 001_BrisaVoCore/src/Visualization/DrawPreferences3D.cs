@@ -12,7 +12,7 @@ namespace BrisaVo.Core.Visualization
     /// </summary>
     [SerializationVersion(1)]
     [SerializationGuid("89C9E78B-CF8E-4b2f-A200-D93AF5E683A3")]
-    internal class DrawPreferences3D
+    public class DrawPreferences3D
         : DrawPreferences
     {
         #region Constructors

@@ -75,7 +75,7 @@ namespace BrisaVo.Core.Visualization
         /// <summary>
         /// Отражение и поворот растра согласно настройкам.
         /// </summary>
-        private static int[] rasterizeFlipAndRotate(int[] src, int width, int height, DrawPreferences2D settings)
+        internal static int[] rasterizeFlipAndRotate(int[] src, int width, int height, DrawPreferences2D settings)
         {
             // For 90 and 270 the output is height wide and width tall, so callers must swap the
             // bitmap dimensions; any other RotateDegree leaves dst all zeros.

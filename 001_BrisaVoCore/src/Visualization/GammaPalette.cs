@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using BrisaVo.SDK.Devices;
-using BrisaVo.SDK.Properties;
+using BrisaVo.Core.Properties;
 using BrisaVo.SDK.Serialization;
 
 namespace BrisaVo.Core.Visualization

@@ -1,3 +1,7 @@
+using System.Drawing;
+using BrisaVo.SDK.Extensions;
+using BrisaVo.SDK.Models;
+
 namespace BrisaVo.Core.Visualization
 {
 
@@ -17,11 +21,45 @@ namespace BrisaVo.Core.Visualization
         /// <summary>
         /// Negative values, and the empty state, read as 0.
         /// </summary>
-        public double Max => this.max < 0 ? 0 : this.max;
+        public double Max
+        {
+            get => this.max < 0 ? 0 : this.max;
+            set => this.max = value;
+        }
 
-        public double Min => this.min.IsEqualTo(double.MaxValue) ? 0 : this.min;
+        public double Min
+        {
+            get => this.min.IsEqualTo(double.MaxValue) ? 0 : this.min;
+            set => this.min = value;
+        }
 
         public double Average => this.count == 0 ? 0 : this.Total / this.count;
+
+        /// <summary>
+        /// Sum and count behind Average, for callers that gather the values themselves.
+        /// </summary>
+        public double AvgSum
+        {
+            get => this.Total;
+            set => this.Total = value;
+        }
+
+        public int AvgItemsCount
+        {
+            get => this.count;
+            set => this.count = value;
+        }
+
+        /// <summary>
+        /// Adds the sensel's value from every frame.
+        /// </summary>
+        public void Update(IDataFrame[] frames, Point point)
+        {
+            foreach (var frame in frames)
+            {
+                this.Calc(frame.Get(point));
+            }
+        }
 
         public void Calc(double value)
         {

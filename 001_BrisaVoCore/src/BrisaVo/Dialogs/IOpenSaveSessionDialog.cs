@@ -1,5 +1,6 @@
 using BrisaVo.Core.Models;
 using BrisaVo.Core.Sessions;
+using BrisaVo.Core.Files;
 
 namespace BrisaVo.Dialogs
 {

@@ -3,6 +3,7 @@ using System.Linq;
 using BrisaVo.Core.Calibration.Zero;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Models;
+using BrisaVo.SDK.Extensions;
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,7 @@
 using BrisaVo.Core.Formula;
 using BrisaVo.Core.Sessions;
 using BrisaVo.Core.Tools.FootPrints;
+using BrisaVo.Core.Models;
 using BrisaVo.SDK.Models;
 using System.Drawing;
 

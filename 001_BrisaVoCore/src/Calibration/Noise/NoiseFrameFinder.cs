@@ -2,6 +2,7 @@ using System.Linq;
 using BrisaVo.Core.Calibration.Zero;
 using BrisaVo.Core.Sessions;
 using BrisaVo.Core.Tools;
+using BrisaVo.Core.Models;
 using BrisaVo.SDK.Api;
 using BrisaVo.SDK.Models;
 
@@ -26,12 +27,18 @@ namespace BrisaVo.Core.Calibration.Noise
             this.eldedexFrameProcessorFactory = eldedexFrameProcessorFactory;
         }
 
-        public IDataFrame Find(ISession session, App.Models.Range range, ZeroFixLogger zeroFixLogger)
+        public IDataFrame Find(ISession session, Range range, ZeroFixLogger zeroFixLogger)
         {
             var frameProcessor = eldedexFrameProcessorFactory.CreateRawToUs(session);
             // Raw frames are converted to microseconds first, so the result uses the same units as
-            // the calibration data.
-            IDataFrame[] rawFrames = session.DataRaw.GetFrames(range).Select(f => frameProcessor.Process(f)).ToArray();
+            // the calibration data. The processor converts in place, so copies are converted and
+            // the session's raw frames are left unchanged.
+            IDataFrame[] rawFrames = session.DataRaw.GetFrames(range).Select(f =>
+            {
+                IDataFrame frame = f.Clone();
+                frameProcessor.Process(frame);
+                return frame;
+            }).ToArray();
             
             FrameMask footPrintMask = footPrintFinder.FindMutualPrint(session, range);
             

@@ -1,4 +1,6 @@
 using BrisaVo.Core.Calibration.Zero;
+using BrisaVo.Core.Localization;
+using BrisaVo.Core.Masks;
 using BrisaVo.Core.Sessions;
 using BrisaVo.SDK.Api;
 using BrisaVo.SDK.Calibration;
@@ -31,7 +33,7 @@ namespace BrisaVo.Core.Calibration.Noise
         public ICalibrationComponent Fix(
             ISession session,
             string calibrationLocation,
-            BrisaVo.App.Logs.IStructuredLogger log
+            IStructuredLogger log
         )
         {
             // The mask is looked up under DrawnMask.FIX_ZERO_MASK; with none drawn a user-facing

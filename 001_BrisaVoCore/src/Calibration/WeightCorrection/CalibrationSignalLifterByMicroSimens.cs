@@ -1,5 +1,6 @@
 using System.Linq;
 using BrisaVo.SDK.Calibration;
+using BrisaVo.SDK.Extensions;
 
 namespace BrisaVo.Core.Calibration.WeightCorrection
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Models;
+using BrisaVo.SDK.Extensions;
 
 namespace BrisaVo.Core.Calibration.WeightCorrection
 {

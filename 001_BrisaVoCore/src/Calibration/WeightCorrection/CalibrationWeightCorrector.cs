@@ -1,6 +1,7 @@
 namespace BrisaVo.Core.Calibration.WeightCorrection
 {
     using Sessions;
+    using Models;
     using System;
     using System.Collections.Generic;
     using System.Linq;
@@ -144,7 +145,7 @@ namespace BrisaVo.Core.Calibration.WeightCorrection
 
         private ICalibrationFrame GetOriginalZeroFrame(ISession session)
         {
-            var noise = session.Device.Settings.Cal.GetCalFrames().Where(x => x.Type == CalibrationFrameType.Signal);
+            var noise = session.Device.Settings.Cal.GetCalFrames().Where(x => x.Type == CalibrationFrameType.Up);
 
             var zero = noise.FirstOrDefault(x => x.Psi == 0);
             return zero;
@@ -153,7 +154,7 @@ namespace BrisaVo.Core.Calibration.WeightCorrection
         private IList<ICalibrationFrame> GetCalFrames(ISession session)
         {
             var rawSignal = session.Device.Settings.Cal.GetCalFrames();
-            var signal = rawSignal.Where(x => x.Type == CalibrationFrameType.Signal);
+            var signal = rawSignal.Where(x => x.Type == CalibrationFrameType.Up);
 
             var list = signal.Where(x => x.Psi >= 0).OrderBy(x => x.Psi).ToList();
             return list;
@@ -161,7 +162,7 @@ namespace BrisaVo.Core.Calibration.WeightCorrection
 
         private void Rebuild(ISession session)
         {
-            this.rebuilder.Rebuild(session);
+            this.rebuilder.Rebuild(session.Device, session);
             var pack = session.FormulaPack;
             // The formula pack must be recalculated after each rebuild, or averages read stale
             // values.

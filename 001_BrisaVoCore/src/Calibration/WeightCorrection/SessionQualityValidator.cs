@@ -1,6 +1,7 @@
 namespace BrisaVo.Core.Calibration.WeightCorrection
 {
     using Sessions;
+    using Models;
     using System.Collections.Generic;
     using System.Linq;
     using SDK.Exceptions;

@@ -3,6 +3,7 @@ namespace BrisaVo.Core.Calibration.Zero
     using System.Collections.Generic;
     using System.Linq;
     using SDK.Calibration;
+    using SDK.Extensions;
     using Zero;
 
     internal class CalibrationCurveFixer

@@ -3,6 +3,7 @@ namespace BrisaVo.Core.Calibration.Zero
     using System.Collections.Generic;
     using System.Drawing;
     using SDK.Calibration;
+    using SDK.Extensions;
 
     /// <summary>
     /// Поднимает подобранный ноль на 30% разницы между первыми двумя кадрами калибровки.

@@ -2,8 +2,11 @@ using BrisaVo.SDK.Tools.Logs;
 namespace BrisaVo.Core.Calibration.Zero
 {
     using Core.Extensions;
+    using Core.Masks;
+    using Core.Models;
     using Core.Tools;
     using SDK.Models;
+    using SDK.Extensions;
     using Sessions;
     using System.Collections.Generic;
     using System.Drawing;

@@ -5,6 +5,7 @@ namespace BrisaVo.Core.Calibration.Zero
     using System.Linq;
     using SDK.Api;
     using SDK.Devices;
+    using SDK.Extensions;
 
     internal class ZeroHalfer
     {

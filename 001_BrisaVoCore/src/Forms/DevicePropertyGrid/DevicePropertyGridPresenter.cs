@@ -5,7 +5,12 @@ using System.Windows.Forms;
 using BrisaVo.Core.Apps;
 using BrisaVo.Core.Extensions;
 using BrisaVo.Core.Forms.SessionPropertyGrid;
+using BrisaVo.Core.Models.Preferences;
+using BrisaVo.Core.SessionPlayers;
+using BrisaVo.Core.Visualization;
+using BrisaVo.SDK.Devices;
 using BrisaVo.SDK.Models;
+using BrisaVo.SDK.Extensions;
 
 namespace BrisaVo.Core.Forms.DevicePropertyGrid {
     public class DevicePropertyGridPresenter : IPresenterForm<DevicePropertyGridForm> {
@@ -29,7 +34,7 @@ namespace BrisaVo.Core.Forms.DevicePropertyGrid {
             // device's current value, and the application-settings entry is appended last with no
             // Model. That null Model is what makes OnComplete skip it when the device is written
             // back.
-            _items = GetItems(PropertyArgs).Select(x => new ItemVm { Model = x, Vm = x.GetModel(device).ToPropertyGridVm() }).ToList();
+            _items = GetItems(PropertyArgs).Select(x => new ItemVm { Model = x, Vm = BasePropertyGridVm.Create(x.GetModel(device)) }).ToList();
             _items.Add(new ItemVm { Vm = GetSettingsVm() });
 
             Form.ItemChanged += OnItemChanged;
@@ -45,29 +50,29 @@ namespace BrisaVo.Core.Forms.DevicePropertyGrid {
         }
 
         private List<DevicePropertyGridArgs.SettingsItem> GetItems(DevicePropertyGridArgs e) {
-            // When the caller supplies no items, the graphs, colours, dump filtering and X, Y and
-            // Z axis groups are shown by default.
+            // When the caller supplies no items, the device settings and the settings of the
+            // player, the chart, the 2D and 3D views and the histogram are shown by default.
             return e.Items.IsNotEmpty()
                 ? e.Items
                 : new List<DevicePropertyGridArgs.SettingsItem>() {
                     new DevicePropertyGridArgs.SettingsItem() {
-                        GetModel = x => x.Settings.Graphs,
-                        SetModel = (d, x) => d.Settings.Graphs = x
+                        GetModel = x => x.Settings,
+                        SetModel = (d, x) => d.Settings = (DeviceSettings) x
                     }, new DevicePropertyGridArgs.SettingsItem() {
-                        GetModel = x => x.ColorSettings,
-                        SetModel = (d, x) => d.ColorSettings = x
+                        GetModel = x => x.SettingsPack.PlayerSettings,
+                        SetModel = (d, x) => d.SettingsPack.PlayerSettings = (SessionPlayerSettings) x
                     }, new DevicePropertyGridArgs.SettingsItem() {
-                        GetModel = x => x.Settings.DumpFiltering,
-                        SetModel = (d, x) => d.Settings.DumpFiltering = x
+                        GetModel = x => x.SettingsPack.ChartPrefs,
+                        SetModel = (d, x) => d.SettingsPack.ChartPrefs = (ChartPreferences) x
                     }, new DevicePropertyGridArgs.SettingsItem() {
-                        GetModel = x => x.X as AbstractSettings,
-                        SetModel = (d, x) => d.X = x
+                        GetModel = x => x.SettingsPack.DrawPrefs2D,
+                        SetModel = (d, x) => d.SettingsPack.DrawPrefs2D = (DrawPreferences2D) x
                     }, new DevicePropertyGridArgs.SettingsItem() {
-                        GetModel = x => x.Y as AbstractSettings,
-                        SetModel = (d, x) => d.Y = x
+                        GetModel = x => x.SettingsPack.DrawPrefs3D,
+                        SetModel = (d, x) => d.SettingsPack.DrawPrefs3D = (DrawPreferences3D) x
                     }, new DevicePropertyGridArgs.SettingsItem() {
-                        GetModel = x => x.Z as AbstractSettings,
-                        SetModel = (d, x) => d.Z = x
+                        GetModel = x => x.SettingsPack.HistogramPrefs,
+                        SetModel = (d, x) => d.SettingsPack.HistogramPrefs = (HistogramPreferences) x
                     }
                 };
         }

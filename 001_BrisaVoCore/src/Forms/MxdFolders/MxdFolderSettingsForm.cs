@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using BrisaVo.SDK.Extensions;
 
 namespace BrisaVo.Core.Forms.MxdFolders
 {

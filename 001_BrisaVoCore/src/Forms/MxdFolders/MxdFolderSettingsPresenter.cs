@@ -1,8 +1,10 @@
 using BrisaVo.Core.Apps;
+using BrisaVo.Core.Configs.MxdFolders;
 using BrisaVo.Core.Tools;
 using System;
 using System.IO;
 using BrisaVo.Core.State;
+using BrisaVo.SDK.Extensions;
 
 namespace BrisaVo.Core.Forms.MxdFolders
 {

@@ -1,3 +1,4 @@
+using BrisaVo.Core.Configs.MxdFolders;
 
 namespace BrisaVo.Core.Forms.MxdFolders
 {

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
 using BrisaVo.SDK.Devices;
+using BrisaVo.SDK.Extensions;
 
 namespace BrisaVo.Core.Forms.PropLinks
 {

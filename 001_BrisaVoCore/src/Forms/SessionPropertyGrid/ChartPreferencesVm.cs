@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics;
 using BrisaVo.SDK.Exceptions;
+using BrisaVo.Core.Models.Preferences;
 using BrisaVo.Core.Visualization;
 
 namespace BrisaVo.Core.Forms.SessionPropertyGrid

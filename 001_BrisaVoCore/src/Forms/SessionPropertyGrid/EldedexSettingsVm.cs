@@ -1,6 +1,7 @@
 namespace BrisaVo.Core.Forms.SessionPropertyGrid
 {
     using System;
+    using SDK.Extensions;
     using System.ComponentModel;
     using System.IO.Ports;
 

@@ -4,6 +4,8 @@ namespace BrisaVo.Core.Forms.SessionPropertyGrid
     using System.ComponentModel;
     using System.Globalization;
 
+    using BrisaVo.Core.Visualization;
+
 
     /// <summary>
     /// Shows the quadrant split points in the grid as readable names. The name strings must match

@@ -7,6 +7,25 @@ namespace BrisaVo.Core.Formula.Cache
 {
     public partial class FormulaFrameCache
     {
+        private readonly List<IFormulaFrame> _cache = new List<IFormulaFrame>();
+
+        public int Count => _cache.Count;
+
+        public IFormulaFrame Get(int frameNo)
+        {
+            return _cache[frameNo];
+        }
+
+        public void Add(IFormulaFrame frame)
+        {
+            _cache.Add(frame);
+        }
+
+        public void Clear()
+        {
+            _cache.Clear();
+        }
+
         public IEnumerable<IFormulaFrame> GetMaskFrames(FormulaMaskRange range)
         {
             // The range is clamped to the cache, so out-of-range bounds yield fewer frames or

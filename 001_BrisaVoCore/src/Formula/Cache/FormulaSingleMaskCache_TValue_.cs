@@ -5,6 +5,15 @@ namespace BrisaVo.Core.Formula.Cache
 {
     internal partial class FormulaSingleMaskCache<TValue>
     {
+        private readonly List<TValue> _cache = new List<TValue>();
+
+        public int Count => _cache.Count;
+
+        public void Add(TValue value)
+        {
+            _cache.Add(value);
+        }
+
         public IEnumerable<TValue> GetValues(FormulaMaskRange range)
         {
             // Clamped like the frame cache: From below 0 starts at 0, To past the end stops at the

@@ -21,5 +21,10 @@ namespace BrisaVo.Core.Formula.Data
         /// Some bunch of values for different Sensor Masks
         /// </summary>
         FormulaMaskSlice[] Slices { get; }
+
+        /// <summary>
+        /// Weight inside the full-frame mask
+        /// </summary>
+        double Value { get; }
     }
 }

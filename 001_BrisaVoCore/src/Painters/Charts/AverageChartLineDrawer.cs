@@ -9,6 +9,8 @@ namespace BrisaVo.Core.Painters.Charts
     using SDK.Extensions;
     using SDK.Models;
     using ZedGraph;
+    using Core.Formula.AveragePressure;
+    using Core.Formula.ChartTime;
     
     /// <summary>
     /// Draws one average-pressure curve per mask, with time in seconds on the X axis.

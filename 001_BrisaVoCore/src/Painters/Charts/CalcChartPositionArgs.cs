@@ -1,5 +1,7 @@
 using System.Diagnostics;
+using BrisaVo.Core.Formula.ChartTime;
 using BrisaVo.Core.SessionPlayers;
+using BrisaVo.Core.Sessions;
 
 namespace BrisaVo.Core.Painters.Charts
 {
@@ -66,5 +68,44 @@ namespace BrisaVo.Core.Painters.Charts
                 this.shift = value;
             }
         }
+
+        /// <summary>
+        /// The older chart painter's name for VisibleDurationSec.
+        /// </summary>
+        public double PeriodSec
+        {
+            get
+            {
+                return this.visibleDurationSec;
+            }
+            set
+            {
+                this.visibleDurationSec = value;
+            }
+        }
+
+        /// <summary>
+        /// The older chart painter's name for CurrentFrameNo.
+        /// </summary>
+        public int CurrentPosition
+        {
+            get
+            {
+                return this.currentFrameNo;
+            }
+            set
+            {
+                this.currentFrameNo = value;
+            }
+        }
+
+        public ISessionData SessionData { get; set; }
+
+        public ChartTimeFormulaArchive ChartTimeFormulaArchive { get; set; }
+
+        /// <summary>
+        /// The position of the previous redraw.
+        /// </summary>
+        public ChartPosition Old { get; set; }
     }
 }

@@ -1,6 +1,7 @@
 using System.Linq;
 using BrisaVo.Core.Formula;
 using BrisaVo.SDK.Models;
+using BrisaVo.Core.Models;
 
 namespace BrisaVo.Core.Painters.Charts
 {

@@ -19,7 +19,7 @@ namespace BrisaVo.Core.Painters.Charts
             ISession session)
         {
             _session = session;
-            _isCalibrationSession = session.Data is App.Sessions.CalibrationSessionData;
+            _isCalibrationSession = session.Data is CalibrationSessionData;
             _pane = pane;
             _formulaPack = session.FormulaPack;
             _settingsPack = settingsPack;

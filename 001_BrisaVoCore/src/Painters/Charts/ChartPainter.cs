@@ -12,6 +12,7 @@ namespace BrisaVo.Core.Painters.Charts
     using Core.Forms.SessionPropertyGrid;
     using Core.Masks;
     using Core.Models;
+    using Core.Models.Preferences;
     using Core.SessionPlayers;
     using Core.State;
     using Core.Visualization;
@@ -23,6 +24,8 @@ namespace BrisaVo.Core.Painters.Charts
     using SDK.Models;
     using SDK.Serialization;
     using ZedGraph;
+    using BrisaVo.Core.Sessions;
+    using Core.Formula.ChartTime;
     
     [SerializationGuid("AE6110DC-DD20-46aa-9F5A-A8C1F2E2A438")]
     [SerializationVersion(1)]

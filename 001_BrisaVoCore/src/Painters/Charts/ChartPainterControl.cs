@@ -30,9 +30,13 @@ namespace BrisaVo.Core.Painters.Charts
         public ZedGraphControl ZedGraphControl;
         public ComboBox cbType;
 
-        public ChartPainterControl()
+        public ChartPainterControl() : this(Di.Get<IDispatcher>())
         {
-            _dispatcher = Di.Get<IDispatcher>();
+        }
+
+        public ChartPainterControl(IDispatcher dispatcher)
+        {
+            _dispatcher = dispatcher;
 
             InitializeComponent();
 
@@ -62,6 +66,16 @@ namespace BrisaVo.Core.Painters.Charts
         public void Init()
         {
             Init(_currentType);
+
+            Show();
+        }
+
+        /// <summary>
+        /// The older chart painter selects the chart type stored in its settings.
+        /// </summary>
+        public void Init(SettingsPack settings)
+        {
+            Init(settings.ChartPrefs.ChartType);
 
             Show();
         }

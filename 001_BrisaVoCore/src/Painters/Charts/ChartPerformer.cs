@@ -9,6 +9,7 @@ using BrisaVo.Core.Configs;
 using BrisaVo.Core.Extensions;
 using BrisaVo.Core.Formula;
 using BrisaVo.Core.Forms.SessionPropertyGrid;
+using BrisaVo.Core.Models.Preferences;
 using BrisaVo.Core.Painters.Charts.QaProfiles;
 using BrisaVo.Core.SessionPlayers;
 using BrisaVo.Core.Sessions;
@@ -18,6 +19,7 @@ using BrisaVo.SDK.Serialization;
 using ZedGraph;
 using BrisaVo.Core.State;
 using BrisaVo.SDK.Tools.Logs;
+using BrisaVo.SDK.Extensions;
 
 namespace BrisaVo.Core.Painters.Charts
 {

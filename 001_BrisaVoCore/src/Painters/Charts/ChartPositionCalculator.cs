@@ -4,6 +4,7 @@ using BrisaVo.Core.Models;
 using BrisaVo.Core.Extensions;
 using BrisaVo.SDK.Calibration;
 using BrisaVo.SDK.Extensions;
+using BrisaVo.Core.Sessions;
 
 namespace BrisaVo.Core.Painters.Charts
 {

@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using BrisaVo.Core.Models;
 
 namespace BrisaVo.Core.Painters.Charts
 {

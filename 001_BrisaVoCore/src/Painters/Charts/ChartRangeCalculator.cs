@@ -2,6 +2,8 @@ using System;
 using BrisaVo.Core.Formula;
 using BrisaVo.Core.Formula.Data;
 using BrisaVo.Core.SessionPlayers;
+using BrisaVo.SDK.Extensions;
+using BrisaVo.Core.Models;
 
 namespace BrisaVo.Core.Painters.Charts
 {

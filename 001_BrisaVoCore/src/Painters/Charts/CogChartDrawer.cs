@@ -5,6 +5,7 @@ using BrisaVo.Core.Visualization;
 using BrisaVo.SDK.Devices;
 using ZedGraph;
 using BrisaVo.Core.SessionPlayers;
+using BrisaVo.Core.Localization;
 
 namespace BrisaVo.Core.Painters.Charts
 {

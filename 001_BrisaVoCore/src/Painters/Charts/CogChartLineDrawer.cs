@@ -11,6 +11,10 @@ using BrisaVo.SDK.Configs;
 using BrisaVo.SDK.Devices;
 using BrisaVo.SDK.Models;
 using ZedGraph;
+using BrisaVo.Core.Formula.ChartTime;
+using BrisaVo.Core.Formula.Cog;
+using BrisaVo.Core.Extensions;
+using PointD = BrisaVo.SDK.Models.PointD;
 
 namespace BrisaVo.Core.Painters.Charts
 {

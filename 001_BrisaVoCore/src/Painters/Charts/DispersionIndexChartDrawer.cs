@@ -1,6 +1,7 @@
 using System.Linq;
 using BrisaVo.Core.Formula;
 using ZedGraph;
+using BrisaVo.Core.Localization;
 
 namespace BrisaVo.Core.Painters.Charts
 {

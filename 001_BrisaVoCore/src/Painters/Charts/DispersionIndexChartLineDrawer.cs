@@ -3,6 +3,8 @@ using System.Linq;
 using BrisaVo.Core.Formula;
 using BrisaVo.Core.Masks;
 using ZedGraph;
+using BrisaVo.Core.Formula.ChartTime;
+using BrisaVo.Core.Formula.DispersionIndex;
 
 namespace BrisaVo.Core.Painters.Charts
 {

@@ -138,10 +138,10 @@ namespace BrisaVo.Core.Painters.Charts
 			// Frame and time ranges are all set to 0..Max, the ceiling of the largest row sum.
 			var charRanges = new ChartRange(aArgs.CurrentFrameNo, Max)
 							{
-								FrameRange       = new App.Models.Range(0, Max),
-								TheorethicalRange = new App.Models.Range(0, Max),
-								TimeRange        = new App.Models.RangeD(0, Max),
-								TheorethicalTimeRange = new App.Models.RangeD(0, Max),
+								FrameRange       = new Models.Range(0, Max),
+								TheorethicalRange = new Models.Range(0, Max),
+								TimeRange        = new Models.RangeD(0, Max),
+								TheorethicalTimeRange = new Models.RangeD(0, Max),
 							};
 			return charRanges;
 

@@ -4,6 +4,7 @@ using BrisaVo.Core.Calibration;
 using BrisaVo.Core.Formula;
 using BrisaVo.Core.Sessions;
 using ZedGraph;
+using BrisaVo.Core.Models;
 
 namespace BrisaVo.Core.Painters.Charts
 {

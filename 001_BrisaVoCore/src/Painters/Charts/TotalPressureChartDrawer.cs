@@ -2,6 +2,7 @@ using System.Linq;
 using BrisaVo.Core.Formula;
 using BrisaVo.SDK.Models;
 using ZedGraph;
+using BrisaVo.Core.Localization;
 
 namespace BrisaVo.Core.Painters.Charts
 {

@@ -6,9 +6,12 @@ using System.Linq;
 using BrisaVo.Core.Formula;
 using BrisaVo.Core.Masks;
 using BrisaVo.Core.Models;
+using BrisaVo.Core.Painters.Charts.QaProfiles;
 using BrisaVo.SDK.Configs;
 using BrisaVo.SDK.Extensions;
 using ZedGraph;
+using BrisaVo.Core.Formula.ChartTime;
+using BrisaVo.Core.Formula.Weight;
 
 namespace BrisaVo.Core.Painters.Charts
 {

@@ -6,6 +6,7 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Text;
 using System.Linq;
 using System.Windows.Forms;
+using BrisaVo.SDK.Extensions;
 
 namespace BrisaVo.Core.Painters.Painter2Ds
 {

@@ -1,4 +1,5 @@
 using BrisaVo.Core.Formula;
+using BrisaVo.SDK;
 using BrisaVo.SDK.Api;
 using BrisaVo.SDK.Models;
 using System;
@@ -99,7 +100,7 @@ namespace BrisaVo.Core.Painters.Painter2Ds
 
             int[] bytes = new int[pars.VizSize.Capacity()];
 
-            FrameRasterizer.rasterizeWoFlipAndRotate(visiblePartOfDataFrame, this.pars, palette, bytes, pars.VizSize, visibleMask);
+            FrameRasterizer2D.rasterizeWoFlipAndRotate(visiblePartOfDataFrame, this.pars, palette, bytes, pars.VizSize, visibleMask);
 
             this.drawForms(visiblePartOfDataFrame, pars, bytes, masks);
             this.cogDrawer?.DrawHistory(bytes, pars, historyId);

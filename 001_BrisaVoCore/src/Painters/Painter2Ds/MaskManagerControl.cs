@@ -8,6 +8,7 @@ using BrisaVo.Core.Masks;
 using BrisaVo.Core.Sessions;
 using BrisaVo.Core.Tools;
 using System.Drawing;
+using BrisaVo.SDK.Extensions;
 using BrisaVo.SDK.Models;
 using BrisaVo.Core.Serialization;
 using BrisaVo.Core.State;
@@ -182,7 +183,7 @@ namespace BrisaVo.Core.Painters.Painter2Ds
             var row = dataGridViewMasks.SelectedRows[0];
             var mask = new DrawnMask((DrawnMask) row.DataBoundItem);
 
-            var form = new DrawnMaskEditForm(mask, NameAlreadyExists, DeleteMask, () => LowerMask(row));
+            var form = new DrawnMaskEditForm(mask, NameAlreadyExists, DeleteMask, () => LowerMask(row, mask));
 
             try
             {
@@ -193,6 +194,20 @@ namespace BrisaVo.Core.Painters.Painter2Ds
             {
                 form.Dispose();
             }
+        }
+
+        /// <summary>
+        /// Writes the edited copy back into the mask of the row and shows it.
+        /// </summary>
+        private void LowerMask(DataGridViewRow row, DrawnMask edited)
+        {
+            var mask = (DrawnMask) row.DataBoundItem;
+            mask.Name = edited.Name;
+            mask.Color = edited.Color;
+            mask.Shaded = edited.Shaded;
+            ColorRowCell(row.Cells["Color"], mask);
+            RebindMasks();
+            dispatcher.Dispatch(Act.MASK_CHANGED);
         }
 
         private void DataGridViewMasksSelectionChanged(object sender, EventArgs e)

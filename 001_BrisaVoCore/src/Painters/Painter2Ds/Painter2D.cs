@@ -65,6 +65,9 @@ namespace BrisaVo.Core.Painters.Painter2Ds
         private readonly Throttler throttler;
         private Point lastPoint;
 
+        // Painter2D is not a Control, so the static keyboard state is read through Control.
+        private static Keys ModifierKeys => Control.ModifierKeys;
+
         public DrawnMask CurrentMask
         {
             get { return currentMask; }
@@ -258,7 +261,7 @@ namespace BrisaVo.Core.Painters.Painter2Ds
             {
                 _maskManager.Hide();
                 _statusStrip.Hide();
-                actDispatcher.Dispatch(new MaskManagerVisibilityAct(false));
+                actDispatcher.Dispatch(new MaskManagerVisibilityAction(false));
             }
             else
             {
@@ -266,7 +269,7 @@ namespace BrisaVo.Core.Painters.Painter2Ds
                 _maskManager.Show();
                 _statusStrip.Show();
                 container.Focus();
-                actDispatcher.Dispatch(new MaskManagerVisibilityAct(true));
+                actDispatcher.Dispatch(new MaskManagerVisibilityAction(true));
             }
 
             FitToScreen();
@@ -840,7 +843,7 @@ namespace BrisaVo.Core.Painters.Painter2Ds
         {
             var ea = new BrisaVo.Core.Forms.SessionPropertyGrid.SessionPropertyGridArgs
             {
-                GetModel = d => d.ActiveModel,
+                GetModel = d => d.SettingsPack.DrawPrefs2D,
                 Player = Player,
             };
             actDispatcher.Dispatch(new ShowSessionPropertyGridCommand(ea));

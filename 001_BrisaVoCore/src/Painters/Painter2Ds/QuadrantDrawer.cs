@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using BrisaVo.Core.Visualization;
 using IDataFrame = BrisaVo.SDK.Models.IDataFrame;
 using BrisaVo.SDK.Models;
+using BrisaVo.Core.FrameStats;
 
 namespace BrisaVo.Core.Painters.Painter2Ds
 {

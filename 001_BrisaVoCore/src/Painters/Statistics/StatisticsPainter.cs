@@ -18,6 +18,8 @@ namespace BrisaVo.Core.Painters.Statistics
     using BrisaVo.SDK.Extensions;
     using BrisaVo.SDK.Models;
     using BrisaVo.SDK.Tools;
+    using BrisaVo.Core.Sessions;
+    using BrisaVo.Core.Extensions;
 
     /// <summary>
     /// Represents statystics

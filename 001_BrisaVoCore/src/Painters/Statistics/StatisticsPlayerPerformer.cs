@@ -11,6 +11,9 @@ using BrisaVo.SDK.Devices;
 using BrisaVo.SDK.Models;
 using BrisaVo.Core.Masks;
 using BrisaVo.SDK.Tools.Logs;
+using BrisaVo.Core.Sessions;
+using BrisaVo.SDK.Extensions;
+using BrisaVo.Core.Extensions;
 
 namespace BrisaVo.Core.Painters.Statistics
 {
@@ -428,6 +431,15 @@ namespace BrisaVo.Core.Painters.Statistics
         private SenselStat CalculateSenselStat(FrameMask mask, bool singlePoint, IDataFrame[] frames)
         {
             SenselStat stat = new SenselStat();
+            // Every selected sensel adds its value from each frame of the window, as in
+            // StatisticsPainter.Analysis.
+            mask.ForAll((selected, point) =>
+            {
+                if (selected)
+                {
+                    stat.Update(frames, point);
+                }
+            });
             SenselStat result = stat;
             return result;
         }

@@ -19,6 +19,8 @@ using BrisaVo.SDK.Serialization;
 using BrisaVo.SDK.Tools;
 using BrisaVo.SDK.Configs;
 using BrisaVo.Core.Visualization;
+using BrisaVo.Core.Sessions;
+using BrisaVo.Core.Extensions;
 
 namespace BrisaVo.Core.Painters.StatusBar
 {
@@ -427,6 +429,17 @@ namespace BrisaVo.Core.Painters.StatusBar
 			// nothing is selected.
 			result.Square = selectedSensels == 0 ? 0 : ((double)result.PressedSensels / selectedSensels);
 			return result;
+		}
+
+		/// <summary>
+		/// Shows the position of the pressed sensel in the X and Y labels, one-based like
+		/// ChangeCurrentSensel.
+		/// </summary>
+		private void Paint(Point point, bool pressedSensel, IDataFrame[] frameArray)
+		{
+			if(!pressedSensel) { return; }
+			_mousePositionLabelX.Text = SELPOINT_X_POSITION + ": " + (point.X + 1);
+			_mousePositionLabelY.Text = SELPOINT_Y_POSITION + ": " + (point.Y + 1);
 		}
 
 		#region IDisposable Members

@@ -78,7 +78,7 @@ namespace BrisaVo.Core.Painters.TrackBars
 
     public string Name
     {
-      get { return Painter.TRACKBAR; }
+      get { return Painter.TRACK_BAR; }
     }
  
     /// <summary>

@@ -1,5 +1,6 @@
 using BrisaVo.Core.Formula.Data;
 using BrisaVo.SDK.Models;
+using BrisaVo.SDK.Extensions;
 using System;
 using System.Drawing;
 

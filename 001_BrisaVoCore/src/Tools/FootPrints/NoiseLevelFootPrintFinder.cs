@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using BrisaVo.Core.Formula.Data;
+using BrisaVo.Core.Models;
 using BrisaVo.SDK.Models;
+using BrisaVo.SDK.Extensions;
 
 namespace BrisaVo.Core.Tools.FootPrints
 {

@@ -5,6 +5,7 @@ using BrisaVo.Core.Acts;
 using BrisaVo.Core.Extensions;
 using BrisaVo.Core.State;
 using BrisaVo.SDK.Devices;
+using BrisaVo.SDK.Extensions;
 
 namespace BrisaVo.Core.Painters.Charts.QaProfiles
 {

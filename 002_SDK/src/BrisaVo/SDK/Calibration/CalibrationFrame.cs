@@ -150,6 +150,10 @@ namespace BrisaVo.SDK.Calibration
 
         public double? Timer { get; set; }
 
+        public bool Active { get; set; } = true;
+
+        public bool IsSpecialPoint => CreepTargetPsi.HasValue;
+
         /// <summary>
         /// The calibration that holds this frame.
         /// </summary>

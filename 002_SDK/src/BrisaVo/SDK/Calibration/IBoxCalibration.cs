@@ -8,6 +8,10 @@ namespace BrisaVo.SDK.Calibration
     /// </summary>
     public interface IBoxCalibration
     {
+        string Name { get; }
+
+        void SaveToCsv(string filename);
+
         void ConvertRawToUs(IDataFrame frame);
 
         void AdjustLine(IDataFrame frame, TransformationMask mask, Mmode mode);

@@ -32,6 +32,11 @@ namespace BrisaVo.SDK.Calibration
 
         ICalibrationFrame[] GetCalFrames();
 
+        /// <summary>
+        /// The µS value that the sensel at (x, y) reads at the given pressure.
+        /// </summary>
+        ushort PsiToUs(int x, int y, double psi, bool isUp);
+
         void removeFrame(int index);
 
         void FixZero(IDataFrame frame);

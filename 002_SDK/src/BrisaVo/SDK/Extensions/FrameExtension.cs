@@ -6,6 +6,14 @@ namespace BrisaVo.SDK.Extensions
 {
     public static class FrameExtension
     {
+        /// <summary>
+        /// A copy of the frame as the frame type it is, e.g. frame.Clone&lt;ICalibrationFrame&gt;().
+        /// </summary>
+        public static T Clone<T>(this IDataFrame frame) where T : IDataFrame
+        {
+            return (T)frame.Clone();
+        }
+
         public static double TimeDiffInSec(this IDataFrame frame, IDataFrame secondFrame)
         {
             double result = DateTimeExtension.DifferenceInSec(frame.TimeStamp, secondFrame.TimeStamp);

@@ -207,6 +207,22 @@ namespace BrisaVo.SDK.Models
             }
         }
 
+        /// <summary>
+        /// Flips every flag in place.
+        /// </summary>
+        public void invert()
+        {
+            Invert(new Rectangle(0, 0, this.width, this.height));
+        }
+
+        /// <summary>
+        /// Takes over the flags of a mask of the same size.
+        /// </summary>
+        public void setEqualTo(FrameMask other)
+        {
+            Copy(other, this);
+        }
+
         public void Clean()
         {
             Array.Clear(this.data, 0, data.Length);
@@ -233,6 +249,23 @@ namespace BrisaVo.SDK.Models
                 this.data[i] = this.data[i] && m1.data[i];
             }
         }
+        /// <summary>
+        /// Changes this mask in place to the union with m1. Sizes must match exactly.
+        /// </summary>
+        public void Or(FrameMask m1)
+        {
+            if ((m1.Width != this.Width) || (m1.Height != this.Height))
+            {
+                throw new MxWrongFrameSizeException(
+                    $"Mask have wrong size! Expected ({this.Width}x{this.Height}), actual ({m1.Width}x{m1.Height})");
+            }
+
+            for (int i = 0; i < this.data.Length; i++)
+            {
+                this.data[i] = this.data[i] || m1.data[i];
+            }
+        }
+
         /// <summary>
         /// A null argument returns the other mask itself, not a copy. Two nulls return null.
         /// </summary>

@@ -3,7 +3,7 @@ namespace BrisaVo.SDK.Tools
     /// <summary>
     /// None has the value zero, so it is the default.
     /// </summary>
-    internal enum LogSeverity
+    public enum LogSeverity
     {
         None,
 

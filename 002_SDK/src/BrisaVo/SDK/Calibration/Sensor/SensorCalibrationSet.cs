@@ -333,6 +333,14 @@ namespace BrisaVo.SDK.Calibration.Sensor {
           return new SensorCalibrationSet(this);
         }
 
+        /// <summary>
+        /// (x, y) is in the set's coordinates; the part that holds the point converts it.
+        /// </summary>
+        public ushort PsiToUs(int x, int y, double psi, bool isUp) {
+            var cal = calibrations.First(c => new Rectangle(c.Location, c.Size).Contains(x, y));
+            return cal.PsiToUs(x - cal.Location.X, y - cal.Location.Y, psi, isUp);
+        }
+
         public FrameMask HealMask {
             get {
                 return healMask;

@@ -5,7 +5,7 @@ namespace BrisaVo.SDK.Tools.Logs
     /// <summary>
     /// A log entry; Exception may be empty for plain messages.
     /// </summary>
-    internal interface ILogRecord
+    public interface ILogRecord
     {
         LogSeverity Severity { get; }
 

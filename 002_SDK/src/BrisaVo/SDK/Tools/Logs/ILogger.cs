@@ -3,7 +3,7 @@ namespace BrisaVo.SDK.Tools.Logs
     /// <summary>
     /// Receives log records.
     /// </summary>
-    internal interface ILogger
+    public interface ILogger
     {
         void Log(ILogRecord logRecord);
     }
