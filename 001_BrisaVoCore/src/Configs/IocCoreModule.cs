@@ -1,6 +1,10 @@
+using BrisaVo.Core.Calibration;
+using BrisaVo.Core.Calibration.Noise;
+using BrisaVo.Core.Files;
 using BrisaVo.Core.SessionPlayers;
 using BrisaVo.Core.Tools;
 using BrisaVo.Core.Formula;
+using BrisaVo.SDK.Tools.Logs;
 
 namespace BrisaVo.Core.Configs
 {
@@ -12,6 +16,12 @@ namespace BrisaVo.Core.Configs
             Ioc.Set<IThinOutTool, ThinOutTool>();
             Ioc.Set<ISessionRecorder, SessionRecorder>();
             Ioc.Set<IFormulaPack, FormulaPack>();
+            Ioc.Set<IErrorDialog, Tools.ErrorDialog>();
+            Ioc.Set<IFileManager, FileManager>();
+            Ioc.Set<ILogger, FileLogger>();
+            Ioc.Set<ISteadyFramesFinder, SteadyFramesFinder>();
+            Ioc.Set<INoiseFixerFactory, NoiseFixerFactory>();
+            Ioc.Set<IImageManager, ImageManager>();
         }
     }
 }

@@ -47,14 +47,13 @@ namespace BrisaVo.Core.Sessions
             var data = CreateData(device, bv);
             var raw = new SessionData(device, bv, null);
             var processor = _factory.Create(device);
-            // Order matters: the frame is processed in place, the same processed instance goes to
-            // the raw data, and a clone goes to the calibrated data so the two never share a frame
-            // object.
+            // Order matters: a clone of the frame goes to the raw data before the frame is
+            // processed in place for the calibrated data, so the two never share a frame object.
             ISessionStore res = new UniversalSessionStore(delegate(IDataFrame frame)
                                                           {
+                                                              raw.AddFrame(frame.Clone());
                                                               processor.Process(frame);
-                                                              raw.AddFrame(frame);
-                                                              data.AddFrame(frame.Clone());
+                                                              data.AddFrame(frame);
                                                           }, data, raw);
             return res;
         }

@@ -28,7 +28,7 @@ namespace BrisaVo.Core.Formula.ChartTime
                 var maxFrameNo = _pack.GetMaxFrameNo();
                 for (int i = _cache.Count; i <= maxFrameNo; i++)
                 {
-                    _cache.Add(_pack.Get(i).SessionTime);
+                    _cache.Add(_pack.Get(i).SessionTime * 1000);
                 }
                 return _cache.GetValues(new FormulaMaskRange(range.From, range.To)).ToList();
             }

@@ -8,7 +8,7 @@ namespace BrisaVo.Core.Formula.Data
     public interface IFormulaFrame
     {
         /// <summary>
-        /// Time in milliseconds
+        /// Time in seconds
         /// </summary>
         double SessionTime { get; set; }
 

@@ -147,12 +147,12 @@ namespace BrisaVo.SDK.Serialization
 
             foreach (Assembly assembly in array)
             {
-                // A duplicate guid across the scanned types makes Add throw; SERIALIZABLE_TYPES is
-                // already assigned by then, so later calls see a partly filled map.
+                // A guid carried by two types (the Core's two chart painter generations) maps to
+                // the first one found.
                 foreach (Type type in assembly.GetTypes())
                 {
                     Guid guid = GetSerializationGuid(type);
-                    if (!Guid.Empty.Equals(guid))
+                    if (!Guid.Empty.Equals(guid) && !SERIALIZABLE_TYPES.ContainsKey(guid))
                         SERIALIZABLE_TYPES.Add(guid, type);
                 }
             }
