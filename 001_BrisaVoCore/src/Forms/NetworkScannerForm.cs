@@ -14,7 +14,7 @@ namespace BrisaVo.Core.Forms
 		private readonly List<DeviceLocation> foundDevices;
 
 		/// <summary>
-		/// Address of the picked device, without the "MEXCP" prefix of a stored port.
+		/// Address of the picked device, without the network prefix of a stored port.
 		/// </summary>
 		public string selectedIP;
 
@@ -32,7 +32,7 @@ namespace BrisaVo.Core.Forms
 			{
 				listBoxDevices.Items.Add(deviceLocation);
 			}
-			string currentIp = ((EldedexSettings)device.Settings).Port?.Replace("MEXCP", string.Empty);
+			string currentIp = ((EldedexSettings)device.Settings).Port?.Replace(ConnectionNames.CONST_NET_IP, string.Empty);
 			int current = foundDevices.FindIndex(d => d.Port == currentIp);
 			listBoxDevices.SelectedIndex = current >= 0 ? current : 0;
 		}

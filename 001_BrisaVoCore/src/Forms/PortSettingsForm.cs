@@ -54,9 +54,9 @@ namespace BrisaVo.Core.Forms
 		private System.ComponentModel.IContainer components = null;
 
 		/// <summary>
-		/// Loads the device's current port into the controls. Serial ports are stored as "PORT"
-		/// plus the number, network ports as "MEXCP" plus the address; the controls show them
-		/// without the prefix.
+		/// Loads the device's current port into the controls. Serial ports are stored as "COM"
+		/// plus the number, network ports as the SDK's network prefix plus the address; the
+		/// controls show them without the prefix.
 		/// </summary>
 		public PortSettingsForm(IEldedexDevice device)
 		{
@@ -91,7 +91,7 @@ namespace BrisaVo.Core.Forms
 			}
 			else
 			{
-				textBoxDeviceNetworkIp.Text = port?.Replace("MEXCP", string.Empty);
+				textBoxDeviceNetworkIp.Text = port?.Replace(ConnectionNames.CONST_NET_IP, string.Empty);
 			}
 			labelCalibration.Text = (device.Settings.Cal != null) ? device.Settings.Cal.Name : "—";
 			txtBoxBatchModeFps.Text = device.Settings.BatchModeFps.ToString();
@@ -177,7 +177,7 @@ namespace BrisaVo.Core.Forms
 				{
 					MessageBox.Show("Cannot find supported serial devices. Enter the port address manually.", string.Empty, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 					numCom.Value = decimal.One;
-					SetPort("PORT1");
+					SetPort("COM1");
 					return;
 				}
 				if (context.foundDevices.Count == 1)
@@ -225,15 +225,15 @@ namespace BrisaVo.Core.Forms
 				{
 				case 0:
 					// Puts back the address the box showed before the scan cleared it.
-					textBoxDeviceNetworkIp.Text = previousPort.Replace("MEXCP", string.Empty);
+					textBoxDeviceNetworkIp.Text = previousPort.Replace(ConnectionNames.CONST_NET_IP, string.Empty);
 					MessageBox.Show("Cannot find supported network devices. Enter the IP address manually.", "Network scanner", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 					break;
 				case 1:
 				{
 					DeviceLocation deviceLocation = context.foundDevices.First();
 					textBoxDeviceNetworkIp.Text = deviceLocation.Port;
-					// The box shows the bare address; the stored port carries the "MEXCP" prefix.
-					SetPort("MEXCP" + deviceLocation.Port);
+					// The box shows the bare address; the stored port carries the network prefix.
+					SetPort(ConnectionNames.CONST_NET_IP + deviceLocation.Port);
 					break;
 				}
 				default:
@@ -243,7 +243,7 @@ namespace BrisaVo.Core.Forms
 					{
 						if (networkScannerForm.ShowDialog() == DialogResult.OK && !string.IsNullOrEmpty(networkScannerForm.selectedIP))
 						{
-							SetPort("MEXCP" + networkScannerForm.selectedIP);
+							SetPort(ConnectionNames.CONST_NET_IP + networkScannerForm.selectedIP);
 						}
 						else
 						{
@@ -251,7 +251,7 @@ namespace BrisaVo.Core.Forms
 						}
 						// Refreshed from the stored port, so it shows either the picked address or
 						// the previous one.
-						textBoxDeviceNetworkIp.Text = GetPort().Replace("MEXCP", string.Empty);
+						textBoxDeviceNetworkIp.Text = GetPort().Replace(ConnectionNames.CONST_NET_IP, string.Empty);
 					}
 					finally
 					{
@@ -303,7 +303,7 @@ namespace BrisaVo.Core.Forms
 						bool comSelected = radioButtonComDevice.Checked;
 						if (comSelected)
 						{
-							SetPort("PORT" + numCom.Value);
+							SetPort("COM" + numCom.Value);
 						}
 					}
 					else
@@ -314,7 +314,7 @@ namespace BrisaVo.Core.Forms
 							bool ipSelected = radioButtonIpAddress.Checked;
 							if (ipSelected)
 							{
-								SetPort("MEXCP" + textBoxDeviceNetworkIp.Text);
+								SetPort(ConnectionNames.CONST_NET_IP + textBoxDeviceNetworkIp.Text);
 							}
 						}
 					}
@@ -330,7 +330,7 @@ namespace BrisaVo.Core.Forms
 		{
 			numCom.Enabled = radioButtonComDevice.Checked;
 			textBoxDeviceNetworkIp.Enabled = radioButtonIpAddress.Checked;
-			SetPort(radioButtonComDevice.Checked ? ("PORT" + numCom.Value) : ("MEXCP" + textBoxDeviceNetworkIp.Text));
+			SetPort(radioButtonComDevice.Checked ? ("COM" + numCom.Value) : (ConnectionNames.CONST_NET_IP + textBoxDeviceNetworkIp.Text));
 		}
 
 		protected override void Dispose(bool disposing)

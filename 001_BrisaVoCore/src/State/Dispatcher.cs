@@ -10,12 +10,13 @@ namespace BrisaVo.Core.State
     /// <summary>
     /// Collects acts for a set time and hands them to the consumer as one batch.
     /// </summary>
-    internal class Dispatcher : IDispatcher
+    internal class Dispatcher : IDispatcher, IActExecutorSubscriber
     {
         private readonly IActConsumer _actConsumer;
         private readonly object _lockObject = new object();
         private readonly IList<IAct> _stackActions = new List<IAct>();
         private Timer _timer;
+        private readonly CommandMiddleware _executors = new CommandMiddleware();
 
         public Dispatcher(IActConsumer actConsumer)
         {
@@ -58,9 +59,12 @@ namespace BrisaVo.Core.State
             }
         }
 
+        /// <summary>
+        /// The executor gets every act after the consumer has taken it.
+        /// </summary>
         public void Subscribe(IActExecutor executor)
         {
-            throw new System.NotImplementedException();
+            _executors.Subscribe(executor);
         }
 
         private void CreateTimerIfNotExist()
@@ -78,7 +82,7 @@ namespace BrisaVo.Core.State
             var list = GetActions();
             // The returned task is not awaited, so the timer thread does not wait for reduction or
             // middleware.
-            _actConsumer.ConsumeAsync(list);
+            _actConsumer.ConsumeAsync(list).ContinueWith(t => _executors.Execute(list));
         }
 
         private IList<IAct> GetActions()

@@ -193,7 +193,9 @@ namespace BrisaVo.Core.Calibration.WeightCorrection
             foreach (var item in ranges)
             {
                 var raw = session.DataRaw.GetFrames(item);
-                newSession.AcceptFrames(raw);
+                // The new store processes the frames it takes in place, so it gets copies and the
+                // original's raw frames stay raw.
+                newSession.AcceptFrames(raw.Select(frame => frame.Clone()));
             }
 
             return newSession;

@@ -225,6 +225,8 @@ namespace BrisaVo.Core.Painters.Charts
         private void OnChartTypeChanged(object sender, EventArgs args)
         {
             chartDrawer = chartDrawerFactory.Create(EldedexConfig.Chart.ChartType);
+            // The new drawer calculates its range before it paints, as in the redraw loop.
+            OnViewRangeChanged(currentFrameNo, 0);
             RedrawChart();
         }
 

@@ -1,0 +1,423 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using BrisaVo.Core;
+using BrisaVo.Core.Acts;
+using BrisaVo.Core.Calibration;
+using BrisaVo.Core.Calibration.Noise;
+using BrisaVo.Core.Calibration.WeightCorrection;
+using BrisaVo.Core.Configs;
+using BrisaVo.Core.Extensions;
+using BrisaVo.Core.Configs.MxdFolders;
+using BrisaVo.Core.Forms;
+using BrisaVo.Core.Forms.DevicePropertyGrid;
+using BrisaVo.Core.Forms.MxdFolders;
+using BrisaVo.Core.Localization;
+using BrisaVo.Core.Models;
+using BrisaVo.Core.Painters.Charts.QaProfiles;
+using BrisaVo.Core.Sessions;
+using BrisaVo.Core.State;
+using BrisaVo.Core.Tools;
+using BrisaVo.SDK.Calibration;
+using BrisaVo.SDK.Calibration.Box;
+using BrisaVo.SDK.Calibration.RawToUsConverters;
+using BrisaVo.SDK.Calibration.Sensor;
+using BrisaVo.SDK.Devices;
+using BrisaVo.SDK.Models;
+using Xunit;
+using Timer = System.Windows.Forms.Timer;
+
+namespace BrisaVo.Tests
+{
+    public class CalibrationToolsTests
+    {
+        public CalibrationToolsTests()
+        {
+            IocCoreModule.Register();
+        }
+
+        // ---- forms ----
+
+        [Fact]
+        public void PortSettingsFormWritesSerialOrNetworkPortAndRateToDevice()
+        {
+            var serial = NewDevice("port");
+            var form = new PortSettingsForm(serial);
+            decimal shown = 0;
+            var result = Drive(form, () =>
+            {
+                var number = Field<NumericUpDown>(form, "numCom");
+                shown = number.Value;
+                number.Value = 7;
+                Field<TextBox>(form, "txtBoxBatchModeFps").Text = "25";
+                Field<Button>(form, "buttonOK").PerformClick();
+            });
+
+            Assert.Equal(DialogResult.OK, result);
+            Assert.Equal(3, shown);
+            Assert.Equal("COM7", ((EldedexSettings)serial.Settings).Port);
+            Assert.Equal(25, serial.Settings.BatchModeFps);
+
+            var network = NewDevice("port");
+            ((EldedexSettings)network.Settings).Port = ConnectionNames.CONST_NET_IP + IPAddress.Any;
+            form = new PortSettingsForm(network);
+            string address = null;
+            Drive(form, () =>
+            {
+                var box = Field<MaskedTextBox>(form, "textBoxDeviceNetworkIp");
+                address = box.Text;
+                box.Text = IPAddress.Loopback.ToString();
+                Field<Button>(form, "buttonOK").PerformClick();
+            });
+
+            Assert.Equal(IPAddress.Any.ToString(), address);
+            Assert.Equal(ConnectionNames.CONST_NET_IP + IPAddress.Loopback, ((EldedexSettings)network.Settings).Port);
+            Assert.True(network.IsNetworkDevice());
+        }
+
+        [Fact]
+        public void ManageCalibrationFormWritesSwitchesAndClearedCalibrationToDevice()
+        {
+            var device = NewDevice("manage");
+            device.Settings.UseSensorCalibration = true;
+            device.Settings.UseCreepCompensation = true;
+            var form = new ManageCalibrationForm(device, false);
+
+            var result = Drive(form, () =>
+            {
+                Click(Field<CheckBox>(form, "_useSensorCalibrationCheckBox"));
+                Click(Field<CheckBox>(form, "_useCreepCompensationCheckBox"));
+                Field<Button>(form, "clearSensorCalButton").PerformClick();
+                Field<Button>(form, "okButton").PerformClick();
+            });
+
+            // As PortSettingsForm takes the result of the dialog.
+            Assert.Equal(DialogResult.OK, result);
+            device.Settings.Cal = form.SensorCal;
+            Assert.False(device.Settings.UseSensorCalibration);
+            Assert.False(device.Settings.UseCreepCompensation);
+            Assert.Null(device.Settings.Cal);
+        }
+
+        [Fact]
+        public void MxdFolderSettingsPresenterWritesChosenFolderToSettings()
+        {
+            string custom = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "mxd_custom")).FullName;
+            var repository = new MxdFolderSettingsRepository();
+            var dispatcher = new HostDispatcher(null);
+            var presenter = new MxdFolderSettingsPresenter(dispatcher, repository) { Form = new MxdFolderSettingsForm() };
+            var form = presenter.Form;
+
+            Drive(form, () =>
+            {
+                Field<TextBox>(form, "tbCustomFolder").Text = custom;
+                Field<RadioButton>(form, "rbCustomFolder").Checked = true;
+                form.bOK.PerformClick();
+            }, () => presenter.Start(null));
+
+            var settings = repository.Get();
+            Assert.Equal(custom, settings.CustomFolder);
+            Assert.Equal(custom, settings.SelectedFolder);
+            Assert.Contains(dispatcher.Acts, act => act.Code == Command.MXD_LIST_CHANGED);
+        }
+
+        [Fact]
+        public void ChartQaProfilePresenterSavesProfileToDevice()
+        {
+            var device = NewDevice("qa");
+            File.Delete(device.FileName);
+            var dispatcher = new HostDispatcher(device);
+            var presenter = new ChartQaProfilePresenter(dispatcher) { Form = new ChartQaProfileForm() };
+            var form = presenter.Form;
+
+            Drive(form, () =>
+            {
+                Field<TextBox>(form, "textBoxName").Text = "Daily";
+                Field<TextBox>(form, "textBoxScale").Text = "150";
+                Field<TextBox>(form, "textBoxDeviation").Text = "5";
+                Field<CheckBox>(form, "checkBoxIsEnable").Checked = true;
+                Field<Button>(form, "buttonApply").PerformClick();
+            }, () => presenter.Start(new ChartQaProfileArgs { Device = device }));
+
+            var profile = device.SettingsPack.ChartPrefs.QaProfile;
+            Assert.True(File.Exists(device.FileName));
+            Assert.Equal("Daily", profile.Name);
+            Assert.Equal(150, profile.WeightInLb);
+            Assert.Equal(0.05, profile.Deviation, 6);
+            Assert.True(profile.IsEnable);
+        }
+
+        [Fact]
+        public void DevicePropertyGridWritesEditedGroupsToDeviceAndSavesIt()
+        {
+            var device = NewDevice("grid");
+            var presenter = new DevicePropertyGridPresenter { Form = new DevicePropertyGridForm() };
+            var form = presenter.Form;
+
+            Drive(form, () =>
+            {
+                var grid = Field<PropertyGrid>(form, "propertyGrid");
+                // The device settings are the first group, picked when the form opens.
+                SetProperty(grid.SelectedObject, "Gain", 7);
+                Field<ListBox>(form, "itemsListBox").SelectedItem = "Histogram Settings";
+                SetProperty(grid.SelectedObject, "BarsQt", 33);
+                Field<Button>(form, "okButton").PerformClick();
+            }, () => presenter.Start(new DevicePropertyGridArgs { Device = device }));
+
+            Assert.Equal(7, ((EldedexSettings)device.Settings).Gain);
+            Assert.Equal(33, device.SettingsPack.HistogramPrefs.BarsQt);
+            var saved = (IEldedexDevice)Load(device);
+            Assert.Equal(7, ((EldedexSettings)saved.Settings).Gain);
+        }
+
+        [Fact]
+        public void ErrorDialogShowsTranslatedMessageOfException()
+        {
+            var dialog = Di.Get<IErrorDialog>();
+            string shown = null, caption = null;
+
+            var timer = new Timer { Interval = 300 };
+            timer.Tick += (s, e) =>
+            {
+                var box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name.Contains("MessageBox"));
+                if (box == null)
+                    return;
+                timer.Stop();
+                caption = box.Text;
+                shown = box.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(box)).FirstOrDefault(t => t != null && t != caption);
+                box.Close();
+            };
+            timer.Start();
+            dialog.Error(new AggregateException(new SocketException()), "ignored");
+
+            Assert.Equal(Lang.Error.Error, caption);
+            Assert.Equal(BrisaVo.Core.Localization.Message.IssueWithDeviceConnection, shown);
+        }
+
+        // ---- calibration ----
+
+        [Fact]
+        public void SlopeAnalyzerAdjustsZeroToEmptyPlateRecordingAsQuickFixCallsIt()
+        {
+            var size = new Size(2, 1);
+            var mask = new CalibrationFrame(size, new ushort[] { 1, 1 }, 1, CalibrationFrameType.Mask, 0, new GainDelay { Gain = 1, Delay = 1 });
+            var set = new SensorCalibrationSet(new SensorCalibration(Curve(size, 0, 100, 200, 300, 400, 500).Concat(new[] { mask })) { Name = "cal" });
+            // Empty plate: the left sensel reads 150 (above the curve's zero), the right one 50.
+            var recording = Enumerable.Range(0, 4).Select(i => (IDataFrame)new Frame(size, new ushort[] { 150, 50 }, DateTime.Now, new GainDelay { Gain = 1, Delay = 1 })).ToArray();
+            var calFrame = new CalibrationFrame(recording, CalibrationFrameType.Empty, 0.0, new GainDelay { Gain = 1, Delay = 1 }) { TimeStamp = DateTime.Now };
+
+            var adjusted = new SensorCalibration(
+                new SlopeAnalyzer(set.Calibrations[0].GetCalFrames(), calFrame).AdjustZero(set.ActiveMask)
+                    .AdjustedFrames.Select(x => x.Frame).ToArray());
+
+            var frames = adjusted.GetCalFrames().Where(f => f.Type == CalibrationFrameType.Up).OrderBy(f => f.Psi).ToList();
+            // Left: the zero becomes 150 + 30 % of the first rise, 180, and the 10 psi point lies
+            // on the line from there to 20 psi. Right: the zero extrapolated from 10..30 psi, 100.
+            Assert.Equal(new ushort[] { 180, 100 }, frames[0].GetArray());
+            Assert.Equal(new ushort[] { 240, 200 }, frames[1].GetArray());
+            Assert.Equal(new ushort[] { 300, 300 }, frames[2].GetArray());
+            Assert.NotNull(adjusted.ActiveMask);
+            Assert.Equal(new ushort[] { 100, 100 }, set.Calibrations[0].GetCalFrames().First(f => f.Psi == 0).GetArray());
+        }
+
+        [Fact]
+        public void NoiseFixersReplaceZeroFrameOfCalibration()
+        {
+            var size = new Size(2, 1);
+            var factory = Di.Get<INoiseFixerFactory>();
+            ICalibrationComponent Component()
+            {
+                var component = CalibrationComponentFactory.Create(Curve(size, 0, 100, 200, 300, 400, 500));
+                component.AddZero(new Frame(size, new ushort[] { 150, 60 }, DateTime.Now, new GainDelay { Gain = 1, Delay = 1 }));
+                return component;
+            }
+            ushort[] Zero(ICalibrationComponent c) => c.GetFrames().Single(f => f.Psi == 0).GetArray();
+
+            // Replace: the measured noise is the new zero. Take max: the larger of old zero and
+            // noise. Interpolated: the larger of the extrapolated zero (100) and the noise lifted
+            // by 30 % of the first rise; with the equalizer the zero moves halfway to that.
+            Assert.Equal(new ushort[] { 150, 60 }, Zero(factory.ZeroFrameReplacer().Fix(Component())));
+            Assert.Equal(new ushort[] { 150, 100 }, Zero(factory.TakeMax().Fix(Component(), null)));
+            Assert.Equal(new ushort[] { 180, 100 }, Zero(factory.Interpolated(false).Fix(Component())));
+            Assert.Equal(new ushort[] { 140, 100 }, Zero(factory.Interpolated(true).Fix(Component())));
+
+            // The fixers work on copies: the calibration handed in keeps its zero and noise frame.
+            var given = Component();
+            var fixedComponent = factory.ZeroFrameReplacer().Fix(given);
+            Assert.Equal(new ushort[] { 100, 100 }, given.GetFrames().First(f => f.Psi == 0 && f.Type == CalibrationFrameType.Up).GetArray());
+            Assert.Equal(6, given.GetFrames().Count);
+            Assert.Equal(5, fixedComponent.GetFrames().Count);
+        }
+
+        [Fact]
+        public void WeightCorrectionLiftsCalibrationUntilSteadySessionReadsWeight()
+        {
+            const double weight = 80;
+            var device = WeighingDevice();
+            var session = new SessionFactory(new SessionStoreFactory(new BrisaVo.Core.Sessions.FrameProcessorFactory()), new SessionMaskCopier())
+                .Create(device, device.GetDeviceInfo(), "Weight", null);
+            var start = DateTime.Now;
+            session.AcceptFrames(Enumerable.Range(0, 120).Select(i =>
+                (IDataFrame)new Frame(WeighingSize, Enumerable.Repeat((ushort)70, 16).ToArray(), start.AddMilliseconds(50 * i), new GainDelay { Gain = 1, Delay = 1 })));
+            double before = MeanWeight(session);
+
+            var corrector = new CalibrationWeightCorrector(new SteadyFramesFinder(), new SessionFactory(new SessionStoreFactory(new BrisaVo.Core.Sessions.FrameProcessorFactory()), new SessionMaskCopier()),
+                new SessionStoreRebuilder(new BrisaVo.Core.Sessions.FrameProcessorFactory()), new CalibrationSignalLifterThroughPsiNominal());
+            corrector.Correct(session, weight, StructuredLoggerStub.Create());
+
+            new SessionStoreRebuilder(new BrisaVo.Core.Sessions.FrameProcessorFactory()).Rebuild(device, session);
+            double after = MeanWeight(session);
+            // The corrector counts 80 % of the reading and stops within 5 of the weight.
+            Assert.True(before * 0.8 < weight - 5, $"reads {before} before");
+            Assert.InRange(after * 0.8, weight - 5, weight);
+        }
+
+        // ---- helpers ----
+
+        private static readonly Size WeighingSize = new Size(4, 4);
+
+        private static IEldedexDevice WeighingDevice()
+        {
+            // Box: raw r reads 2r; sensor: 100 is zero, 40 per psi.
+            var measure = new RawToUsMeasure
+            {
+                GainInd = new SortedList<int, int> { { 1, 0 } },
+                DelayInd = new SortedList<int, int> { { 1, 0 } },
+                CalPoints = new ushort[1, 1][,] { { new ushort[,] { { 0, 0 }, { 1000, 2000 } } } },
+                FrameScale = 10,
+                Ohms = new List<int>()
+            };
+            var settings = new EldedexSettings
+            {
+                Port = "COM3", DeviceSize = WeighingSize, UseCreepCompensation = false, UseCompression = false,
+                BoxCal = new BoxCalibration(measure, new LineAdjustmentMeasureSetInOhm()),
+                Cal = new SensorCalibration(Curve(WeighingSize, 0, 100, 500, 900, 1300, 1700))
+            };
+            return new EldedexDevice(settings);
+        }
+
+        private static double MeanWeight(ISession session)
+        {
+            session.FormulaPack.ReCalc();
+            return session.FormulaPack.Get(new Range(0, session.FormulaPack.GetMaxFrameNo())).Average(f => f.Value);
+        }
+
+        /// <summary>
+        /// Up frames at 0, 10, 20... psi, every sensel holding the given value.
+        /// </summary>
+        private static IEnumerable<ICalibrationFrame> Curve(Size size, params ushort[] values)
+        {
+            return values.Skip(1).Select((v, i) => (ICalibrationFrame)new CalibrationFrame(size, Enumerable.Repeat(v, size.Width * size.Height).ToArray(), 10,
+                CalibrationFrameType.Up, 10 * i, new GainDelay { Gain = 1, Delay = 1 })).ToList();
+        }
+
+        private static EldedexDevice NewDevice(string name)
+        {
+            var settings = new EldedexSettings { Port = "COM3", DeviceSize = new Size(4, 4), BatchModeFps = 50 };
+            settings.Cal = new SensorCalibration(Curve(new Size(4, 4), 0, 100, 200, 300, 400, 500)) { Name = "cal" };
+            return new EldedexDevice(settings) { FileName = Path.Combine(Path.GetTempPath(), "forms_" + name + ".mxd") };
+        }
+
+        private static IDevice Load(IDevice device)
+        {
+            return new MxdFileLoader().Load<IEldedexDevice>(device.FileName);
+        }
+
+        /// <summary>
+        /// Shows the form modally (or through start, as its presenter does), runs what the user
+        /// does once it is up, and gives the dialog result.
+        /// </summary>
+        private static DialogResult Drive(Form form, Action user, Action start = null)
+        {
+            Exception error = null;
+            var timer = new Timer { Interval = 300 };
+            int ticks = 0;
+            timer.Tick += (s, e) =>
+            {
+                if (ticks++ == 0)
+                {
+                    try { user(); }
+                    catch (Exception ex) { error = ex; form.Close(); }
+                }
+                else if (ticks > 30 && !form.IsDisposed)
+                {
+                    error = error ?? new TimeoutException("form stayed open");
+                    form.Close();
+                }
+            };
+            form.Shown += (s, e) => timer.Start();
+            DialogResult result;
+            try
+            {
+                if (start != null)
+                    start();
+                else
+                    form.ShowDialog();
+                result = form.DialogResult;
+            }
+            finally
+            {
+                timer.Stop();
+            }
+            if (error != null)
+                throw new Exception("form failed", error);
+            return result;
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(owner);
+        }
+
+        private static void SetProperty(object owner, string name, object value)
+        {
+            owner.GetType().GetProperty(name).SetValue(owner, value);
+        }
+
+        /// <summary>
+        /// A user's click on a check box: it toggles and raises Click.
+        /// </summary>
+        private static void Click(CheckBox box)
+        {
+            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { EventArgs.Empty });
+        }
+
+        /// <summary>
+        /// The host's dispatcher: it runs the save the painters ask of the current device and
+        /// keeps the acts it was given.
+        /// </summary>
+        private class HostDispatcher : IDispatcher
+        {
+            private readonly IEldedexDevice _currentDevice;
+
+            public HostDispatcher(IEldedexDevice currentDevice)
+            {
+                _currentDevice = currentDevice;
+            }
+
+            public List<IAct> Acts { get; } = new List<IAct>();
+
+            public void Dispatch(string code) => Dispatch(new Act(code));
+
+            public void Dispatch(IAct action)
+            {
+                Acts.Add(action);
+                (action as SaveSettingsToCurrentDeviceCommand)?.Save(_currentDevice);
+            }
+
+            public Task DispatchAsync(string code) { Dispatch(code); return Task.FromResult(0); }
+
+            public Task DispatchAsync(IAct action) { Dispatch(action); return Task.FromResult(0); }
+
+            public void Subscribe(IActExecutor executor) { }
+        }
+    }
+}
