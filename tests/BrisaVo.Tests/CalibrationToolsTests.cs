@@ -132,7 +132,6 @@ namespace BrisaVo.Tests
         public void ChartQaProfilePresenterSavesProfileToDevice()
         {
             var device = NewDevice("qa");
-            File.Delete(device.FileName);
             var dispatcher = new HostDispatcher(device);
             var presenter = new ChartQaProfilePresenter(dispatcher) { Form = new ChartQaProfileForm() };
             var form = presenter.Form;
@@ -262,18 +261,20 @@ namespace BrisaVo.Tests
         {
             const double weight = 80;
             var device = WeighingDevice();
-            var session = new SessionFactory(new SessionStoreFactory(new BrisaVo.Core.Sessions.FrameProcessorFactory()), new SessionMaskCopier())
-                .Create(device, device.GetDeviceInfo(), "Weight", null);
+            var processors = new BrisaVo.Core.Sessions.FrameProcessorFactory();
+            var sessions = new SessionFactory(new SessionStoreFactory(processors), new SessionMaskCopier());
+            var session = sessions.Create(device, device.GetDeviceInfo(), "Weight", null);
             var start = DateTime.Now;
             session.AcceptFrames(Enumerable.Range(0, 120).Select(i =>
                 (IDataFrame)new Frame(WeighingSize, Enumerable.Repeat((ushort)70, 16).ToArray(), start.AddMilliseconds(50 * i), new GainDelay { Gain = 1, Delay = 1 })));
             double before = MeanWeight(session);
 
-            var corrector = new CalibrationWeightCorrector(new SteadyFramesFinder(), new SessionFactory(new SessionStoreFactory(new BrisaVo.Core.Sessions.FrameProcessorFactory()), new SessionMaskCopier()),
-                new SessionStoreRebuilder(new BrisaVo.Core.Sessions.FrameProcessorFactory()), new CalibrationSignalLifterThroughPsiNominal());
-            corrector.Correct(session, weight, StructuredLoggerStub.Create());
+            var rebuilder = new SessionStoreRebuilder(processors);
+            new CalibrationWeightCorrector(new SteadyFramesFinder(), sessions, rebuilder, new CalibrationSignalLifterThroughPsiNominal())
+                .Correct(session, weight, StructuredLoggerStub.Create());
 
-            new SessionStoreRebuilder(new BrisaVo.Core.Sessions.FrameProcessorFactory()).Rebuild(device, session);
+            // The session read again with the device's corrected calibration.
+            rebuilder.Rebuild(device, session);
             double after = MeanWeight(session);
             // The corrector counts 80 % of the reading and stops within 5 of the weight.
             Assert.True(before * 0.8 < weight - 5, $"reads {before} before");
@@ -323,7 +324,9 @@ namespace BrisaVo.Tests
         {
             var settings = new EldedexSettings { Port = "COM3", DeviceSize = new Size(4, 4), BatchModeFps = 50 };
             settings.Cal = new SensorCalibration(Curve(new Size(4, 4), 0, 100, 200, 300, 400, 500)) { Name = "cal" };
-            return new EldedexDevice(settings) { FileName = Path.Combine(Path.GetTempPath(), "forms_" + name + ".mxd") };
+            var device = new EldedexDevice(settings) { FileName = Path.Combine(Path.GetTempPath(), "forms_" + name + ".mxd") };
+            File.Delete(device.FileName);
+            return device;
         }
 
         private static IDevice Load(IDevice device)

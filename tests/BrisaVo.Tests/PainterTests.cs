@@ -48,7 +48,7 @@ namespace BrisaVo.Tests
         private readonly Form form;
         private readonly FormStore<HostState> store;
         private readonly RecordingLogger logger = new RecordingLogger();
-        private readonly HostDispatcher dispatcher;
+        private readonly IDispatcher dispatcher;
         private readonly SessionPlayer player;
         private readonly Session session;
 
@@ -57,7 +57,7 @@ namespace BrisaVo.Tests
             IocCoreModule.Register();
             Ioc.Container.RegisterInstance<ILogger>(logger);
             store = new FormStore<HostState>(new HostReducer());
-            dispatcher = new HostDispatcher(store);
+            dispatcher = store.Dispatcher;
             Ioc.Container.RegisterInstance<IDispatcher>(dispatcher);
             Ioc.Container.RegisterInstance<ICommandSubscriber>(store);
 
@@ -382,28 +382,6 @@ namespace BrisaVo.Tests
                     throw new InvalidOperationException("reducer fault");
                 return new HostState { StateId = state.StateId + 1, Codes = state.Codes.Concat(new[] { act.Code }).ToList() };
             }
-        }
-
-        /// <summary>
-        /// The host's dispatcher: acts go to the store, executors the player hands on run in the
-        /// store's command middleware.
-        /// </summary>
-        private sealed class HostDispatcher : IDispatcher, IActExecutorSubscriber
-        {
-            private readonly IDispatcher storeDispatcher;
-            private readonly CommandMiddleware commands = new CommandMiddleware();
-
-            public HostDispatcher(FormStore<HostState> store)
-            {
-                storeDispatcher = store.Dispatcher;
-                store.Subscribe(commands);
-            }
-
-            public void Dispatch(string actionString) => storeDispatcher.Dispatch(actionString);
-            public void Dispatch(IAct act) => storeDispatcher.Dispatch(act);
-            public Task DispatchAsync(string actionString) => storeDispatcher.DispatchAsync(actionString);
-            public Task DispatchAsync(IAct act) => storeDispatcher.DispatchAsync(act);
-            public void Subscribe(IActExecutor executor) => commands.Subscribe(executor);
         }
 
         private sealed class RecordingLogger : ILogger

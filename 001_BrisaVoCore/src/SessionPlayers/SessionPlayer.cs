@@ -9,6 +9,7 @@ using BrisaVo.Core.Painters;
 using BrisaVo.Core.Sessions;
 using BrisaVo.Core.State;
 using BrisaVo.SDK.Devices;
+using BrisaVo.SDK.Exceptions;
 
 namespace BrisaVo.Core.SessionPlayers
 {

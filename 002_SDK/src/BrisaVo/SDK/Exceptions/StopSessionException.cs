@@ -5,9 +5,9 @@ namespace BrisaVo.SDK.Exceptions
     /// <summary>
     /// Uses a fixed message and code E1000; callers tell it apart by its type.
     /// </summary>
-    public class StopException : EldedexException
+    public class StopSessionException : EldedexException
     {
-        public StopException() : base("Stop Exception")
+        public StopSessionException() : base("Stop Exception")
         {}
     }
 }
