@@ -125,7 +125,11 @@ namespace BrisaVo.Tests
                 var player = Player(painter);
                 var recording = player.PrepareToRecord(Device(port), "Stopped").StartRecording();
                 Assert.Equal(PlayerStatus.Record, player.Status);
-                System.Threading.Thread.Sleep(300);
+                var until = DateTime.Now.AddSeconds(20);
+                while (player.GetSession().FramesCount == 0 && DateTime.Now < until)
+                {
+                    System.Threading.Thread.Sleep(50);
+                }
                 player.Stop();
                 Assert.True(recording.Wait(TimeSpan.FromSeconds(20)), "Stop did not end the recording");
                 Assert.True(player.GetSession().FramesCount > 0);
