@@ -123,10 +123,11 @@ namespace BrisaVo.Tests
             {
                 var painter = new RecordingPainter();
                 var player = Player(painter);
-                var recording = player.PrepareToRecord(Device(port), "Stopped").StartRecording();
+                var starter = player.PrepareToRecord(Device(port), "Stopped");
+                var recording = starter.StartRecording();
                 Assert.Equal(PlayerStatus.Record, player.Status);
                 var until = DateTime.Now.AddSeconds(20);
-                while (player.GetSession().FramesCount == 0 && DateTime.Now < until)
+                while (starter.Session.FramesCount == 0 && DateTime.Now < until)
                 {
                     System.Threading.Thread.Sleep(50);
                 }
