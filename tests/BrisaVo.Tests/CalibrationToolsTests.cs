@@ -107,6 +107,33 @@ namespace BrisaVo.Tests
         }
 
         [Fact]
+        public void PickerFormsStartAtTheDevicesPortAndReturnTheChoice()
+        {
+            // As PortSettingsForm opens them when a scan finds several devices.
+            var network = NewDevice("picker");
+            ((EldedexSettings)network.Settings).Port = ConnectionNames.CONST_NET_IP + IPAddress.Loopback;
+            var found = new List<DeviceLocation> { new DeviceLocation(IPAddress.Any.ToString()), new DeviceLocation(IPAddress.Loopback.ToString()) };
+            var scanner = new NetworkScannerForm(network, found);
+            Assert.Equal(DialogResult.OK, Drive(scanner, () => Field<Button>(scanner, "buttonOK").PerformClick()));
+            Assert.Equal(IPAddress.Loopback.ToString(), scanner.selectedIP);
+
+            var serial = new EldedexSettings { Port = "COM5" };
+            var checker = new SerialPortChecker(serial, new List<DeviceLocation> { new DeviceLocation("COM3"), new DeviceLocation("COM5") });
+            Assert.Equal(DialogResult.OK, Drive(checker, () => Field<Button>(checker, "buttonOK").PerformClick()));
+            Assert.Equal("COM5", checker.SelectedPort.Port);
+
+            // A calibration 2 columns narrower and 1 row taller than the frame.
+            var position = new AddCalibrationForm(new Point(2, -1));
+            Drive(position, () =>
+            {
+                Field<NumericUpDown>(position, "xNumericUpDown").Value = 2;
+                Field<NumericUpDown>(position, "yNumericUpDown").Value = -1;
+                Field<Button>(position, "okButton").PerformClick();
+            });
+            Assert.Equal(new Point(2, -1), position.Position);
+        }
+
+        [Fact]
         public void MxdFolderSettingsPresenterWritesChosenFolderToSettings()
         {
             string custom = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "mxd_custom")).FullName;
