@@ -22,6 +22,7 @@ using BrisaVo.Core.Forms.MxdFolders;
 using BrisaVo.Core.Localization;
 using BrisaVo.Core.Models;
 using BrisaVo.Core.Painters.Charts.QaProfiles;
+using BrisaVo.Core.SessionPlayers;
 using BrisaVo.Core.Sessions;
 using BrisaVo.Core.State;
 using BrisaVo.Core.Tools;
@@ -287,7 +288,7 @@ namespace BrisaVo.Tests
         public void WeightCorrectionLiftsCalibrationUntilSteadySessionReadsWeight()
         {
             const double weight = 80;
-            var device = WeighingDevice();
+            var device = WeighingDevice(WeighingSize);
             var processors = new BrisaVo.Core.Sessions.FrameProcessorFactory();
             var sessions = new SessionFactory(new SessionStoreFactory(processors), new SessionMaskCopier());
             var session = sessions.Create(device, device.GetDeviceInfo(), "Weight", null);
@@ -308,11 +309,64 @@ namespace BrisaVo.Tests
             Assert.InRange(after * 0.8, weight - 5, weight);
         }
 
+        [Fact]
+        public void AutoFeetFixerLiftsTheZeroWhereStandInFramesShowNoiseBesideTheFeet()
+        {
+            // Columns 1 and 2 carry the feet (raw 300, 12.5 psi); columns 5 to 7 only noise (raw
+            // 60: 120 µS, above the calibration's zero of 100 µS).
+            var size = new Size(8, 2);
+            var values = Enumerable.Range(0, 16).Select(i => (ushort)(i % 8 == 1 || i % 8 == 2 ? 300 : i % 8 >= 5 ? 60 : 0)).ToArray();
+            using (StandInPlate.Start(size, 1, 1, values, out string port))
+            {
+                var session = RecordFromStandIn(WeighingDevice(size, port), 110);
+
+                var fixedZero = Di.Get<INoiseFixerFactory>().AutoFeetDetection().Fix(session, "", StructuredLoggerStub.Create())
+                    .GetFrames().Single(f => f.Psi == 0 && f.Type == CalibrationFrameType.Up).GetArray();
+
+                // The feet, widened by a column each side, stay out; the noise lifts the zero.
+                Assert.Equal(new ushort[] { 100, 100, 100, 100, 100, 120, 120, 120 }, fixedZero.Take(8));
+            }
+        }
+
+        [Fact]
+        public void QuickFixWritesTheZeroOfAStandInRecordingIntoADriverThatLoads()
+        {
+            var size = new Size(4, 2);
+            using (StandInPlate.Start(size, 1, 1, Enumerable.Repeat((ushort)75, 8).ToArray(), out string port))
+            {
+                var original = WeighingDevice(size, port);
+                original.Settings.Cal = new SensorCalibrationSet(original.Settings.Cal);
+                original.FileName = Path.Combine(Path.GetTempPath(), "quickfix.mxd");
+                File.Delete(Path.Combine(Path.GetTempPath(), "quickfix_original.mxd"));
+                original.Save();
+                var device = new MxdFileLoader().Load<IEldedexDevice>(original.FileName);
+                // As QuickFix records: box calibration only.
+                device.Settings.UseBoxCalibration = true;
+                device.Settings.UseSensorCalibration = false;
+                var session = RecordFromStandIn(device, 20);
+
+                var quickFix = Activator.CreateInstance(Type.GetType("EvnoVan.QuickFix, EvnoVan"));
+                string output = Path.Combine(Path.GetTempPath(), "quickfix_fixed.mxd");
+                foreach (var field in new[] { ("_fileName", (object)original.FileName), ("_outputFileName", output), ("_originalFps", 50) })
+                    quickFix.GetType().GetField(field.Item1, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(quickFix, field.Item2);
+                Assert.True((bool)quickFix.GetType().GetMethod("fix", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(quickFix, new object[] { session }));
+
+                var loaded = new MxdFileLoader().Load<IEldedexDevice>(output);
+                var cal = Assert.IsType<SensorCalibrationSet>(loaded.Settings.Cal);
+                Assert.Equal(session.Device.Settings.Cal.GetCalFrames().Select(f => f.GetArray()), cal.GetCalFrames().Select(f => f.GetArray()));
+                // Raw 75 reads 150 µS: the zero becomes 150 + 30 % of the first rise of 400, a
+                // little less as the first frame, built across the stream's start, lowers the mean.
+                Assert.All(cal.GetCalFrames().First(f => f.Psi == 0).GetArray(), v => Assert.InRange(v, 260, 270));
+                Assert.True(loaded.Settings.UseSensorCalibration);
+                Assert.True(File.Exists(Path.Combine(Path.GetTempPath(), "quickfix_original.mxd")));
+            }
+        }
+
         // ---- helpers ----
 
         private static readonly Size WeighingSize = new Size(4, 4);
 
-        private static IEldedexDevice WeighingDevice()
+        private static IEldedexDevice WeighingDevice(Size size, string port = "COM3")
         {
             // Box: raw r reads 2r; sensor: 100 is zero, 40 per psi.
             var measure = new RawToUsMeasure
@@ -325,11 +379,30 @@ namespace BrisaVo.Tests
             };
             var settings = new EldedexSettings
             {
-                Port = "COM3", DeviceSize = WeighingSize, UseCreepCompensation = false, UseCompression = false,
+                Port = port, DeviceSize = size, UseCreepCompensation = false, UseCompression = false, ReadingMode = EldedexReadingMode.Batch,
                 BoxCal = new BoxCalibration(measure, new LineAdjustmentMeasureSetInOhm()),
-                Cal = new SensorCalibration(Curve(WeighingSize, 0, 100, 500, 900, 1300, 1700))
+                Cal = new SensorCalibration(Curve(size, 0, 100, 500, 900, 1300, 1700))
             };
             return new EldedexDevice(settings);
+        }
+
+        /// <summary>
+        /// Records from the plate stand-in through the Core's session player until the session
+        /// holds the given number of frames.
+        /// </summary>
+        private static ISession RecordFromStandIn(IEldedexDevice device, int frames)
+        {
+            var player = new SessionPlayer(action => action(), new DummyDispatcher());
+            var recording = player.PrepareToRecord(device, "StandIn");
+            var recorded = recording.StartRecording();
+            var until = DateTime.Now.AddSeconds(30);
+            while (recording.Session.FramesCount < frames && DateTime.Now < until)
+            {
+                System.Threading.Thread.Sleep(50);
+            }
+            player.Stop();
+            Assert.True(recorded.Wait(TimeSpan.FromSeconds(20)), "recording did not end");
+            return recording.Session;
         }
 
         private static double MeanWeight(ISession session)

@@ -198,6 +198,27 @@ namespace BrisaVo.Tests
         }
 
         [Fact]
+        public void StopDuringTheWaitBetweenFramesDrawsNoMoreFrames()
+        {
+            var session = Player(new RecordingPainter()).PrepareToRecord(Device("udp://127.0.0.1"), "Stopped").Session;
+            var start = DateTime.Now;
+            session.AcceptFrames(Enumerable.Range(0, 3).Select(i => (IDataFrame)new Frame(Size, new ushort[12], start.AddSeconds(i), new GainDelay { Gain = 2, Delay = 3 })).ToList());
+            var painter = new RecordingPainter();
+            var replayer = Player(painter);
+
+            var replay = replayer.Replay(session);
+            var until = DateTime.Now.AddSeconds(20);
+            while (painter.Drawn.Count == 0 && DateTime.Now < until)
+            {
+                System.Threading.Thread.Sleep(10);
+            }
+            replayer.Stop();
+
+            Assert.True(replay.Wait(TimeSpan.FromSeconds(20)));
+            Assert.Equal(new[] { 0 }, painter.Drawn);
+        }
+
+        [Fact]
         public void FrameOfAnotherSizeIsRejectedBySession()
         {
             var session = Player(new RecordingPainter()).PrepareToRecord(Device("udp://127.0.0.1"), "Sized").Session;

@@ -3,6 +3,7 @@ using BrisaVo.Core.Calibration.Noise;
 using BrisaVo.Core.Files;
 using BrisaVo.Core.SessionPlayers;
 using BrisaVo.Core.Tools;
+using BrisaVo.Core.Tools.FootPrints;
 using BrisaVo.Core.Formula;
 using BrisaVo.SDK.Tools.Logs;
 
@@ -22,6 +23,7 @@ namespace BrisaVo.Core.Configs
             Ioc.Set<ISteadyFramesFinder, SteadyFramesFinder>();
             Ioc.Set<INoiseFixerFactory, NoiseFixerFactory>();
             Ioc.Set<IImageManager, ImageManager>();
+            Ioc.Set<IFootPrintFinder, NoiseLevelFootPrintFinder>();
         }
     }
 }

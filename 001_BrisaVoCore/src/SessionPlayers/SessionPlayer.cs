@@ -173,6 +173,7 @@ namespace BrisaVo.Core.SessionPlayers
                         {
                             var wait = session.GetFrameInfo(i).TimeStamp - session.GetFrameInfo(i - 1).TimeStamp;
                             Thread.Sleep((int)Math.Max(0, Math.Min(wait.TotalMilliseconds, MaxReplayWaitMs)));
+                            if (_stopRequested) break;
                         }
                         SetCurrentPosition(i);
                         Draw(i);

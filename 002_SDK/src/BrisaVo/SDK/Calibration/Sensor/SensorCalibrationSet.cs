@@ -12,7 +12,7 @@ using BrisaVo.SDK.Serialization;
 namespace BrisaVo.SDK.Calibration.Sensor {
     [SerializationVersion(1)]
     [SerializationGuid("CB4A50AC-1AE4-4892-80AE-9A7FD5C8A3EA")]
-    public class SensorCalibrationSet : ISensorCalibrationSet {
+    public class SensorCalibrationSet : IMxSerializable, ISensorCalibrationSet {
         /// <summary>
         /// One lookup array per cell, indexed by y * Width + x; null where no calibration covers
         /// the cell.
