@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -339,6 +340,36 @@ namespace BrisaVo.Tests
             Assert.Equal(new[] { "PING" }, heard);
         }
 
+        [Fact]
+        public void EachRecordingStoppedWhileTheCameraDeliversLeavesAVideoWithFrames()
+        {
+            Ioc.Container.RegisterInstance<IKeyValueStorage>(new HostSettings());
+            var painter = new VideoPainter(AddPanel());
+            ((IActExecutorSubscriber)dispatcher).Subscribe(painter);
+            player.AddPainter(painter);
+            Replay();
+
+            var earlier = Directory.GetFiles(Config.Folder.Temp, "*.avi");
+            var videos = new List<string>();
+            for (int i = 0; i < 60; i++)
+            {
+                dispatcher.Dispatch(Act.RECORDING_STARTED);
+                Pump(() => session.PathToVideo != videos.LastOrDefault());
+                videos.Add(session.PathToVideo);
+                Wait(150);
+                dispatcher.Dispatch(Command.STOP_PLAYER);
+            }
+            Pump(() => store.GetState().Codes.Count(c => c == Command.STOP_PLAYER) == 60);
+            // Frames the stand-in camera grabbed before the last stop arrive meanwhile.
+            Wait(200);
+
+            // A frame that comes after a stop is dropped: it neither starts a further video nor
+            // reaches the closed one (which would end the camera's thread).
+            Assert.Equal(videos.OrderBy(v => v), Directory.GetFiles(Config.Folder.Temp, "*.avi").Except(earlier).OrderBy(v => v));
+            Assert.All(videos, v => Assert.True(new AviFile.AviManager(v, true).GetVideoStream().CountFrames >= 1));
+            videos.ForEach(File.Delete);
+        }
+
         private static Bitmap Snapshot(Control control)
         {
             var bitmap = new Bitmap(control.Width, control.Height);
@@ -382,6 +413,27 @@ namespace BrisaVo.Tests
                     throw new InvalidOperationException("reducer fault");
                 return new HostState { StateId = state.StateId + 1, Codes = state.Codes.Concat(new[] { act.Code }).ToList() };
             }
+        }
+
+        /// <summary>
+        /// The host's settings store, kept in memory.
+        /// </summary>
+        private sealed class HostSettings : IKeyValueStorage
+        {
+            private readonly Dictionary<string, string> values = new Dictionary<string, string>();
+
+            public string Get(string name) => Get(name, null);
+            public string Get(string name, string defaultValue) => values.TryGetValue(name, out var v) ? v : defaultValue;
+            public void Set(string name, string value) => values[name] = value;
+            public int Get(string name, int defaultValue) => int.TryParse(Get(name), out var v) ? v : defaultValue;
+            public void Set(string name, int value) => Set(name, value.ToString());
+            public bool Get(string name, bool defaultValue) => bool.TryParse(Get(name), out var v) ? v : defaultValue;
+            public void Set(string name, bool value) => Set(name, value.ToString());
+            public Point Get(string name, Point defaultValue) => throw new NotSupportedException();
+            public void Set(string name, Point value) => throw new NotSupportedException();
+            public Size Get(string name, Size defaultValue) => throw new NotSupportedException();
+            public void Set(string name, Size value) => throw new NotSupportedException();
+            public void Save() { }
         }
 
         private sealed class RecordingLogger : ILogger

@@ -36,6 +36,10 @@ namespace BrisaVo.Core.Painters
     /// </summary>
     bool? isRecOrPlay;
     private AviManager aviManager;
+    /// <summary>
+    /// Held while a grabbed frame is written and while StopRec closes the file.
+    /// </summary>
+    readonly object recordLock = new object();
     ISession session;
     int framesCount;
 
@@ -203,21 +207,24 @@ namespace BrisaVo.Core.Painters
 
     void OnBitmapGrabbed(Bitmap out_bitmap)
     {
-      // Frames grabbed after StopRec, or before any session exists, are dropped.
-      if (!isRecOrPlay.HasValue || !isRecOrPlay.Value
-          || session == null)
+      lock (recordLock)
       {
-        return;
+        // Frames grabbed after StopRec, or before any session exists, are dropped.
+        if (!isRecOrPlay.HasValue || !isRecOrPlay.Value
+            || session == null)
+        {
+          return;
+        }
+
+        // Two clones are made because the shown bitmap is handed to the UI thread while the other
+        // one is written to the file. The grabbed bitmap is not kept.
+        var bitmap = (Bitmap)out_bitmap.Clone();
+        var shownBitmap = (Bitmap)out_bitmap.Clone();
+        videoBox
+          .ExecuteInUiAsync(() => videoBox.Image = shownBitmap);
+
+        AddBitmapToStream(bitmap);
       }
-
-      // Two clones are made because the shown bitmap is handed to the UI thread while the other
-      // one is written to the file. The grabbed bitmap is not kept.
-      var bitmap = (Bitmap)out_bitmap.Clone();
-      var shownBitmap = (Bitmap)out_bitmap.Clone();
-      videoBox
-        .ExecuteInUiAsync(() => videoBox.Image = shownBitmap);
-
-      AddBitmapToStream(bitmap);
     }
 
     void AddBitmapToStream(Bitmap bitmap)
@@ -238,19 +245,22 @@ namespace BrisaVo.Core.Painters
         camera.Stop();
       }
 
-      isRecOrPlay = false;
-
-      // Closing the manager before clearing the stream finishes the AVI file.
-      if (aviManager != null)
+      lock (recordLock)
       {
-        aviManager.Close();
-        aviManager = null;
-      }
+        isRecOrPlay = false;
 
-      if (stream != null)
-      {
-        stream.GetFrameClose();
-        stream = null;
+        // Closing the manager before clearing the stream finishes the AVI file.
+        if (aviManager != null)
+        {
+          aviManager.Close();
+          aviManager = null;
+        }
+
+        if (stream != null)
+        {
+          stream.GetFrameClose();
+          stream = null;
+        }
       }
     }
     
