@@ -177,14 +177,14 @@ namespace BrisaVo.SDK.Models
 
 
         /// <summary>
-        /// Even split placed in the frame centre, for example 0.5 per quadrant of 20x10 gives split
-        /// point (10, 5). These are fractions, while setPercents yields values out of 100.
+        /// Even split placed in the frame centre, for example 25 per quadrant of 20x10 gives split
+        /// point (10, 5). These are values out of 100, the same scale setPercents yields.
         /// </summary>
         public static FrameQuadrants GetBalanced(int frameWidth, int frameHeight)
         {
             var result = new FrameQuadrants(
                 new PointD(frameWidth / 2.0, frameHeight / 2.0)
-                , 0.25, 0.25, 0.25, 0.25);
+                , 25, 25, 25, 25);
 
             return result;
         }
