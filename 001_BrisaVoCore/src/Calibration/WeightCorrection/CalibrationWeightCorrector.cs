@@ -131,13 +131,13 @@ namespace BrisaVo.Core.Calibration.WeightCorrection
 
         private void AddHalfwayFrame(ISession session, IStructuredLogger logger)
         {
-            IList<ICalibrationFrame> originalCalFrames = this.GetCalFrames(session);
+            IList<ICalibrationFrame> originalCalFrames = this.GetCalFrames(session).Where(x => x.Psi != 0).ToList();
 
             var list = this.calibrationSignalLifter.LiftSignal(originalCalFrames);
             string psis = string.Join(@", ", list.Select(x => x.Psi.ToString()));
             logger.SubLog(@"Подъём сигнала: " + psis);
             // The zero frame is put back at index 0 because the lifted list is built from frames
-            // with Psi >= 0, sorted by Psi.
+            // with Psi > 0, sorted by Psi.
             list.Insert(0, this.GetOriginalZeroFrame(session));
 
             session.Device.Settings.Cal = this.calibrationFactory.Create(list);
