@@ -15,7 +15,6 @@ namespace BrisaVo.Core
 
         public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
         {
-            System.Windows.Forms.MessageBox.Show(destinationType.ToString());
             return destinationType == typeof(ColorPalette) || base.CanConvertTo(context, destinationType);
         }
 
