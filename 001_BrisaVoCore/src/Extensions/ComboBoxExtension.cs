@@ -31,7 +31,7 @@ namespace BrisaVo.Core.Extensions
 			}
 			// Example: index 4 with three new items falls back to 0, or stays unselected when
 			// selectFirstItemByDefault is false.
-			if (index >= comboBox.Items.Count)
+			if (index < 0 || index >= comboBox.Items.Count)
 			{
 				if (selectFirstItemByDefault)
 				{
@@ -63,7 +63,7 @@ namespace BrisaVo.Core.Extensions
 			{
 				return;
 			}
-			if (index >= comboBox.Items.Count)
+			if (index < 0 || index >= comboBox.Items.Count)
 			{
 				if (selectFirstItemByDefault)
 				{
