@@ -135,7 +135,11 @@ namespace BrisaVo.Core.Forms
                         // With no current calibration, an empty set of the frame size is created
                         // first so the loaded part has something to be added to.
                         if (SensorCal != null)
-                            _sensorCalibrationSetFactory.Create(SensorCal).AddCalibration(cal, addCalForm.Position);
+                        {
+                            var calSet = _sensorCalibrationSetFactory.Create(SensorCal);
+                            calSet.AddCalibration(cal, addCalForm.Position);
+                            SetSensorCal(calSet);
+                        }
                         else
                         {
                             SetSensorCal(new SensorCalibrationSet(frameSize));
