@@ -68,10 +68,11 @@ namespace BrisaVo.Core.Forms
 			this.device = device;
 			// Read the port before setting the radio buttons. Setting Checked raises
 			// radioButton_CheckedChanged, which overwrites the stored port from controls still
-			// holding their defaults.
+			// holding their defaults, so the read port is put back after.
 			port = GetPort();
 			radioButtonIpAddress.Checked = device.IsNetworkDevice();
 			radioButtonComDevice.Checked = !radioButtonIpAddress.Checked;
+			SetPort(port);
 			bool isComDevice = radioButtonComDevice.Checked;
 			if (isComDevice)
 			{
