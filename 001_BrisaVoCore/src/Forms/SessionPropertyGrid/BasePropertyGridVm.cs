@@ -72,7 +72,7 @@ namespace BrisaVo.Core.Forms.SessionPropertyGrid
 		public abstract void FillModel(object model);
 
 		/// <summary>
-		/// Changes a private field of the property's BrowsableAttribute through reflection.
+		/// Changes a private field of the property's BrowsableAttribute or ReadOnlyAttribute through reflection.
 		/// TypeDescriptor caches descriptors per type, so every instance of this view-model type
 		/// sees the change. If the property or the field is not found, nothing happens.
 		/// </summary>
@@ -82,7 +82,7 @@ namespace BrisaVo.Core.Forms.SessionPropertyGrid
 			bool noProperty = propertyDescriptor == null;
 			if (!noProperty)
 			{
-				BrowsableAttribute browsableAttribute = (BrowsableAttribute)propertyDescriptor.Attributes[typeof(BrowsableAttribute)];
+				Attribute browsableAttribute = propertyDescriptor.Attributes[fieldName == "isReadOnly" ? typeof(ReadOnlyAttribute) : typeof(BrowsableAttribute)];
 				global::System.Reflection.FieldInfo field = browsableAttribute.GetType().GetField(fieldName, global::System.Reflection.BindingFlags.Instance | global::System.Reflection.BindingFlags.NonPublic);
 				bool noField = field == null;
 				if (!noField)
