@@ -160,11 +160,11 @@ namespace BrisaVo.Core.Forms.SessionPropertyGrid
 		}
 
 		/// <summary>
-		/// ChartType is never read from the settings here, so it starts at its default enum value
-		/// rather than the stored chart type.
+		/// Reads every grid value, including the stored chart type, from the settings.
 		/// </summary>
 		public ChartPreferencesVm(ChartPreferences e)
 		{
+			ChartType = e.ChartType;
 			UseFixedMin = e.UseFixedMin;
 			UseFixedMax = e.UseFixedMax;
 			FixedMax = e.FixedMax;
@@ -178,11 +178,11 @@ namespace BrisaVo.Core.Forms.SessionPropertyGrid
 		}
 
 		/// <summary>
-		/// Copies the same five values the constructor reads; ChartType is not written back, so
-		/// changing it in the grid has no effect on the stored settings.
+		/// Copies the same six values the constructor reads back into the stored settings.
 		/// </summary>
 		private void FillChartModel(ChartPreferences e)
 		{
+			e.ChartType = ChartType;
 			e.UseFixedMin = UseFixedMin;
 			e.UseFixedMax = UseFixedMax;
 			e.FixedMax = FixedMax;
