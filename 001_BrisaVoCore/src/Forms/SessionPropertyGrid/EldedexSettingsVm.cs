@@ -67,8 +67,7 @@ namespace BrisaVo.Core.Forms.SessionPropertyGrid
                 }
                 else
                 {
-                    // Any non-empty name that does not start with "UDP" is treated as a COM port;
-                    // the check is case-sensitive.
+                    // Any non-empty name that is not a network port is treated as a COM port.
                     isUdp = this.IsUdpPort();
                     isCom = !isUdp;
                 }
@@ -79,16 +78,16 @@ namespace BrisaVo.Core.Forms.SessionPropertyGrid
                     this.ChangeBrowsability(nameof(EldedexSettingsVm.ReadBufferSize), isCom);
                     this.ChangeBrowsability(nameof(EldedexSettingsVm.WriteBufferSize), isCom);
                     this.ChangeBrowsability(nameof(EldedexSettingsVm.FramesPerRequest), isCom);
-                    this.ChangeBrowsability(nameof(EldedexSettingsVm.UdpMode), isCom);
+                    this.ChangeBrowsability(nameof(EldedexSettingsVm.UdpMode), isUdp);
                     // BaudRate is switched a second time. This later call decides its final
-                    // visibility, so it ends up shown for UDP ports rather than COM ports.
-                    this.ChangeBrowsability(nameof(EldedexSettingsVm.BaudRate), isUdp);
+                    // visibility, so it ends up shown for COM ports.
+                    this.ChangeBrowsability(nameof(EldedexSettingsVm.BaudRate), isCom);
                 }
             }
         }
 
         private bool IsUdpPort()
-            => this.Port.IsNotEmpty() && this.Port.StartsWith("UDP");
+            => DevicePort.IsNetwork(this.Port);
 
         [Category("Port Settings")]
         [Description("Baud rate")]
