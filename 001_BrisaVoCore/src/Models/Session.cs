@@ -191,9 +191,12 @@ namespace BrisaVo.Core.Models
         public void RemoveRange(Int32 beg, Int32 count)
         {
             Data.RemoveRange(beg, count);
-            // Assumes DataRaw is set; the same range is cut from both copies so frame indices stay
+            // When DataRaw is a separate copy, the same range is cut from it so frame indices stay
             // aligned.
-            DataRaw.RemoveRange(beg, count);
+            if (DataRaw != null && !ReferenceEquals(DataRaw, Data))
+            {
+                DataRaw.RemoveRange(beg, count);
+            }
         }
 
         public void AcceptFrames(IEnumerable<IDataFrame> frames)
