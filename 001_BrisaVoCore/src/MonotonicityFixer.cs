@@ -94,7 +94,7 @@ namespace BrisaVo.Core
             // The zero-pressure point is shared, so both curves start from the same value.
             if (positive.ContainsKey(0))
             {
-                negative.Add(0, positive[0]);
+                negative[0] = positive[0];
             }
             else if (negative.ContainsKey(0))
             {
