@@ -36,8 +36,12 @@ namespace BrisaVo.Core.Painters.Charts
 
         private RangeD CalcTimeRange(Range range)
         {
-            // Min and Max throw InvalidOperationException if Get returns no frames.
+            // With no frames the time range is empty, starting and ending at zero.
             var data = this.formulaPack.Get(range).ToArray();
+            if (data.Length == 0)
+            {
+                return new RangeD(0, 0);
+            }
             var startTime = data.Min(f => f.SessionTime);
             var endTime = data.Max(f => f.SessionTime);
             var result = new RangeD(startTime, endTime);
