@@ -143,7 +143,7 @@ namespace BrisaVo.Core.Painters.Charts
             if (maxFrameNo < 0)
                 return default(Range);
             
-            var fromFrameNo = oldRange.FrameRange.From;
+            var fromFrameNo = Math.Min(maxFrameNo, oldRange.FrameRange.From);
             var fromTime = pack.Get(fromFrameNo).SessionTime;
             
             var toFrameNo = Math.Min(maxFrameNo, oldRange.FrameRange.To);
