@@ -44,10 +44,10 @@ namespace BrisaVo.Core.Painters.Charts.QaProfiles
 			// Deviation is stored as a fraction and shown in percent, so 0.05 becomes "5".
 			var viewModel = new ChartQaProfileVm
 			{
-				Deviation   = ( qaProfile.Deviation *100 ).ToString(CultureInfo.InvariantCulture),
+				Deviation   = ( qaProfile.Deviation *100 ).ToString(CultureInfo.CurrentCulture),
 				IsEnable    = qaProfile.IsEnable,
 				Name        = qaProfile.Name,
-				WeightInLb = qaProfile.WeightInLb.ToString(CultureInfo.InvariantCulture)
+				WeightInLb = qaProfile.WeightInLb.ToString(CultureInfo.CurrentCulture)
 			};
 			Form.ShowDialog(viewModel);
 		}
