@@ -136,6 +136,7 @@ namespace BrisaVo.Core.Painters.Painter2Ds
             string accuracy = this.StringExpression(difference);
 
             pressuresD[0] = min;
+            pressures[0] = pressuresD[0].ToString(accuracy);
 
             for (int i = 1; i < colorsCount; i++)
             {
@@ -156,23 +157,23 @@ namespace BrisaVo.Core.Painters.Painter2Ds
             string stringFormat;
 
             // The format depends on the step size. Each decade below 1, down to 0.001, adds one
-            // more 0 after the f. Any step below 0.001 gets f00000, including zero or a negative
+            // more decimal place. Any step below 0.001 gets f5, including zero or a negative
             // step when max is less than min. Any step of 1 or more gets f0.
             if (num.IsLess(0.001))
             {
-                stringFormat = @"f00000";
+                stringFormat = @"f5";
             }
             else if (num.IsLess(0.01) && num.IsEqualOrBigger(0.001))
             {
-                stringFormat = @"f0000";
+                stringFormat = @"f4";
             }
             else if (num.IsLess(0.1) && num.IsEqualOrBigger(0.01))
             {
-                stringFormat = @"f000";
+                stringFormat = @"f3";
             }
             else if (num.IsLess(1) && num.IsEqualOrBigger(0.1))
             {
-                stringFormat = @"f00";
+                stringFormat = @"f2";
             }
             else
             {
