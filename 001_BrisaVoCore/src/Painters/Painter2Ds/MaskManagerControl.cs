@@ -45,6 +45,10 @@ namespace BrisaVo.Core.Painters.Painter2Ds
             if (session == null)
             {
                 buttonCreateNewMask.Enabled = false;
+                if (masks == null)
+                {
+                    return;
+                }
             }
             else
             {
