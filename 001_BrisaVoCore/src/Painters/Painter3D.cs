@@ -442,6 +442,9 @@ namespace BrisaVo.Core.Painters
         {
             if (vertexBuffer == null || rebuildVertices)
             {
+                ReleaseVertexBuffer();
+                surfaceIndices?.Dispose();
+                gridIndices?.Dispose();
                 vertexBuffer = CreateVertexBuffer();
                 rebuildVertices = false;
             }
@@ -599,8 +602,8 @@ namespace BrisaVo.Core.Painters
                 var buffer = GetVertexBuffer();
                 var palette = sessionDevice.GetActivePalette();
 
-                // Locking the panel serialises timer-thread renders against other users of the
-                // same panel lock.
+                // Renders run on the UI thread (the render timer hands them over); the panel lock
+                // serialises them against other users of the same lock.
                 lock (ContentPanel)
                 {
                     device.Clear(ClearFlags.Target | ClearFlags.ZBuffer, Color.Gray,
@@ -675,11 +678,8 @@ namespace BrisaVo.Core.Painters
                                 {
                                     var value = values[(row - 1) * valueColumns + column - 1] / scale;
                                     vertices[vertex].Color = palette.getArgbColor(value);
-                                    // Unlike the flipped branch, this height is additionally
-                                    // multiplied by ScaleFactor and CellSplitFactor, so flipping
-                                    // changes the surface height whenever either differs from 1.
-                                    vertices[vertex].Z = -(float) (Math.Max(value - palette.MinValue, 0) * zScale *
-                                                           (float) preferences.ScaleFactor * preferences.CellSplitFactor);
+                                    // The height uses the same scaling as the flipped branch.
+                                    vertices[vertex].Z = -(float) (Math.Max(value - palette.MinValue, 0) * zScale);
                                 }
                                 else
                                 {
@@ -835,10 +835,9 @@ namespace BrisaVo.Core.Painters
             var horizontal = distance * Math.Cos(angle);
             var flat = new Vector3(cameraPosition.X, cameraPosition.Y, 0);
             var offset = Vector3.Subtract(flat, target);
-            // The square root of horizontal / length scales the horizontal radius only partially,
-            // not to exactly distance * cos(angle); the stored vertical angle therefore only
-            // approximates the requested one.
-            offset.Multiply((float) Math.Sqrt(horizontal / offset.Length()));
+            // Scaling by horizontal / length sets the horizontal radius to distance * cos(angle),
+            // so the stored vertical angle is restored.
+            offset.Multiply((float) (horizontal / offset.Length()));
             offset.Add(target);
             cameraPosition = new Vector3(offset.X, offset.Y, (float) (-distance * Math.Sin(angle)));
             cameraChanged = true;
@@ -940,7 +939,13 @@ namespace BrisaVo.Core.Painters
 
         private void HandleRenderTimer(object e)
         {
-            Render();
+            try
+            {
+                ContentPanel.BeginInvoke((MethodInvoker) Render);
+            }
+            catch (InvalidOperationException)
+            {
+            }
         }
 
         private void HandleZoomInClick(object e, EventArgs p)
