@@ -249,7 +249,7 @@ namespace BrisaVo.Core.Painters.StatusBar
 		/// </summary>
 		private void readSessionStat(IDataFrame[] frameArray)
 		{
-			if(Prefs.MinValue || Prefs.MaxValue || Prefs.AvgPressure || Prefs.ContactArea || Prefs.TotalPressure) {
+			if(Prefs.MinValue || Prefs.MaxValue || Prefs.AvgPressure || Prefs.ContactArea || Prefs.TotalPressure || Prefs.ActiveSenselsCount) {
 				FrameMask selFrame = new FrameMask(Session.FrameSize); bool hasRealSel = false;
 				foreach(DrawnMask mask in Session.Selections) {
 					if(mask.Active) {
