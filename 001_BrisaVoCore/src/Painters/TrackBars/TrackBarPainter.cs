@@ -152,6 +152,7 @@ namespace BrisaVo.Core.Painters.TrackBars
             maxPosition), control.tbCurrentPosition, new Point(-150, -40), 2000);
 
         control.tbCurrentPosition.Select(0, control.tbCurrentPosition.Text.Length);
+        return;
       }
 
       // The value is clamped to 0..FramesCount-1. For example, with 50 frames an input of 80
