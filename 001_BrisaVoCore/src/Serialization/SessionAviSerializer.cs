@@ -69,8 +69,9 @@ namespace BrisaVo.Core.Serialization
 					dwInterleaveEvery = 0,
 				}.ToStruct();
 				// Frame rate is the average over the whole session, e.g. 300 frames over 12 s
-				// gives 25 fps; a zero duration would make it infinite.
-				var fps = m_data.FramesCount / m_data.GetDurationTime().TotalSeconds;
+				// gives 25 fps; a zero duration spreads the frames over one second.
+				var seconds = m_data.GetDurationTime().TotalSeconds;
+				var fps = seconds > 0 ? m_data.FramesCount / seconds : m_data.FramesCount;
 				var b1 = RenderFrame(m_data.GetFrame(0), 0);
 				// The stream is created from a rendered first frame so the video takes its size
 				// and format from a real 1920x1080 bitmap.
