@@ -7,7 +7,7 @@ namespace BrisaVo.Core.Serialization
 	using System.Collections;
 	using System.Collections.Generic;
 
-	internal partial class SessionCsvSerializer
+	partial class SessionCsvSerializer
 	{
 		private IEnumerable<string> SerializeFrames(IDataSession session, IList<string> columns)
 		{
