@@ -224,7 +224,7 @@ namespace BrisaVo.Core.Sessions
         /// </summary>
         public ISession Copy(Range range)
         {
-            var rawDataCopy = DataRaw.Copy(range);
+            var rawDataCopy = DataRaw?.Copy(range);
             var dataCopy = Data.Copy(range);
 
             ISession session = new Session(rawDataCopy, dataCopy);
