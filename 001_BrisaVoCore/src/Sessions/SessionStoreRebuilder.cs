@@ -145,7 +145,10 @@ namespace BrisaVo.Core.Sessions
 
         private ISessionStore Rebuild1Uncalibrated(IEldedexDevice device, ISessionStore store)
         {
-            // Assumes DataRaw is present; the same rebuilt data serves as both calibrated and raw.
+            // With no raw stream the existing calibrated data is reused as is; otherwise the same
+            // rebuilt data serves as both calibrated and raw.
+            if (store.DataRaw == null)
+                return new UniversalSessionStore(null, store.Data, null);
             var data = RebuildDataTo(device, store.DataRaw);
             ISessionStore res = new UniversalSessionStore(null, data, data);
             return res;
