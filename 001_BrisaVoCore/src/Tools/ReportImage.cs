@@ -51,7 +51,7 @@ namespace BrisaVo.Core.Tools
             bmp.Save(stream, ImageFormat.Bmp);
             stream.Close();
             toJPG(System.Drawing.Image.FromFile(imageFile2D), 90, imageFile2D.Replace(".bmp", ".JPG"), true);
-            imageFile2D = System.IO.Path.GetTempPath() + "BrisaVo_image.bmp";
+            imageFile2D = imageFile2D.Replace(".bmp", ".JPG");
          }
         public ReportImage(double minPress, double maxPress, HistogramPreferences _drawPrefs, ColorPalette palette, int width, int height)
         {
@@ -105,7 +105,7 @@ namespace BrisaVo.Core.Tools
             }
             // The histogram is encoded at quality 100 and the frame image at 90.
             toJPG(System.Drawing.Image.FromFile(imageFileHg), 100, imageFileHg.Replace(".bmp", ".JPG"), true);
-            imageFileHg = System.IO.Path.GetTempPath() + "BrisaVo_histogram.bmp";
+            imageFileHg = imageFileHg.Replace(".bmp", ".JPG");
         }
         public byte[] Image { get; set; }
 
