@@ -18,6 +18,11 @@ namespace BrisaVo.Core {
 
         public void setLabels(string[] values)
         {
+            foreach (var old in labels)
+            {
+                this.Controls.Remove(old);
+                old.Dispose();
+            }
             if (values == null || 0 == values.Length)
             {
                 // Null or empty input clears the label list.
