@@ -181,7 +181,7 @@ namespace BrisaVo.Core.Video
                 // bytes.
                 var scanLine = _bitmapWidth * 3;
                 var gch = GCHandle.Alloc(bits, GCHandleType.Pinned);
-                var ip = (int)gch.AddrOfPinnedObject();
+                var ip = gch.AddrOfPinnedObject();
                 // Points at the last row and pairs it with a negative stride, so the bottom-up
                 // buffer is read top-down: 320 × 240 starts 239 × 960 = 229440 bytes in.
                 ip += (_bitmapHeight - 1) * scanLine;
@@ -192,6 +192,7 @@ namespace BrisaVo.Core.Video
                 // GetThumbnailImage produces a new bitmap that does not share the pinned buffer,
                 // so the buffer can be unpinned afterwards.
                 bitmap = (Bitmap)bitmap1.GetThumbnailImage(CaptureSize.Width, CaptureSize.Height, null, new IntPtr());
+                bitmap1.Dispose();
                 gch.Free();
             }
 
@@ -217,7 +218,10 @@ namespace BrisaVo.Core.Video
             }
 
             if (_secondFramesCount >= Fps)
+            {
+                bitmap.Dispose();
                 return;
+            }
 
             _secondFramesCount++;
             _captureAction(bitmap);
