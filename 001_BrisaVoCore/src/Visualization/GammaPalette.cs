@@ -147,9 +147,9 @@ namespace BrisaVo.Core.Visualization
             else
             {
                 double pos = (double)( pixelValue - _sMinValue ) / (double)( _sMaxValue - _sMinValue );
-                // col1 is the upper neighbouring entry rounded up, and blending runs from col1
+                // col1 is the lower neighbouring entry, and blending runs from col1
                 // toward col1+1; the last entry is returned unblended so col1+1 stays in range.
-                int col1 = (int)( pos * ( colors.Length - 1 ) + 0.999 );
+                int col1 = (int)( pos * ( colors.Length - 1 ) );
 
                 if (col1 == colors.Length - 1)
                 {
@@ -158,9 +158,9 @@ namespace BrisaVo.Core.Visualization
                 else
                 {
                     int length = colors.Length - 1;
-                    // Fraction used for blending, based on the step below col1; alpha is always
+                    // Fraction used for blending, based on the step at col1; alpha is always
                     // forced to 0xFF.
-                    pos = ( pos - (double)( col1 - 1 ) / (double)length ) * length;
+                    pos = ( pos - (double)col1 / (double)length ) * length;
                     int red0 = ( colors[ col1 ] >> 16 ) & 0xFF;
                     int red1 = ( colors[ col1 + 1 ] >> 16 ) & 0xFF;
                     int red = red0 + (int)( pos * ( red1 - red0 ) );
