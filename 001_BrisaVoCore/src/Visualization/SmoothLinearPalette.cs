@@ -39,10 +39,14 @@ namespace BrisaVo.Core.Visualization
 			// values above the maximum are clamped to the maximum
 			bool greater = val > _sMaxValue;
 
-			// Only the upper end is clamped. Values below the minimum are passed on unchanged.
+			// Values below the minimum are clamped to the minimum.
 			if ( greater )
 			{
 				val = _sMaxValue;
+			}
+			else if ( val < _sMinValue )
+			{
+				val = _sMinValue;
 			}
 
 			// Equal bounds would make the divisor below zero, so this returns 0 without dividing.
@@ -56,7 +60,7 @@ namespace BrisaVo.Core.Visualization
 				fcolor = ( double ) ( val - _sMinValue ) / ( _sMaxValue - _sMinValue );
 
 				// get corresponding integer index into lookup table of singular colors
-				int colorIndex = ( int ) (fcolor * ( colors.Length - 1 ) + 0.999 );
+				int colorIndex = ( int ) (fcolor * ( colors.Length - 1 ) );
 
 				// The top colour is returned unblended because there is no following entry to
 				// blend it with.
@@ -68,7 +72,7 @@ namespace BrisaVo.Core.Visualization
 				{
 					// lookup table position (in 0.0 .. 1.0 range)
 					int nbreaks = colors.Length - 1;
-					fcolor = ( fcolor - ( double ) ( colorIndex - 1 ) / nbreaks ) * nbreaks;
+					fcolor = ( fcolor - ( double ) ( colorIndex ) / nbreaks ) * nbreaks;
 
 					// Channels are read as bits 16–23 (red), 8–15 (green) and 0–7 (blue).
 					int r1 = ( colors [ colorIndex ] >> 16 ) & 0xFF;
