@@ -114,6 +114,8 @@ internal static partial class DeviceDiscovery
                             case PingType.TCP:
                               Thread thread = new Thread(new ThreadStart(target.Probe));
                               thread.Name = "Ping socket at " + target.Address.ToString() + " on port 80";
+                              lock (target.Session.SyncRoot)
+                                ++target.Session.PendingCount;
                               thread.Start();
                               break;
                             case PingType.UDP:
