@@ -52,8 +52,7 @@ internal class StreamSerializer : ValueWriter
   public byte[] ReadBytes(int count)
   {
     byte[] numArray = new byte[count];
-    // Stream.Read may return fewer bytes than asked; any remainder stays zero.
-    this.Stream.Read(numArray, 0, count);
+    this.ReadFully(numArray, count);
     return numArray;
   }
 
@@ -94,10 +93,22 @@ internal class StreamSerializer : ValueWriter
 
   public void WriteUInt16(ushort num) => this.Stream.Write(BitConverter.GetBytes(num), 0, 2);
 
+  private void ReadFully(byte[] buffer, int count)
+  {
+    int offset = 0;
+    while (offset < count)
+    {
+      int read = this.Stream.Read(buffer, offset, count - offset);
+      if (read <= 0)
+        break;
+      offset += read;
+    }
+  }
+
   public ushort ReadUInt16()
   {
     byte[] buffer = new byte[2];
-    this.Stream.Read(buffer, 0, buffer.Length);
+    this.ReadFully(buffer, buffer.Length);
     return BitConverter.ToUInt16(buffer, 0);
   }
 
@@ -108,14 +119,14 @@ internal class StreamSerializer : ValueWriter
   public uint ReadUInt32()
   {
     byte[] buffer = new byte[4];
-    this.Stream.Read(buffer, 0, buffer.Length);
+    this.ReadFully(buffer, buffer.Length);
     return BitConverter.ToUInt32(buffer, 0);
   }
 
   public int ReadInt32()
   {
     byte[] buffer = new byte[4];
-    this.Stream.Read(buffer, 0, buffer.Length);
+    this.ReadFully(buffer, buffer.Length);
     return BitConverter.ToInt32(buffer, 0);
   }
 
@@ -125,7 +136,7 @@ internal class StreamSerializer : ValueWriter
   {
     ushort num = this.ReadUInt16();
     byte[] buffer = new byte[(int) num];
-    this.Stream.Read(buffer, 0, (int) num);
+    this.ReadFully(buffer, (int) num);
     return Encoding.ASCII.GetString(buffer);
   }
 
@@ -142,7 +153,7 @@ internal class StreamSerializer : ValueWriter
   {
     ushort num = this.ReadUInt16();
     byte[] bytes = new byte[(int) num];
-    this.Stream.Read(bytes, 0, (int) num);
+    this.ReadFully(bytes, (int) num);
     return encoding.GetString(bytes);
   }
 
