@@ -180,7 +180,9 @@ namespace BrisaVo.SDK.Calibration.Creep.SourceCreators
 
         private int FindStartActiveFrameIndex(IList<CreepCalibrationFrame> frames)
         {
-            var index = 1;
+            // Starts at 2, so the window before it holds frame 1 at least; frame 0 has no
+            // SmoothAverage.
+            var index = 2;
             while (index < frames.Count - 1)
             {
                 if (StartOfBoardingIsActive(frames, index))
