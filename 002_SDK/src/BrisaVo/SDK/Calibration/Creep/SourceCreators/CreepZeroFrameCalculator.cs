@@ -38,10 +38,10 @@ namespace BrisaVo.SDK.Calibration.Creep.SourceCreators
                 for (var y = 0; y < result.Height; y++)
                 {
                     // A quadratic through times t, 1.5t and 2t, evaluated at time 0. For example,
-                    // 100, 90 and 85 give 600-720+255 = 135. Convert.ToUInt16 throws
-                    // OverflowException outside 0..65535.
+                    // 100, 90 and 85 give 600-720+255 = 135. Results outside 0..65535 are
+                    // clamped to that range.
                     var value = ((IFrame<ushort>)frame1).Get(x, y) * 6 + 3 * ((IFrame<ushort>)frame3).Get(x, y) - 8 * ((IFrame<ushort>)frame2).Get(x, y);
-                    ((IFrame<ushort>)result).Set(x, y, System.Convert.ToUInt16(value));
+                    ((IFrame<ushort>)result).Set(x, y, System.Convert.ToUInt16(System.Math.Min(System.Math.Max(value, 0), (int)ushort.MaxValue)));
                 }
             }
         }
