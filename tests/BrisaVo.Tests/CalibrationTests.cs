@@ -78,7 +78,7 @@ namespace BrisaVo.Tests
         public void CreepCompensatorFollowsTheCurveOfItsCalibrationFrames()
         {
             // Creep frames at 0, 60, 180 and 300 s; the one at 180 s is the ideal one, so the curve
-            // is (value - 200) * scale: 1 at 0 s and 2 at 60 s.
+            // is value / 200: 1.5 at 0 s and 2 at 60 s.
             var start = new DateTime(2024, 1, 1);
             var creep = new[] { 300, 400, 200, 200 }.Select((v, i) =>
             {
@@ -100,7 +100,7 @@ namespace BrisaVo.Tests
             }).ToArray();
 
             Assert.IsType<FrameCreepCompensator>(compensator);
-            Assert.Equal(new ushort[] { 1000, 667, 500 }, values);
+            Assert.Equal(new ushort[] { 667, 571, 500 }, values);
         }
     }
 }

@@ -26,13 +26,13 @@ namespace BrisaVo.SDK.Calibration.Creep.SourceCreators
         public ICreepCurveSource Build(IList<CalibrationFrame> calibrationFrames, CreepConfig config)
         {
             var creepFrames = _creepFrameCreator.Create(calibrationFrames, config);
-            // The frame nearest the ideal time is the zero point of the curve.
+            // The frame nearest the ideal time is the point of the curve where the factor is 1.
             var idealFrame = _creepFrameFinder.FindClosestByTime(creepFrames, config.IdealTimeInSeconds);
 
             var idealAverage = idealFrame.CalcAverage(config.ActiveMask);
-            // Each point is (time, (average − ideal average) × scale); e.g. average 110, ideal
-            // 100, scale 0.5 gives (t, 5).
-            var xAndYaxis = creepFrames.Select(frame => new KeyValuePair<double, double>(frame.Time, (frame.CalcAverage(config.ActiveMask)- idealAverage)* frame.Frame.Scale)).ToList();
+            // Each point is (time, average ÷ ideal average); e.g. average 110, ideal 100 gives
+            // (t, 1.1).
+            var xAndYaxis = creepFrames.Select(frame => new KeyValuePair<double, double>(frame.Time, frame.CalcAverage(config.ActiveMask) / idealAverage)).ToList();
 
             var creepCurve = new SenselCreepCurve(xAndYaxis);
             var source = new SingleCreepCurveSource(creepCurve);

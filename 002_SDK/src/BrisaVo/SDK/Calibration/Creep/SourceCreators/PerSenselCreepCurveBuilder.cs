@@ -46,9 +46,8 @@ namespace BrisaVo.SDK.Calibration.Creep.SourceCreators
             // A zero reference value is replaced by 1.
             if (idealValue.IsEqualTo(0))
                 idealValue = 1;
-            // Each point is (time, (cell value − ideal value) × scale); e.g. value 12, ideal 10,
-            // scale 0.5 gives (t, 1).
-            var value = creepFrames.Select(frame => new KeyValuePair<double, double>(frame.Time, ((double)(frame.Frame.Get(x, y)- idealValue) )* frame.Frame.Scale)).ToList();
+            // Each point is (time, cell value ÷ ideal value); e.g. value 12, ideal 10 gives (t, 1.2).
+            var value = creepFrames.Select(frame => new KeyValuePair<double, double>(frame.Time, (double)frame.Frame.Get(x, y) / idealValue)).ToList();
             var returnObj = new SenselCreepCurve(value);
             return returnObj;
         }
