@@ -63,7 +63,7 @@ namespace BrisaVo.SDK.Calibration
             // Takes a fifth of the count, so the base point sits Count/5 back. Below 5 points it
             // falls back to the point just before the last.
             int tenProc = occupied.Count / 5;
-            int secondLast = tenProc == 0 ? occupied.Count - 2 : occupied.Count - tenProc;
+            int secondLast = tenProc == 0 ? occupied.Count - 2 : occupied.Count - 1 - tenProc;
             return secondLast;
         }
     }
