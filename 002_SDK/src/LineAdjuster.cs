@@ -30,6 +30,8 @@ internal sealed class LineAdjuster : ILineAdjuster
     private readonly Dictionary<GainDelay, GainCompensator> compensators = new Dictionary<GainDelay, GainCompensator>();
     private List<int[]> lines;
     private TransformationMask lastMask;
+    private Size lastSize;
+    private Mmode lastMode;
     private GainProfileFactory profileFactory;
     private readonly SensorLayout layout;
     public LineAdjuster()
@@ -59,14 +61,16 @@ internal sealed class LineAdjuster : ILineAdjuster
 
     private List<int[]> GetLineIndices(Size size, TransformationMask mask, Mmode mode)
     {
-        // The cache is rebuilt only when a different mask instance is passed or nothing is cached
-        // yet. A new size or mode with the same mask reuses the old lines.
-        bool rebuild = !ReferenceEquals(lastMask, mask) || lines == null;
+        // The cache is rebuilt when a different mask instance, size or mode is passed or nothing
+        // is cached yet.
+        bool rebuild = !ReferenceEquals(lastMask, mask) || lastSize != size || !Equals(lastMode, mode) || lines == null;
 
         if (rebuild)
         {
             Dictionary<int, List<Point>> pointsByLine = new Dictionary<int, List<Point>>();
             lastMask = mask;
+            lastSize = size;
+            lastMode = mode;
 
             Frame pattern = CreateLinePattern(size, mode);
 
@@ -189,5 +193,6 @@ internal sealed class LineAdjuster : ILineAdjuster
     {
 
         profileFactory = new GainProfileFactory(store);
+        compensators.Clear();
     }
 }

@@ -15,7 +15,7 @@ namespace BrisaVo.SDK.Calibration.LineAdjustments
     class LineAdjuster : ILineAdjuster
     {
         /// <summary>
-        /// Calculators are cached per gain/delay and are not cleared when UpdateMeasures replaces
+        /// Calculators are cached per gain/delay and are cleared when UpdateMeasures replaces
         /// the factory.
         /// </summary>
         readonly Dictionary<GainDelay, LineErrorCalculator> calculatorByGainDelay = new Dictionary<GainDelay, LineErrorCalculator>();
@@ -23,6 +23,8 @@ namespace BrisaVo.SDK.Calibration.LineAdjustments
 
         List<Point[]> measurePointGroups;
         TransformationMask mask;
+        Size measureSize;
+        Mmode measureMmode;
         LineErrorCalculatorFactory calculatorFactory;
 
         public LineAdjuster()
@@ -45,9 +47,8 @@ namespace BrisaVo.SDK.Calibration.LineAdjustments
 
         List<Point[]> GetMeasurePointGroups(Size size, TransformationMask mask, Mmode mmode)
         {
-            // Point groups are cached and rebuilt only when the mask reference changes; a change
-            // in size or mmode alone does not rebuild them.
-            if (this.mask != mask || measurePointGroups == null)
+            // Point groups are cached and rebuilt when the mask reference, size or mmode changes.
+            if (this.mask != mask || measureSize != size || !Equals(measureMmode, mmode) || measurePointGroups == null)
             {
                 // A synthetic frame whose values are group ids is passed through the same mask, so
                 // the points carrying one id after transformation form one group.
@@ -64,6 +65,8 @@ namespace BrisaVo.SDK.Calibration.LineAdjustments
                     dictionary[key].Add(p);
                 });
                 this.mask = mask;
+                measureSize = size;
+                measureMmode = mmode;
                 measurePointGroups = dictionary
                     .OrderBy(_ => _.Key)
                     .Select(_ => _.Value.ToArray())
@@ -129,6 +132,7 @@ namespace BrisaVo.SDK.Calibration.LineAdjustments
         public void UpdateMeasures(LineAdjustmentMeasureSet measureSet)
         {
             calculatorFactory = new LineErrorCalculatorFactory(measureSet);
+            calculatorByGainDelay.Clear();
         }
     }
 }
