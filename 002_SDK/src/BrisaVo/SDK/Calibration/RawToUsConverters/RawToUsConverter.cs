@@ -18,8 +18,8 @@ namespace BrisaVo.SDK.Calibration.RawToUsConverters
         private SortedList<int, int> delayInd;
         private List<int> ohms;
         /// <summary>
-        /// One lookup curve per gain/delay pair, built on first use and kept; it is not cleared by
-        /// SetData, so curves built before new data is set stay in use.
+        /// One lookup curve per gain/delay pair, built on first use and kept until SetData clears
+        /// it.
         /// </summary>
         private readonly Dictionary<GainDelay, ushort[]> cache = new Dictionary<GainDelay, ushort[]>();
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -80,7 +80,7 @@ namespace BrisaVo.SDK.Calibration.RawToUsConverters
 
             // The raw column is copied from the first table, so all tables are taken to share the
             // same raw points; only the output column is rebuilt.
-            var result = (ushort[,])this.calPoints[this.gainInd[0], this.delayInd[0]].Clone();
+            var result = (ushort[,])this.calPoints[this.gainInd.Values[0], this.delayInd.Values[0]].Clone();
             for (int i = 0; i < result.GetLength(0); i++)
             {
                 var raw = result[i, 0];
@@ -97,9 +97,9 @@ namespace BrisaVo.SDK.Calibration.RawToUsConverters
             // raw value plus one.
             var maxRaw = calPoints[calPoints.GetLength(0) - 1, 0];
             var result = new ushort[maxRaw + 1];
-            for (ushort raw = 0; raw <= maxRaw; raw++)
+            for (int raw = 0; raw <= maxRaw; raw++)
             {
-                var pix = this.ConvertPix(calPoints, raw);
+                var pix = this.ConvertPix(calPoints, (ushort)raw);
                 result[raw] = Convert.ToUInt16(pix);
             }
 
@@ -196,8 +196,9 @@ namespace BrisaVo.SDK.Calibration.RawToUsConverters
         private double ConvertPix(ushort[,] calPoints, ushort raw)
         {
             var i = findPoint(calPoints, raw);
-            // When the found row lies above the raw value, the row before it is the lower bracket.
-            var j = calPoints[i, 0] > raw ? i - 1 : i;
+            // When the found row lies above the raw value, the row before it is the lower bracket;
+            // below the first row the first row's value is taken.
+            var j = calPoints[i, 0] > raw && i > 0 ? i - 1 : i;
 
             double param1;
             if (j == i)
@@ -259,6 +260,7 @@ namespace BrisaVo.SDK.Calibration.RawToUsConverters
             this.gainInd = data.GainInd;
             this.delayInd = data.DelayInd;
             this.ohms = data.Ohms;
+            this.cache.Clear();
 
             setName(data.Name);
         }
