@@ -152,11 +152,12 @@ namespace BrisaVo.SDK.Calibration.Sensor
 
 			_areaFrame = null;
 
-			// Setting the mask properties to null also removes their backing frames from
-			// _calibrationFrames, so the loop below only sees the frames left in the list. Heal
-			// and Mask frames are then rebuilt from it.
-			ActiveMask = null;
-			HealMask = null;
+			// The masks are cleared here while their backing frames stay in _calibrationFrames.
+			// Heal and Mask frames are then rebuilt from the list.
+			_activeFrameMask = null;
+			_activeFrame = null;
+			_liveFrameMask = null;
+			_healFrame = null;
 			AreaFrame = null;
 			_initialized = false;
 			for (var i = 0; i < _calibrationFrames.Count; ++i)
@@ -167,9 +168,9 @@ namespace BrisaVo.SDK.Calibration.Sensor
 					if (HealMask != null)
 						throw new EldedexException("Only one calibarion file may be Heal");
 					_healFrame = cf;
-					// Stored heal frames are inverted on load. The HealMask setter writes 1 for
-					// the set cells of the mask it is given.
-					HealMask = new FrameMask(cf).Invert();
+					// Stored heal frames are inverted on load. The stored frame itself is left
+					// as it is.
+					_liveFrameMask = new FrameMask(cf).Invert();
 					continue;
 				}
 
@@ -226,7 +227,7 @@ namespace BrisaVo.SDK.Calibration.Sensor
 			if (_areaFrame == null)
 			{
 				var w = Size;
-				var areaA = new ushort[w.Height * w.Width];
+				var areaA = Enumerable.Repeat((ushort)100, w.Height * w.Width).ToArray();
 				_areaFrame = new CalibrationFrame(Size, areaA, 100, CalibrationFrameType.Area, 999.0, new GainDelay());
 			}
 
@@ -564,12 +565,12 @@ namespace BrisaVo.SDK.Calibration.Sensor
 					}
 				
 
-					// Every cell is rewritten, so cells cleared in the new mask are reset to 0.
+					// Every cell is rewritten with the mask inverted, as Init inverts it back on load.
 					for (var xIndex = 0; xIndex < _healFrame.Width; xIndex++)
 					{
 						for (var yIndex = 0; yIndex < _healFrame.Height; yIndex++)
 						{
-							_healFrame.Set(xIndex,yIndex,(_liveFrameMask.Get(xIndex, yIndex) ? (ushort)1 : (ushort)0));
+							_healFrame.Set(xIndex,yIndex,(_liveFrameMask.Get(xIndex, yIndex) ? (ushort)0 : (ushort)1));
 						}
 					}
 				}
@@ -617,12 +618,11 @@ namespace BrisaVo.SDK.Calibration.Sensor
 					}
 				
 
-					// Only set cells are written; cells already 1 in the frame stay 1.
+					// Every cell is rewritten, so cells cleared in the new mask are reset to 0.
 					for (var yIndex = 0; yIndex < _activeFrame.Height; yIndex++)
 					for (var xIndex = 0; xIndex < _activeFrame.Width; xIndex++)
 					{
-						if(_activeFrameMask.Get(xIndex, yIndex))
-						_activeFrame.Set(xIndex,yIndex,(ushort) 1);
+						_activeFrame.Set(xIndex,yIndex,(_activeFrameMask.Get(xIndex, yIndex) ? (ushort)1 : (ushort)0));
 					}
 				}
 			}
@@ -667,7 +667,7 @@ namespace BrisaVo.SDK.Calibration.Sensor
 						{
 							for (var yIndex = 0; yIndex < _areaFrame.Height; yIndex++)
 							{
-								_areaFrame.Set(xIndex, yIndex, 100 );
+								_areaFrame.Set(xIndex, yIndex, value.Get(xIndex, yIndex));
 							}
 						}
 						_calibrationFrames.Add(_areaFrame);
@@ -677,7 +677,7 @@ namespace BrisaVo.SDK.Calibration.Sensor
 					{
 						for (var yIndex = 0; yIndex < _areaFrame.Height; yIndex++)
 						{
-							_areaFrame.Set(xIndex, yIndex, _areaFrame.Get(xIndex, yIndex));
+							_areaFrame.Set(xIndex, yIndex, value.Get(xIndex, yIndex));
 						}
 					}
 
@@ -749,6 +749,7 @@ namespace BrisaVo.SDK.Calibration.Sensor
 							_upFrame.Set(xIndex, yIndex, (ushort)Math.Min(65535, (Math.Max(val, frameValue) * _upFrame.Scale + 0.5)));
 					}
 				}
+				_initialized = false;
 
 			}
 			else
@@ -764,8 +765,7 @@ namespace BrisaVo.SDK.Calibration.Sensor
 				);
 				
 				_calibrationFrames.Add(_upFrame);
-				// Only this branch forces the tables to be rebuilt; raising an existing zero frame
-				// in place leaves the built tables as they are.
+				// Both branches force the tables to be rebuilt.
 				_initialized = false;
 			}
 		}
