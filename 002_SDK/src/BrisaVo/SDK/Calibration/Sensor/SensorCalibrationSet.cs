@@ -92,9 +92,8 @@ namespace BrisaVo.SDK.Calibration.Sensor {
         public IList<Point> Locations => calibrations.Select(c => c.Location).ToList();
 
         public void AddCalibration(ISensorCalibration cal, Point p) {
-            // Throws only when the part overflows in both directions, so a part that overflows in
-            // just one direction is accepted.
-            if (p.Y + cal.Size.Height > Size.Height && p.X + cal.Size.Width > Size.Width )
+            // Throws when the part overflows in either direction.
+            if (p.Y + cal.Size.Height > Size.Height || p.X + cal.Size.Width > Size.Width )
                 throw new EldedexException(
                     string.Format("Sensor Size ({0},{1}) and location (({2},{3})) do not fit to working size.",
                         cal.Size.Width, cal.Size.Height, p.X, p.Y));
@@ -112,12 +111,13 @@ namespace BrisaVo.SDK.Calibration.Sensor {
         }
 
         private void AddCalibrationPart(ISensorCalibration cal, Point p) {
-            if (p.Y + cal.Size.Height > Size.Height && p.X + cal.Size.Width > Size.Width)
+            if (p.Y + cal.Size.Height > Size.Height || p.X + cal.Size.Width > Size.Width)
                 throw new EldedexException(
                     string.Format("Sensor Size ({0},{1}) and location (({2},{3})) do not fit to working size.",
                         cal.Size.Width, cal.Size.Height, p.X, p.Y));
             cal.Location = p;
             calibrations.Add(cal);
+            rawToUsCacheInited = false;
             AddCalibHealMask(cal, p);
             AddCalibAreaFrame(cal, p);
         }
@@ -235,22 +235,17 @@ namespace BrisaVo.SDK.Calibration.Sensor {
         }
 
         /// <summary>
-        /// The area frame is built and filled only for the first calibration that has one; later
-        /// calibrations do not add their area values.
+        /// The area frame is built for the first calibration that has one; every calibration with
+        /// one copies its area values in at p.
         /// </summary>
         private void AddCalibAreaFrame(ISensorCalibration cal, Point p) {
             if (cal.AreaFrame != null) {
                 if (areaFrame == null) {
-                    areaFrame = new CalibrationFrame(Size,
-                        cal.GetCalFrames().Any(x => x.Type == CalibrationFrameType.Area)
-                            ? cal.GetCalFrames()
-                                .FirstOrDefault(x => x.Type == CalibrationFrameType.Area)
-                                ?.ToArray()
-                            : new ushort[cal.Size.Width*cal.Size.Height], 100, CalibrationFrameType.Area, 999);
-                    for (int x = 0; x < cal.Size.Width; x++) {
-                        for (int y = 0; y < cal.Size.Height; y++) {
-                            areaFrame.Set(x + p.X, y + p.Y, cal.AreaFrame.Get(x, y));
-                        }
+                    areaFrame = new CalibrationFrame(Size, new ushort[Size.Width*Size.Height], 100, CalibrationFrameType.Area, 999);
+                }
+                for (int x = 0; x < cal.Size.Width; x++) {
+                    for (int y = 0; y < cal.Size.Height; y++) {
+                        areaFrame.Set(x + p.X, y + p.Y, cal.AreaFrame.Get(x, y));
                     }
                 }
             }
