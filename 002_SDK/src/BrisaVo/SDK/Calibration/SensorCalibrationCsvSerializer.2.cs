@@ -57,11 +57,11 @@ namespace BrisaVo.SDK.Calibration
             for (int index = 0; index < calframes.Length; index++)
             {
                 var frame = calframes[index];
-                // There are 10,000,000 ticks per second, so a frame 2.5 s after the first gives
-                // 2.5.
-                var tt = (frame.TimeStamp - firstFrame.TimeStamp).Ticks/10000000.0;
+                // There are 10 ticks per microsecond, so a frame 2.5 s after the first gives
+                // 2500000.
+                var tt = (frame.TimeStamp - firstFrame.TimeStamp).Ticks/10.0;
 
-                yield return _csvWriter.Combine(index, tt, _valueSerializer.Serialize(frame, null, false));
+                yield return _csvWriter.Combine(tt, frame.TimeStamp, _valueSerializer.Serialize(frame, null, false));
             }
         }
 
