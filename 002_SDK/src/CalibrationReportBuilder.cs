@@ -36,7 +36,7 @@ internal sealed class CalibrationReportBuilder
                     // Despite the "Rel. Time" header, this column reads column 0 of the
                     // calibration row.
                     var time = line[line.GetLength(0) - ohmind, 0];
-                    result.AppendLine($"{gind},{dind},{ohmind},{depth},{time}");
+                    result.AppendLine(FormattableString.Invariant($"{gind},{dind},{ohmind},{depth},{time}"));
                 }
             }
         }

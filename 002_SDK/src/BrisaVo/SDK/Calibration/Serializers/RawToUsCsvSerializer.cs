@@ -2,6 +2,7 @@ using BrisaVo.SDK.Calibration.RawToUsConverters;
 using BrisaVo.SDK.Tools;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 
@@ -34,7 +35,7 @@ namespace BrisaVo.SDK.Calibration.Serializers
                     var value = ohms / 100.0;
                     point ++;
                     ushort raw= items[items.GetLength(0) - point, 0 ];
-                    serialized.AppendLine( string.Format("{0},{1},{2},{3},{4}", gain, delay, point, value, raw) );
+                    serialized.AppendLine( string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3},{4}", gain, delay, point, value, raw) );
                 }
             }
 
