@@ -16,7 +16,7 @@ namespace BrisaVo.SDK.Calibration.Serializers.SensorCalibrations
     /// Writes one sensor calibration as CSV lines and reads it back: a name and end-index block, a
     /// frame header row, then one row per frame.
     /// </summary>
-    public class SensorCalibrationCsvSerializer
+    public partial class SensorCalibrationCsvSerializer
     {
         private readonly IFrameCsvSerializer frameCsvSerializer;
         private readonly CsvWriter csvWriter;
@@ -123,7 +123,7 @@ namespace BrisaVo.SDK.Calibration.Serializers.SensorCalibrations
             // Column names are matched upper-cased and trimmed, so frame rows find their values by
             // name rather than by position. Empty header cells are left out of the map. A repeated
             // column name makes Dictionary.Add throw.
-            var headerWords = enumerator.Current.Split(',');
+            var headerWords = csvParser.Parse(enumerator.Current);
 
             int i = 0;
             while (i < headerWords.Length)
