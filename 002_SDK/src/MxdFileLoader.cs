@@ -145,7 +145,7 @@ internal sealed class MxdFileLoader : IMxdFileLoader
         IMxSerializable value = new BinarySerializer().Deserialize(stream);
         // The cast throws when the stored object is not a T.
         T device = (T)(value);
-        // The file name is not part of the serialized data and is set on each load.
+        // The stored file name is replaced by the name this file is loaded from.
         device.FileName = name;
         return device;
     }

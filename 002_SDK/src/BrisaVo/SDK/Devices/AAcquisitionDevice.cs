@@ -49,6 +49,7 @@ namespace BrisaVo.SDK.Devices
         protected AAcquisitionDevice(MxSerializationInfo info)
         {
             this.settings = (DeviceSettings)info.GetValue(nameof(settings));
+            this.fileName = (string)info.GetValue(nameof(FileName));
         }
 
         public AcquisitionDeviceState DeviceState
