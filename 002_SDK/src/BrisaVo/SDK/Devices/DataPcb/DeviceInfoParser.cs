@@ -60,7 +60,7 @@ namespace BrisaVo.SDK.Devices.DataPcb
 
             // A value ending in '#' or whose first five characters parse as an integer is reported
             // as version "3.8.53".
-            if (value.EndsWith("#") || int.TryParse(value.Substring(0, 5), out _))
+            if (value.EndsWith("#") || (value.Length >= 5 && int.TryParse(value.Substring(0, 5), out _)))
                 return "3.8.53";
 
             return value;
