@@ -77,10 +77,6 @@ namespace BrisaVo.SDK.Devices
             // The frame location is set before DeviceSize, so the 32x32 resize sees a frame at the
             // origin and grows the frame with it.
             FrameLocation = new Point(0, 0);
-            // FramesPerRequest also computes ReadBufferSize from the current matrix size, which is
-            // still the base default of 1x1 at this point. The buffer size is not recomputed after
-            // the matrix is set to 32x32.
-            FramesPerRequest = 4;
             Delay = 1;
             IsFrameBeginningMarked = false;
             WriteBufferSize = 1024;
@@ -93,6 +89,9 @@ namespace BrisaVo.SDK.Devices
             Latency = 1;
             DeviceSize = new Size(32, 32);
             FrameSize = new Size(32, 32);
+            // FramesPerRequest also computes ReadBufferSize from the current matrix size, so it is
+            // set after the matrix is set to 32x32.
+            FramesPerRequest = 4;
             Mmode = Mmode.Undefined;
             Port = null;
         }
@@ -324,6 +323,7 @@ namespace BrisaVo.SDK.Devices
             info.AddValue("Gain", Gain);
             info.AddValue("UdpMode", (int) UdpMode);
             info.AddValue("CommandCode", (int) Mmode);
+            info.AddValue("Latency", Latency);
         }
 
         /// <summary>
