@@ -296,12 +296,13 @@ namespace BrisaVo.SDK.Devices
             // The output has the frame's size. Each source pixel (x, y) is written to the
             // coordinates stored for mask cell (x, y).
             var destData = new Frame(frame.Size, frame.TimeStamp, frame.GainDelay);
-            for (int x = 0; x < destData.Width; x++)
+            for (int x = 0; x < destData.Width && x < DestSize.Width; x++)
             {
-                for (int y = 0; y < destData.Height; y++)
+                for (int y = 0; y < destData.Height && y < DestSize.Height; y++)
                 {
                     Point p = offsets[y * DestSize.Width + x];
-                    destData.Set(p.X, p.Y, frame.Get(x, y));
+                    if (!p.Equals(emptyPoint))
+                        destData.Set(p.X, p.Y, frame.Get(x, y));
                 }
             }
 
