@@ -214,7 +214,15 @@ namespace BrisaVo.SDK.Devices.Usb
             }
             catch (Exception)
             {
-                port = null;
+                if (startConnection)
+                {
+                    TryClose();
+                }
+
+                if (needNewPort)
+                {
+                    port = null;
+                }
 
                 return default(T);
             }
@@ -245,16 +253,17 @@ namespace BrisaVo.SDK.Devices.Usb
             string s = request.BuildCommandString();
 
             SendCommand(s, waitTime);
+            Thread.Sleep(defaultTimeout);
 
-            // TryReceive returns null when no reply has arrived yet. The getters below are then
-            // called on the result without a null check.
+            // TryReceive returns null when no reply has arrived yet. A null result fails the
+            // check below.
             var ds = DeviceParameters.TryCreate(TryReceive());
 
             string hint = $@"Delay={settings.Delay}, Gain={settings.Gain}, Mmode={settings.Mmode}, Frames={frames}";
 
             // Each reply field is compared with a settings value: gain with Delay, height with
             // Gain, and width with the frame count.
-            bool isCorrectRequest = !(ds.GetGain() != settings.Delay || ds.GetHeight() != settings.Gain || !(ds.GetWidth() == frames));
+            bool isCorrectRequest = ds != null && !(ds.GetGain() != settings.Delay || ds.GetHeight() != settings.Gain || !(ds.GetWidth() == frames));
 
             if (!isCorrectRequest)
             {
@@ -415,6 +424,7 @@ namespace BrisaVo.SDK.Devices.Usb
         public void SetFramesPerRequest(int framesPerRequest)
         {
             SendCommand(SettingsCommandBuilder.FormatIntCommand(framesPerRequest));
+            Thread.Sleep(defaultTimeout);
 
             var ds = DeviceParameters.TryCreate(TryReceive());
             // A missing reply gives null, which fails this comparison and so raises the exception.
@@ -535,6 +545,7 @@ namespace BrisaVo.SDK.Devices.Usb
             DeviceParameters res = WithConnection(() =>
             {
                 SendCommand("0X0A'3'", -1);
+                Thread.Sleep(defaultTimeout);
                 DeviceParameters parameters = DeviceParameters.TryCreate(TryReceive());
 
                 return parameters;
