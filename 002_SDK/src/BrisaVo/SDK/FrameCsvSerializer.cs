@@ -59,24 +59,24 @@ internal sealed class FrameCsvSerializer : IFrameCsvSerializer
 		}
 		else
 		{
-			// Splits on a comma no matter which separator the serializer was built with.
-			string[] fields = line.Split(',');
+			// Splits on the separator the serializer was built with.
+			string[] fields = line.Split(separator);
 
-			var timeStamp = DateTime.Parse(fields[3]);
-			var scale = double.Parse(fields[4]);
+			var timeStamp = new DateTime(long.Parse(fields[0]));
+			var scale = double.Parse(fields[3]);
 			var gd = new GainDelay
 			{
-				Gain = int.Parse(fields[5]),
-				Delay = int.Parse(fields[6])
+				Gain = int.Parse(fields[4]),
+				Delay = int.Parse(fields[5])
 			};
 			var frame = new Frame(new Size(width, height), timeStamp, gd)
 			{
 				Scale = scale
 			};
 
-			// Cell values are read starting at field 5 with fields 5 and 6 also read as gain and
-			// delay, so this reading does not line up with the column order that Serialize writes.
-			int fieldIndex = 5;
+			// Cell values are read starting at field 6, after the ticks, height, width, scale, gain
+			// and delay fields, matching the column order that Serialize writes.
+			int fieldIndex = 6;
 
 			for (int row = 0; row < height; row++)
 			{
