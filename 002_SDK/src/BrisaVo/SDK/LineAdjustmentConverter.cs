@@ -49,7 +49,7 @@ internal sealed class LineAdjustmentConverter
 
 		// Nominal loads become the secondary (x) values and real targets the primary (y) values
 		// that the regression fits.
-		series.SetSecondaryValues(measure.NominalLoadsInOhm.Select(d => ConvertValue(d, converter, gainDelay)).ToList());
+		series.SetSecondaryValues(measure.NominalLoadsInOhm.Select(d => pressureConverter.Reciprocal(d)).ToList());
 		series.SetPrimaryValues(measure.RealTargetsInRaw.Select(d => ConvertValue(d, converter, gainDelay)).ToList());
 		series.SetTertiaryValues(measure.RealLoadsInRaw.Select(d => ConvertValue(d, converter, gainDelay)).ToList());
 

@@ -15,8 +15,8 @@ namespace BrisaVo.SDK.Calibration
         // constructor
         public LineAdjustmentMeasureConverter()
         {
-            // One instance is created per converter and reused for every measure's nominal target,
-            // the only value that goes through the ohm conversion.
+            // One instance is created per converter and reused for every measure's nominal target
+            // and nominal loads, the values that go through the ohm conversion.
             unitsConverter = new UnitsConverter();
         }
 
@@ -49,7 +49,7 @@ namespace BrisaVo.SDK.Calibration
             // convert
             LineAdjustmentMeasure measure = new LineAdjustmentMeasure(unitsConverter.OhmToUs(measureInOhm.NominalTargetInOhm))
             {
-                NominalLoads = measureInOhm.NominalLoadsInOhm.Select(it=>ConvertToUs(it, rawToUsConverter, gainDelay)).ToList(),
+                NominalLoads = measureInOhm.NominalLoadsInOhm.Select(it=>unitsConverter.OhmToUs(it)).ToList(),
                 RealTargets = measureInOhm.RealTargetsInRaw.Select(it=>ConvertToUs(it, rawToUsConverter, gainDelay)).ToList(),
                 RealLoads = measureInOhm.RealLoadsInRaw.Select(it=>ConvertToUs(it, rawToUsConverter, gainDelay)).ToList()
             };
