@@ -206,12 +206,12 @@ namespace BrisaVo.SDK.Models
 
 
         /// <summary>
-        /// Integer total over the whole frame, limited to the cells the mask allows; it is the
+        /// Total over the whole frame, limited to the cells the mask allows; it is the
         /// denominator for all four quadrant percents.
         /// </summary>
-        private int sum(FrameMask mask, IDataFrame sFrame)
+        private double sum(FrameMask mask, IDataFrame sFrame)
         {
-            int result = 0;
+            double result = 0;
             for (int y = 0; y < sFrame.Height; y++)
             {
                 for (int x = 0; x < sFrame.Width; x++)

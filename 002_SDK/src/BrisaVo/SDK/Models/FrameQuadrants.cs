@@ -126,10 +126,10 @@ namespace BrisaVo.SDK.Models
         {
             var quadrants = new FrameQuadrants(
                 new PointD(imageWidth / 2.0, imageHeight / 2.0),
-                0.25,
-                0.25,
-                0.25,
-                0.25
+                25.0,
+                25.0,
+                25.0,
+                25.0
             );
             return quadrants;
         }
@@ -140,9 +140,8 @@ namespace BrisaVo.SDK.Models
         /// </summary>
         protected void setPercents(IDataFrame frame, FrameMask mask)
         {
-            // Sums in int, so a large frame of high values can overflow before the divisions
-            // below.
-            var grandTotal = calculateSum(mask, frame);
+            // Sums in double over the whole frame, the same way the quadrant sums are taken.
+            var grandTotal = calculateSum(frame, mask, 0, frame.Width - 1, 0, frame.Height - 1);
 
             Q1Percent = (getLeftTopQuadrantValue(SplitPoint, frame, mask) * 100) / grandTotal;
             Q2Percent = (getRightTopQuadrantValue(SplitPoint, frame, mask) * 100) / grandTotal;
