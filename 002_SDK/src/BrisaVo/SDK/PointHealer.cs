@@ -19,19 +19,19 @@ namespace BrisaVo.SDK
                     {
                         data.Set(x, y, 0);
                         int count = 0;
+                        double sum = 0;
                         for (int yy = y - 1; yy <= y + 1; yy++)
                         {
                             for (int xx = x - 1; xx <= x + 1; xx++)
                             {
                                 if (yy >= 0 && xx >= 0 && yy < data.Height && xx < data.Width && badData.Get(xx, yy) == false)
                                 {
-                                    var temp = data.Get(x, y);
-                                    data.Set(x, y, Convert.ToUInt16(temp + data.Get(xx, yy)));
+                                    sum += data.Get(xx, yy);
                                     count++;
                                 }
                             }
                         }
-                        var newValue = (ushort)((double)data.Get(x, y) / (double)count + 0.5);
+                        var newValue = (ushort)(sum / (double)count + 0.5);
                         data.Set(x, y, newValue);
                     }
                 }
