@@ -24,8 +24,8 @@ namespace BrisaVo.SDK
                 {
                     var stringValue = value as string;
                     var parts = stringValue.Split(',');
-                    var width = double.Parse(parts[0]);
-                    var height = double.Parse(parts[1]);
+                    var width = double.Parse(parts[0], System.Globalization.CultureInfo.InvariantCulture);
+                    var height = double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture);
                     return new RealSize(width, height);
                 }
                 catch
@@ -50,7 +50,7 @@ namespace BrisaVo.SDK
             if (destinationType == typeof(string) && value is RealSize)
             {
                 var size = (RealSize)value;
-                return size.Width + ", " + size.Height;
+                return size.Width.ToString(System.Globalization.CultureInfo.InvariantCulture) + ", " + size.Height.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
 
             return base.ConvertTo(context, culture, value, destinationType);

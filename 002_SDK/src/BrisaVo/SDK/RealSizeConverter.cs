@@ -40,12 +40,12 @@ internal sealed class RealSizeConverter : ExpandableObjectConverter
 			{
 				var text = value as string;
 
-				// Splits on a plain comma and parses with the current thread culture, so a culture
-				// using a decimal comma splits the numbers apart.
+				// Splits on a plain comma and parses with the invariant culture, whose decimal
+				// separator is a point, so the comma only separates the two numbers.
 				parts = text.Split(',');
 
-				double width = double.Parse(parts[0]);
-				double height = double.Parse(parts[1]);
+				double width = double.Parse(parts[0], CultureInfo.InvariantCulture);
+				double height = double.Parse(parts[1], CultureInfo.InvariantCulture);
 
 				result = new RealSize(width, height);
 			}
@@ -87,7 +87,7 @@ internal sealed class RealSizeConverter : ExpandableObjectConverter
 		{
 			var rs = (RealSize)value;
 
-			result = rs.Width.ToString() + StringPool.GetString(-854583784) + rs.Height.ToString();
+			result = rs.Width.ToString(CultureInfo.InvariantCulture) + StringPool.GetString(-854583784) + rs.Height.ToString(CultureInfo.InvariantCulture);
 		}
 		else
 		{
