@@ -93,7 +93,7 @@ internal sealed class SequenceExtender
 			return previous;
 		}
 
-		int index = values.Count - tail;
+		int index = values.Count - 1 - tail;
 
 		return index;
 	}
