@@ -53,9 +53,8 @@ internal sealed class BinarySerializer : IBinarySerializer
         byte[] header = new byte[2];
 
         int read = stream.Read(header, 0, header.Length);
-        // Only the number of bytes read is compared, so a stream shorter than the header is
-        // rejected.
-        bool invalid = !(read == HeaderBytes.Length);
+        // A stream shorter than the header, or one not starting with it, is rejected.
+        bool invalid = !(read == HeaderBytes.Length) || header[0] != HeaderBytes[0] || header[1] != HeaderBytes[1];
         if (invalid)
         {
             throw new EldedexException(new UserMessage(StringPool.GetString(-854578764)));

@@ -22,7 +22,8 @@ namespace BrisaVo.SDK.Serialization
         public IMxSerializable Deserialize(Stream stream)
         {
             byte[] data = new byte[2];
-            if (stream.Read(data, 0, data.Length) != _MAGIC_NUMBER.Length)
+            if (stream.Read(data, 0, data.Length) != _MAGIC_NUMBER.Length
+                || data[0] != _MAGIC_NUMBER[0] || data[1] != _MAGIC_NUMBER[1])
             {
                 throw new EldedexException(new UserMessage("The file you are trying to open is not a valid application data file."));
             }
