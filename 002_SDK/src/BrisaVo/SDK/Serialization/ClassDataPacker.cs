@@ -2,6 +2,7 @@ namespace BrisaVo.SDK.Serialization
 {
     using System.IO;
     using System;
+    using System.Runtime.Serialization;
     using System.Runtime.Serialization.Formatters.Binary;
     using System.Reflection;
 
@@ -33,7 +34,10 @@ namespace BrisaVo.SDK.Serialization
         protected override object ReadContent()
         {
             BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new HeaderTypeBinder(mObjType);
             var obj = formatter.Deserialize(mObjectStream);
+            if (obj != null && !mObjType.IsInstanceOfType(obj))
+                throw new SerializationException("Unexpected type: " + obj.GetType().FullName);
             return obj;
         }
 
@@ -42,6 +46,27 @@ namespace BrisaVo.SDK.Serialization
             string typeName = ReadString();
             string assemblyName = ReadString();
             mObjType = SerializationUtils.FindType(typeName, assemblyName);
+        }
+
+        private sealed class HeaderTypeBinder : SerializationBinder
+        {
+            private readonly Type mAllowedType;
+
+            internal HeaderTypeBinder(Type allowedType)
+            {
+                mAllowedType = allowedType;
+            }
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = null;
+                if (mAllowedType != null &&
+                    new AssemblyName(assemblyName).Name == mAllowedType.Assembly.GetName().Name)
+                    type = mAllowedType.Assembly.GetType(typeName);
+                if (type == null)
+                    throw new SerializationException("Type not permitted: " + typeName);
+                return type;
+            }
         }
     }
 }
