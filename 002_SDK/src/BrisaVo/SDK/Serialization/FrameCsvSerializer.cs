@@ -81,13 +81,13 @@ namespace BrisaVo.SDK.Serialization
             {
                 return null;
             }
-            // Splits on a comma only, whatever separator was used for writing, and the fixed
+            // Splits on the separator used for writing, and the fixed
             // indexes assume a row with no calibration prefix.
-            var fields = frameStr.Split( new[] { ',' } );
-            var timeStamp = DateTime.Parse( fields[ 3 ] );
-            var scale = double.Parse( fields[ 4 ] );
-            var gain = int.Parse( fields[ 5 ] );
-            var delay = int.Parse( fields[ 6 ] );
+            var fields = frameStr.Split( new[] { separator }, StringSplitOptions.None );
+            var timeStamp = new DateTime( long.Parse( fields[ 0 ] ) );
+            var scale = double.Parse( fields[ 3 ] );
+            var gain = int.Parse( fields[ 4 ] );
+            var delay = int.Parse( fields[ 5 ] );
             var resFrame = new Frame( new Size( frameWidth, frameHeight ), timeStamp, new GainDelay { Gain = gain, Delay = delay } )
             {
                 Scale = scale
@@ -96,10 +96,10 @@ namespace BrisaVo.SDK.Serialization
             {
                 for ( var i = 0; i < frameWidth; i++ )
                 {
-                    // Pixel values start at field 5, the gain column, while Serialize puts them
-                    // after the delay at field 6. Stored values are multiplied back by scale and
+                    // Pixel values start at field 6, after the delay, where Serialize
+                    // puts them. Stored values are multiplied back by scale and
                     // rounded half up, for example 1.234 at scale 100 gives 123.9, stored as 123.
-                    resFrame.Set( i, j, (ushort)( double.Parse( fields[ 5 + j * frameWidth + i ] ) * scale + 0.5 ) );
+                    resFrame.Set( i, j, (ushort)( double.Parse( fields[ 6 + j * frameWidth + i ] ) * scale + 0.5 ) );
                 }
             }
 
