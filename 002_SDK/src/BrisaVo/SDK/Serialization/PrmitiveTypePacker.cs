@@ -62,12 +62,12 @@ namespace BrisaVo.SDK.Serialization
 		private static byte[] ConvertFrom( object o )
 		{
 			if ( o is byte ) {
-				// Byte and sbyte widen to two bytes on writing, while UnPackValue reads a single
-				// byte for Int8 and UInt8.
-				return BitConverter.GetBytes( (short)(byte)o );
+				// Byte and sbyte are written as a single byte, matching what UnPackValue reads
+				// for Int8 and UInt8.
+				return new byte[] { (byte)o };
 			}
 			if ( o is sbyte ) {
-				return BitConverter.GetBytes( (short)(sbyte)o );
+				return new byte[] { unchecked( (byte)(sbyte)o ) };
 			}
 			if ( o is short ) {
 				return BitConverter.GetBytes( (short)o );
