@@ -128,8 +128,11 @@ namespace BrisaVo.SDK.Tools
                 var list = new List<string>();
                 var count = 0;
                 var inQuotes = false;
+                var prevEscape = false;
                 foreach (var c in line)
                 {
+                    var afterEscape = prevEscape;
+                    prevEscape = c == _escape;
                     if (c == _separator && !inQuotes)
                     {
                         list.Add(new string(_buffer, 0, count));
@@ -137,8 +140,13 @@ namespace BrisaVo.SDK.Tools
                     }
                     else if (c == _escape)
                     {
-                        // Escape characters are toggles and never copied, so a doubled quote ""
-                        // inside a field vanishes instead of producing one quote.
+                        // Escape characters are toggles; a doubled quote "" inside a quoted field
+                        // produces one quote.
+                        if (!inQuotes && afterEscape)
+                        {
+                            _buffer[count] = c;
+                            count++;
+                        }
                         inQuotes = !inQuotes;
                     }
                     else
