@@ -28,6 +28,8 @@ internal sealed class CalibrationReportBuilder
             foreach (var dind in measure.DelayInd.Keys)
             {
                 var line = measure.CalPoints[measure.GainInd[gind], measure.DelayInd[dind]];
+                if (line == null)
+                    continue;
                 ohmind = 0;
                 foreach (var ohm in measure.Ohms)
                 {

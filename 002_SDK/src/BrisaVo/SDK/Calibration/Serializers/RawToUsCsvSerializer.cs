@@ -28,6 +28,8 @@ namespace BrisaVo.SDK.Calibration.Serializers
             foreach (var delay in source.DelayInd.Keys)
             {
                 var items = source.CalPoints[source.GainInd[gain], source.DelayInd[delay]];
+                if (items == null)
+                    continue;
                 var point = 0;
                 foreach (var ohms in source.Ohms)
                 {
