@@ -226,8 +226,9 @@ internal sealed class CreepCalculator
 	/// <exception cref="WarningException">Unable to find start frame</exception>
 	private int GetCreepStart(IList<CalibrationFrameWrapper> points)
 	{
-		// Starts at 1 because SetValues leaves index 0 without a dark level.
-		for (var i = 1; i < points.Count - 1; i++)
+		// Starts at 2 because SetValues leaves index 0 without a dark level, so index 1 has no
+		// earlier point to compare against.
+		for (var i = 2; i < points.Count - 1; i++)
 		{
 			if (!IsCreepStart(points, i))
 				continue;
@@ -270,7 +271,7 @@ internal sealed class CreepCalculator
 
 	private bool IsInPlateauCreepStart(IList<CalibrationFrameWrapper> points, int i)
 	{
-		// Max and Min throw on an empty window; with i at least 1 and i below Count minus 1,
+		// Max and Min throw on an empty window; with i at least 2 and i below Count minus 1,
 		// neither window is empty.
 		var previousMax = GetPreviousPoints(points, i, 10).Max(p => p.GetDarkLevel());
 		var nextMax = GetNextPoints(points, i, 10).Max(p => p.GetDarkLevel());
