@@ -169,9 +169,9 @@ public partial class EldedexDevice : AAcquisitionDevice, IEldedexDevice, IDispos
                 Thread.Sleep(100);
             }
 
-            // The normal Uninitialized state and the cleared error are set only if every channel
-            // acknowledged the close.
-            if (!anyDisconnected)
+            // The normal Uninitialized state and the cleared error are set only if every receiver
+            // was ready and every channel acknowledged the close.
+            if (!anyDisconnected && ready)
             {
                 DeviceState = AcquisitionDeviceState.Uninitialized;
                 OnExceptionInDevice(null);
@@ -214,15 +214,18 @@ public partial class EldedexDevice : AAcquisitionDevice, IEldedexDevice, IDispos
                 // On compressed streams the device may send nothing while the sensor is idle, so
                 // frames are generated locally every period once the local clock runs ahead of the
                 // last device time.
-                var diff = now.Ticks - UdpChannel.CurrentTimestamp - UdpChannel.TimeOffset;
-                // Synthesis starts only after a lag of more than 1,000,000 ticks (100 ms). Before
-                // then, frames come from packets through AdvanceTimestamp.
-                if (!UdpChannel.IsSynchronized) UdpChannel.IsSynchronized = diff > 1000000;
-                if (UdpChannel.IsSynchronized && diff > period)
+                lock (UdpChannel.Buffer)
                 {
-                    UdpChannel.PreviousTimestamp = UdpChannel.CurrentTimestamp;
-                    UdpChannel.CurrentTimestamp += period;
-                    lock (UdpChannel.Buffer) { DecodeFrames(UdpChannel.Buffer, _frameByteSize, UdpChannel.PreviousTimestamp, UdpChannel.CurrentTimestamp); }
+                    var diff = now.Ticks - UdpChannel.CurrentTimestamp - UdpChannel.TimeOffset;
+                    // Synthesis starts only after a lag of more than 1,000,000 ticks (100 ms).
+                    // Before then, frames come from packets through AdvanceTimestamp.
+                    if (!UdpChannel.IsSynchronized) UdpChannel.IsSynchronized = diff > 1000000;
+                    if (UdpChannel.IsSynchronized && diff > period)
+                    {
+                        UdpChannel.PreviousTimestamp = UdpChannel.CurrentTimestamp;
+                        UdpChannel.CurrentTimestamp += period;
+                        DecodeFrames(UdpChannel.Buffer, _frameByteSize, UdpChannel.PreviousTimestamp, UdpChannel.CurrentTimestamp);
+                    }
                 }
             }
 
@@ -323,7 +326,16 @@ public partial class EldedexDevice : AAcquisitionDevice, IEldedexDevice, IDispos
 
         channel.Client.Client.ReceiveTimeout = timeout;
         var sender = new IPEndPoint(IPAddress.Any, 0);
-        data = channel.Client.Receive(ref sender);
+        try
+        {
+            data = channel.Client.Receive(ref sender);
+        }
+        catch (SocketException ex)
+        {
+            DeviceState = AcquisitionDeviceState.Error;
+            OnExceptionInDevice(ex);
+            return;
+        }
         // UdpChannel.State is shared by all channels. The first channel to receive moves Starting
         // to Receiving, starts the timer and emits an initial frame, and the others join it.
         switch (UdpChannel.State)
@@ -367,11 +379,14 @@ public partial class EldedexDevice : AAcquisitionDevice, IEldedexDevice, IDispos
     {
         // Frames are decoded only when time moves forward, so a late or repeated timestamp never
         // produces a frame with a backward time.
-        if (timestamp > UdpChannel.CurrentTimestamp)
+        lock (UdpChannel.Buffer)
         {
-            UdpChannel.PreviousTimestamp = UdpChannel.CurrentTimestamp;
-            UdpChannel.CurrentTimestamp = timestamp;
-            lock (UdpChannel.Buffer) { DecodeFrames(UdpChannel.Buffer, _frameByteSize, UdpChannel.PreviousTimestamp, UdpChannel.CurrentTimestamp); }
+            if (timestamp > UdpChannel.CurrentTimestamp)
+            {
+                UdpChannel.PreviousTimestamp = UdpChannel.CurrentTimestamp;
+                UdpChannel.CurrentTimestamp = timestamp;
+                DecodeFrames(UdpChannel.Buffer, _frameByteSize, UdpChannel.PreviousTimestamp, UdpChannel.CurrentTimestamp);
+            }
         }
     }
 
@@ -478,7 +493,7 @@ public partial class EldedexDevice : AAcquisitionDevice, IEldedexDevice, IDispos
 
     private void ReceiveCompressed(UdpChannel channel, IPEndPoint sender, byte[] data)
     {
-        var lastRead = DateTime.MinValue;
+        var lastRead = DateTime.Now;
         uint session = 0;
         byte[] source = new byte[channel.Length];
         int received = 0;
