@@ -26,7 +26,7 @@ internal static class NumericExtensions
 
     public static bool IsAtMostWithTolerance(this double a, double b, double e)
     {
-        bool flag = a - b <= -e;
+        bool flag = a - b <= e;
         return flag;
     }
 
