@@ -43,7 +43,7 @@ internal sealed class ArraySerializer : StreamSerializer
                 base.WriteInt32(array.GetLength(i));
             }
             Type type = array.GetType().GetElementType();
-            bool flag2 = array.Length > 0 && array.Rank < 2;
+            bool flag2 = array.Length > 0 && array.Rank < 2 && type.IsValueType;
             if (flag2)
             {
                 type = array.GetValue(0).GetType();
