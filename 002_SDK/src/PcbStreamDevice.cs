@@ -177,7 +177,12 @@ internal sealed class PcbStreamDevice : FrameSourceBase, IDevice, IDisposable, I
 		catch (Exception)
 		{
 			// Пофигу почему не получилось - надо сбрасывать соединение
-			this.iOPort = null;
+			this.ClosePort();
+			if (portIsNull)
+			{
+				this.iOPort = null;
+			}
+
 			return default(T);
 		}
 	}
@@ -1149,8 +1154,8 @@ internal sealed class PcbStreamDevice : FrameSourceBase, IDevice, IDisposable, I
 			}
 
 			// The normal finish reports a null error and returns to Uninitialized. This happens
-			// only when no socket was found disconnected.
-			if (!disconnected)
+			// only when every socket was ready and none was found disconnected.
+			if (!disconnected && looperStart)
 			{
 				this.SetDeviceState(AcquisitionDeviceState.Uninitialized);
 				this.OnError(null);
@@ -1324,10 +1329,23 @@ internal sealed class PcbStreamDevice : FrameSourceBase, IDevice, IDisposable, I
 				throw new NotSupportedException();
 		}
 
-		socketWork.socket.Client.ReceiveTimeout = receiveTimeout;
 		IPEndPoint endPoint = new IPEndPoint(IPAddress.Any, 0);
-
-		byte[] receiveBytes = socketWork.socket.Receive(ref endPoint);
+		byte[] receiveBytes;
+		try
+		{
+			socketWork.socket.Client.ReceiveTimeout = receiveTimeout;
+			receiveBytes = socketWork.socket.Receive(ref endPoint);
+		}
+		catch (SocketException)
+		{
+			UdpChannel.Active = UdpChannel.ReceiveState.Failure;
+			return;
+		}
+		catch (ObjectDisposedException)
+		{
+			UdpChannel.Active = UdpChannel.ReceiveState.Failure;
+			return;
+		}
 		// The first packet from any controller moves the shared state from Armed to Capture and
 		// starts the clock. Later threads find Capture and go straight to reading.
 		switch (UdpChannel.Active)
@@ -1506,7 +1524,7 @@ internal sealed class PcbStreamDevice : FrameSourceBase, IDevice, IDisposable, I
 
 	private void CardinallyReadFromUdp(UdpChannel socketWork, IPEndPoint endPoint, byte[] receiveBytes)
 	{
-		DateTime endPackageTime = DateTime.MinValue;
+		DateTime endPackageTime = DateTime.Now;
 		uint receivedPackageNum = 0;
 		var temporaryOutputFrame = new byte[socketWork.alwaySize];
 		var generalAmountOfData = 0;
@@ -1561,7 +1579,7 @@ internal sealed class PcbStreamDevice : FrameSourceBase, IDevice, IDisposable, I
 							socketWork.skipFrame = true;
 							var frameTime = this.measureTime.AddMilliseconds(packet.deviceTimestamp);
 							// The shift is measured from the previous packet's arrival time.
-							// Before any packet arrives that time is DateTime.MinValue.
+							// For the first packet that time is the start of this method.
 							UdpChannel.FrameShift = endPackageTime.Subtract(frameTime).Ticks;
 							this.SimulateTextualReceipt(frameTime.Ticks);
 							UdpChannel.FirstFrameEvaluated = true;
