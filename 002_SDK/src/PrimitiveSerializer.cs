@@ -53,13 +53,12 @@ internal sealed class PrimitiveSerializer : StreamSerializer
 
 		if (value is byte)
 		{
-			// Bytes and sbytes are widened to short and written as two bytes, though ReadPrimitive
-			// reads Int8 and UInt8 as one byte.
-			buffer = BitConverter.GetBytes((short)(byte)value);
+			// Bytes and sbytes are written as one byte, as ReadPrimitive reads Int8 and UInt8.
+			buffer = new[] { (byte)value };
 		}
 		else if (value is sbyte)
 		{
-			buffer = BitConverter.GetBytes((short)(sbyte)value);
+			buffer = new[] { unchecked((byte)(sbyte)value) };
 		}
 		else if (value is short)
 		{
