@@ -13,7 +13,7 @@ internal sealed class RawToUsConverter : IRawToUsConverter
 	private double frameScale;
 
 	/// <summary>
-	/// Lookup tables are built once per GainDelay and reused; LoadMeasure does not clear this
+	/// Lookup tables are built once per GainDelay and reused; LoadMeasure clears this
 	/// cache.
 	/// </summary>
 	private readonly Dictionary<GainDelay, ushort[]> lookupCache = new Dictionary<GainDelay, ushort[]>();
@@ -81,7 +81,7 @@ internal sealed class RawToUsConverter : IRawToUsConverter
 
 		// The ohm column is taken from the grid entry at index 0 of both axes, so every grid entry
 		// is assumed to share the same ohm rows.
-		var lb = (ushort[,])calPoints[gainIndices[0], delayIndices[0]].Clone();
+		var lb = (ushort[,])calPoints[0, 0].Clone();
 		for (int line = 0; line < lb.GetLength(0); line++)
 		{
 			var ohm = lb[line, 0];
@@ -97,9 +97,9 @@ internal sealed class RawToUsConverter : IRawToUsConverter
 		// maxohm + 1 entries, indexed by ohm.
 		var maxohm = calibration[calibration.GetLength(0) - 1, 0];
 		var lb = new ushort[maxohm + 1];
-		for (ushort ohm = 0; ohm <= maxohm; ohm++)
+		for (int ohm = 0; ohm <= maxohm; ohm++)
 		{
-			var time = Interpolate(calibration, ohm);
+			var time = Interpolate(calibration, (ushort)ohm);
 			lb[ohm] = Convert.ToUInt16(time);
 		}
 		return lb;
@@ -187,7 +187,7 @@ internal sealed class RawToUsConverter : IRawToUsConverter
 	{
 		var i1 = FindIndex(calibration, ohm);
 		// i2 is the row at or below ohm; an exact match returns its time directly.
-		var i2 = calibration[i1, 0] > ohm ? i1 - 1 : i1;
+		var i2 = calibration[i1, 0] > ohm && i1 > 0 ? i1 - 1 : i1;
 
 		if (i2 == i1)
 			return calibration[i2, 1];
@@ -225,6 +225,7 @@ internal sealed class RawToUsConverter : IRawToUsConverter
 
 	public void LoadMeasure(RawToUsMeasure measure)
 	{
+		lookupCache.Clear();
 		frameScale = measure.FrameScale;
 		calPoints = measure.CalPoints;
 		gainIndices = measure.GainInd;
