@@ -581,7 +581,9 @@ namespace EvnoVan
 
 				// This blocking 10 second wait runs on a timer thread and matches the 10 second
 				// countdown shown by onElapsed for the current position.
+				var sessionPlayer = _sessionPlayer;
 				Thread.Sleep(10000);
+				if (_imgNum < 0 || !ReferenceEquals(sessionPlayer, _sessionPlayer)) { return; }
 
 				transformSingleImage();
 			}
@@ -707,10 +709,10 @@ namespace EvnoVan
 					Dispatcher.Invoke(stopTimers);
 
 					break;
-				// At 10, the first tick of a countdown, the spoken and shown prompt depends on the
+				// At 9, the first tick of a countdown once decremented, the spoken and shown prompt depends on the
 				// current position: blank for the lead-in, "Step Into The First Position" for 1,
 				// "Go To Next Position" for 2 to 12, and "Recording Completed" for 13.
-				case 10:
+				case MAX_COUNTER_STEPS - 1:
 					if (_imgNum == 0)
 					{
 						Dispatcher.Invoke(() => { lblProgress.Content = string.Empty; });
@@ -1072,7 +1074,7 @@ namespace EvnoVan
 							ndr = new DirectoryInfo(_outputFileName.Replace(Path.GetFileNameWithoutExtension(_outputFileName), string.Empty).
 								Replace(".mxd", string.Empty));
 							sfDlg.InitialDirectory = ndr.ToString();
-							sfDlg.FileName = _session.Name + ".mxs";
+							sfDlg.FileName = Path.Combine(ndr.FullName, _session.Name + ".mxs");
 							result = System.Windows.Forms.DialogResult.OK;
 						}
 						else
@@ -1231,21 +1233,21 @@ namespace EvnoVan
 			using (var zip = new Ionic.Zip.ZipFile(ndr + @"\" + _session.Name + ".zip"))
 			{
 				zip.CompressionLevel = Ionic.Zlib.CompressionLevel.Level9;
-				zip.AddFile(sfDlg.FileName, @"\");
+				zip.UpdateFile(sfDlg.FileName, @"\");
 				if (File.Exists(ndr + @"\" + _session.Name + ".mxs.avi"))
 				{
-					zip.AddFile(ndr + @"\" + _session.Name + ".mxs.avi", @"\");
+					zip.UpdateFile(ndr + @"\" + _session.Name + ".mxs.avi", @"\");
 				}
 				// The driver added to the archive is the output driver when one was given on the
 				// command line, and otherwise the loaded one.
-				zip.AddFile((_outputFileName.Length > 0 ? _outputFileName : _fileName), @"\");
+				zip.UpdateFile((_outputFileName.Length > 0 ? _outputFileName : _fileName), @"\");
 				if (File.Exists(_fileName.Replace(".mxd", "_original.mxd")))
 				{
-					zip.AddFile(_fileName.Replace(".mxd", "_original.mxd"), @"\");
+					zip.UpdateFile(_fileName.Replace(".mxd", "_original.mxd"), @"\");
 				}
 				if (File.Exists(Config.Log.FilePath))
 				{
-					zip.AddFile(Config.Log.FilePath, @"\");
+					zip.UpdateFile(Config.Log.FilePath, @"\");
 				}
 
 				zip.Save();
@@ -1470,7 +1472,8 @@ namespace EvnoVan
 			// first frame after start opens the video stream, whose compression options are set
 			// only here; later frames are appended.
 			_latestFrame = args.Image;
-			var latestFrameBmp = new System.Drawing.Bitmap((System.Drawing.Image)_latestFrame.Clone());
+			Bitmap latestFrameBmp;
+			using (var frameClone = (System.Drawing.Image)_latestFrame.Clone()) { latestFrameBmp = new System.Drawing.Bitmap(frameClone); }
 
 			if (_isRunning)
 			{
@@ -1511,6 +1514,7 @@ namespace EvnoVan
 			Dispatcher?.BeginInvoke(new Action(() =>
 			{
 				imgWebCam.Source = videoFrame(latestFrameBmp);
+				latestFrameBmp.Dispose();
 			}));
 		}
 
@@ -1896,7 +1900,15 @@ namespace EvnoVan
 				var pinger = new Ping();
 				var buffer = new byte[32];
 				var pingOptions = new PingOptions { DontFragment = true };
-				var reply = pinger.Send(fSetts.Host, 1000, buffer, pingOptions);
+				PingReply reply;
+				try
+				{
+					reply = pinger.Send(fSetts.Host, 1000, buffer, pingOptions);
+				}
+				catch (PingException)
+				{
+					return;
+				}
 				if (reply == null || reply.Status != IPStatus.Success)
 				{
 					return;
