@@ -34,20 +34,25 @@ namespace BrisaVo.Tests
             // raw r reads 2r in the box's µS scale; 400 µS-scale is 10 psi.
             var measure = new RawToUsMeasure
             {
-                GainInd = new SortedList<int, int> { { 1, 0 } },
+                GainInd = new SortedList<int, int> { { 1, 0 }, { 3, 1 } },
                 DelayInd = new SortedList<int, int> { { 1, 0 } },
-                CalPoints = new ushort[1, 1][,] { { new ushort[,] { { 0, 0 }, { 1000, 2000 } } } },
+                CalPoints = new ushort[2, 1][,] { { new ushort[,] { { 0, 0 }, { 1000, 2000 } } }, { new ushort[,] { { 0, 0 }, { 1000, 2000 } } } },
                 FrameScale = 10,
                 Ohms = new List<int>()
             };
             var settings = new EldedexSettings { Port = "COM1", DeviceSize = Size, UseCreepCompensation = false, BoxCal = new BoxCalibration(measure, new LineAdjustmentMeasureSetInOhm()), Cal = Calibration() };
-            var frame = new Frame(Size, new ushort[] { 100, 300 }, DateTime.Now, new GainDelay { Gain = 1, Delay = 1 });
 
-            new FrameProcessor(settings, new ThresholdRange(0, 1e6), BrisaVoPressureUnits.kPa).Process(frame);
+            // Gain 2 lies between the two calibrated gains, whose tables are equal.
+            foreach (var gain in new[] { 1, 2 })
+            {
+                var frame = new Frame(Size, new ushort[] { 100, 300 }, DateTime.Now, new GainDelay { Gain = gain, Delay = 1 });
 
-            Assert.Equal(BrisaVoDataUnits.kPa, frame.Units);
-            Assert.Equal(5 * 6.8927, frame.Get(0) / frame.Scale, 3);
-            Assert.Equal(15 * 6.8927, frame.Get(1) / frame.Scale, 3);
+                new FrameProcessor(settings, new ThresholdRange(0, 1e6), BrisaVoPressureUnits.kPa).Process(frame);
+
+                Assert.Equal(BrisaVoDataUnits.kPa, frame.Units);
+                Assert.Equal(5 * 6.8927, frame.Get(0) / frame.Scale, 3);
+                Assert.Equal(15 * 6.8927, frame.Get(1) / frame.Scale, 3);
+            }
         }
 
         [Fact]
@@ -72,6 +77,32 @@ namespace BrisaVo.Tests
                 Assert.Equal(frames[i].Scale, read[i].Scale);
                 Assert.Equal(frames[i].TimeStamp, read[i].TimeStamp);
             }
+        }
+
+        [Fact]
+        public void SensorCalibrationRebuildsAfterFixZeroAndKeepsItsHealMaskWhenCloned()
+        {
+            Func<IDataFrame> reading = () => Frame(CalibrationFrameType.Up, 0, 200, 200);
+            var used = Calibration();
+            var first = reading();
+            used.calibrate(first);
+            used.FixZero(Frame(CalibrationFrameType.Up, 0, 100, 100));
+            var fresh = Calibration();
+            fresh.FixZero(Frame(CalibrationFrameType.Up, 0, 100, 100));
+
+            var afterFix = reading();
+            used.calibrate(afterFix);
+            var expected = reading();
+            fresh.calibrate(expected);
+            Assert.NotEqual(first.Get(0), expected.Get(0));
+            Assert.Equal(expected.Get(0), afterFix.Get(0));
+
+            var heal = new FrameMask(Size);
+            heal.Set(0, 0, true);
+            used.HealMask = heal;
+            var clone = used.CloneCalibration();
+            Assert.True(clone.HealMask.Get(0, 0));
+            Assert.False(clone.HealMask.Get(1, 0));
         }
 
         [Fact]

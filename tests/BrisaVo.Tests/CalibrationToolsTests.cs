@@ -81,6 +81,11 @@ namespace BrisaVo.Tests
             Assert.Equal(IPAddress.Any.ToString(), address);
             Assert.Equal(ConnectionNames.CONST_NET_IP + IPAddress.Loopback, ((EldedexSettings)network.Settings).Port);
             Assert.True(network.IsNetworkDevice());
+
+            // Cancel keeps the stored port, although the dialog switched its radio buttons.
+            form = new PortSettingsForm(serial);
+            Assert.Equal(DialogResult.Cancel, Drive(form, () => Field<Button>(form, "buttonCancel").PerformClick()));
+            Assert.Equal("COM7", ((EldedexSettings)serial.Settings).Port);
         }
 
         [Fact]
@@ -296,6 +301,7 @@ namespace BrisaVo.Tests
             session.AcceptFrames(Enumerable.Range(0, 120).Select(i =>
                 (IDataFrame)new Frame(WeighingSize, Enumerable.Repeat((ushort)70, 16).ToArray(), start.AddMilliseconds(50 * i), new GainDelay { Gain = 1, Delay = 1 })));
             double before = MeanWeight(session);
+            int calibrationFrames = device.Settings.Cal.GetCalFrames().Length;
 
             var rebuilder = new SessionStoreRebuilder(processors);
             new CalibrationWeightCorrector(new SteadyFramesFinder(), sessions, rebuilder, new CalibrationSignalLifterThroughPsiNominal())
@@ -307,6 +313,8 @@ namespace BrisaVo.Tests
             // The corrector counts 80 % of the reading and stops within 5 of the weight.
             Assert.True(before * 0.8 < weight - 5, $"reads {before} before");
             Assert.InRange(after * 0.8, weight - 5, weight);
+            // Each frame is lifted in place; the zero frame is not added again.
+            Assert.Equal(calibrationFrames, device.Settings.Cal.GetCalFrames().Length);
         }
 
         [Fact]

@@ -13,7 +13,7 @@ namespace BrisaVo.Tests
         [Fact]
         public void DeviceSavedToMxdLoadsBackWithSettingsAndName()
         {
-            var settings = new EldedexSettings { Port = "udp://127.0.0.1", DeviceSize = new Size(8, 4), Gain = 3, Delay = 5, Mmode = Mmode.M2, BatchModeFps = 25, ReadingMode = EldedexReadingMode.SingleFrame };
+            var settings = new EldedexSettings { Port = "udp://127.0.0.1", DeviceSize = new Size(8, 4), Gain = 3, Delay = 5, Mmode = Mmode.M2, BatchModeFps = 25, ReadingMode = EldedexReadingMode.SingleFrame, Latency = 7 };
             var device = new EldedexDevice(settings);
             string path = Path.Combine(Path.GetTempPath(), "plate_MX1234.mxd");
             using (var file = File.Create(path))
@@ -31,6 +31,9 @@ namespace BrisaVo.Tests
             Assert.Equal(Mmode.M2, back.Mmode);
             Assert.Equal(25, back.BatchModeFps);
             Assert.Equal(EldedexReadingMode.SingleFrame, back.ReadingMode);
+            Assert.Equal(7, back.Latency);
+            // A new plate's read buffer holds four frames of its 32x32 matrix.
+            Assert.Equal(4 * 32 * 32 * 2, new EldedexSettings().ReadBufferSize);
         }
     
 
