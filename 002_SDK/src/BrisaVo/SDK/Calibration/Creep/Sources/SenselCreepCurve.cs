@@ -56,8 +56,8 @@ namespace BrisaVo.SDK.Calibration.Creep.Sources
             // ~ix is the index of the first time larger than seconds, and the previous point is
             // the lower bound. Example: times 0 and 10, factors 1.0 and 2.0, seconds 4 gives 1.4.
             int jx = ~ix;
-            int ienterprise = jx - 1;
-            double f = factors[ienterprise] + (factors[jx] - factors[ienterprise]) / (timeLine[jx] - timeLine[ienterprise]) * (seconds - timeLine[ienterprise]);
+            int lower = jx - 1;
+            double f = factors[lower] + (factors[jx] - factors[lower]) / (timeLine[jx] - timeLine[lower]) * (seconds - timeLine[lower]);
             return f;
         }
     }
