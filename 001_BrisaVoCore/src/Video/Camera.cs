@@ -188,7 +188,7 @@ namespace BrisaVo.Core.Video
 
                 // creating image from mem
                 var bitmap1 = new Bitmap(_bitmapWidth, _bitmapHeight, -scanLine,
-                                        PixelFormat.Format24bppRgb, (IntPtr)ip);
+                                        PixelFormat.Format24bppRgb, ip);
                 // GetThumbnailImage produces a new bitmap that does not share the pinned buffer,
                 // so the buffer can be unpinned afterwards.
                 bitmap = (Bitmap)bitmap1.GetThumbnailImage(CaptureSize.Width, CaptureSize.Height, null, new IntPtr());
