@@ -109,8 +109,8 @@ internal struct DeviceHeader
                 core += ", Running now";
             }
 
-            var hmg = core + ", Core error: " + CoreErrors.GetName(Error);
-            return hmg;
+            var text = core + ", Core error: " + CoreErrors.GetName(Error);
+            return text;
         }
     }
 

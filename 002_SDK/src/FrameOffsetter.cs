@@ -36,14 +36,14 @@ internal sealed class FrameOffsetter:IFrameOffsetter
     /// </summary>
     private IDataFrame ApplyOffsetAndCut(IDataFrame frame, IDataFrame emptyNewFrame, Point offset, Size size)
     {
-        for (var height = 0; height < size.Height; height++)
+        for (var y = 0; y < size.Height; y++)
         {
-            for (var width = 0; width < size.Width; width++)
+            for (var x = 0; x < size.Width; x++)
             {
                 // The source pixel is shifted by the offset. With size 2x2 and offset (3,1),
                 // target (0,0) is read from source (3,1).
-                var pixel = frame.Get(offset.X + width, offset.Y + height);
-                emptyNewFrame.Set(width, height, pixel);
+                var pixel = frame.Get(offset.X + x, offset.Y + y);
+                emptyNewFrame.Set(x, y, pixel);
             }
         }
         return emptyNewFrame;

@@ -87,21 +87,21 @@ internal sealed class UsbDeviceGroup
 
         foreach (var path in _paths)
         {
-            var msMie = new BrisaVo.SDK.Devices.Usb.UsbDevice(_brisaVoconfig, path);
+            var device = new BrisaVo.SDK.Devices.Usb.UsbDevice(_brisaVoconfig, path);
 
             // Each device is told how many devices share the group before it is opened; the
             // remaining steps run in this order on every device before it joins the list.
-            msMie.InitPort(_paths.Count);
-            msMie.OpenWithTimeout(false);
-            msMie.DebugBluetooth();
-            msMie.InterruptStreaming();
-            msMie.EnsureBufferEmpty();
-            msMie.ApplySettingsAndCheck();
-            msMie.UpdateDataPcbInfo();
-            msMie.CheckCompatibility(true);
-            msMie.SetFramesPerRequest(_brisaVoconfig.FramesPerRequest);
+            device.InitPort(_paths.Count);
+            device.OpenWithTimeout(false);
+            device.DebugBluetooth();
+            device.InterruptStreaming();
+            device.EnsureBufferEmpty();
+            device.ApplySettingsAndCheck();
+            device.UpdateDataPcbInfo();
+            device.CheckCompatibility(true);
+            device.SetFramesPerRequest(_brisaVoconfig.FramesPerRequest);
 
-            _ports.Add(msMie);
+            _ports.Add(device);
         }
     }
 

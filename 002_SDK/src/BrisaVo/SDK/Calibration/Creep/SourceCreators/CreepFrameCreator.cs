@@ -225,12 +225,12 @@ namespace BrisaVo.SDK.Calibration.Creep.SourceCreators
         /// </summary>
         private bool RectifiedAverageHasLocalMinimum(IList<CreepCalibrationFrame> frames, int index)
         {
-            var minBefore = GetBefore(frames, index, 10).Max(x => x.SmoothAverage);
-            var minAfter = GetAfter(frames, index, 10).Max(x => x.SmoothAverage);
+            var maxBefore = GetBefore(frames, index, 10).Max(x => x.SmoothAverage);
+            var maxAfter = GetAfter(frames, index, 10).Max(x => x.SmoothAverage);
             var smoothAverage = frames[index].SmoothAverage;
 
-            var isLocalMin = smoothAverage >= minBefore && smoothAverage >= minAfter;
-            return isLocalMin;
+            var isLocalMax = smoothAverage >= maxBefore && smoothAverage >= maxAfter;
+            return isLocalMax;
         }
 
         private bool SlopeIsLowerThenZero(IList<CreepCalibrationFrame> frames, int index)
