@@ -51,11 +51,11 @@ namespace BrisaVo.Core.Calibration
             // The largest good weight is used both as the first frame index checked and as the
             // minimum length a range must exceed.
             var tempMinWeight = goodWeights.Max();
-            var mean = srcFrames.Max(x => x.Slices[0].Weight);
+            var maxWeight = srcFrames.Max(x => x.Slices[0].Weight);
                   
             // The threshold is a quarter of the largest first-slice weight, but at least 10: a
             // maximum of 200 gives 50, and a maximum of 20 gives 10.
-            double min = mean * 0.25;
+            double min = maxWeight * 0.25;
             min = Math.Max(min, 10);
                 
             log.Log("Критерии отбора:");
@@ -64,7 +64,7 @@ namespace BrisaVo.Core.Calibration
                  string.Format(
                     "Количество всего кадров: {0}, среднее значение весов кадра: {1}, выброшено слабо заряженные: {2}.",
                     srcFrames.Length,
-                    mean,
+                    maxWeight,
                     min
                 )
            );

@@ -57,7 +57,7 @@ namespace BrisaVo.Core.Forms
 
         /// <summary>
         /// These accessors read and write the device settings directly, so every load or clear
-        /// takes effect on _device.Settings at once. _device.Save in LoadFromRegkey is what
+        /// takes effect on _device.Settings at once. _device.Save in StoreSettingsClick is what
         /// persists them.
         /// </summary>
         public IBoxCalibration BoxCal => _device.Settings.BoxCal;
@@ -251,7 +251,7 @@ namespace BrisaVo.Core.Forms
         /// <summary>
         /// Clears the sensor calibration; this handler is wired to clearSensorCalButton.
         /// </summary>
-        private void ClearBoxCalFilesClick1(object sender, EventArgs e)
+        private void ClearSensorCalFilesClick(object sender, EventArgs e)
         {
             SetSensorCal(null);
             UpdateSensorDataView();
@@ -345,7 +345,7 @@ namespace BrisaVo.Core.Forms
         }
 
 
-        private void LoadFromRegkey(object sender, EventArgs e)
+        private void StoreSettingsClick(object sender, EventArgs e)
         {
             // Session settings ask before overwriting the stored initial settings. Other settings
             // are saved without asking.
@@ -584,7 +584,7 @@ namespace BrisaVo.Core.Forms
             this.clearSensorCalButton.TabIndex = 10;
             this.clearSensorCalButton.Text = "";
             this.clearSensorCalButton.UseVisualStyleBackColor = true;
-            this.clearSensorCalButton.Click += new EventHandler(this.ClearBoxCalFilesClick1);
+            this.clearSensorCalButton.Click += new EventHandler(this.ClearSensorCalFilesClick);
             // 
             // _sensorsDataView
             // 
@@ -698,7 +698,7 @@ namespace BrisaVo.Core.Forms
             this.storeSettingsButton.TabIndex = 22;
             this.storeSettingsButton.Text = "";
             this.storeSettingsButton.UseVisualStyleBackColor = true;
-            this.storeSettingsButton.Click += new EventHandler(this.LoadFromRegkey);
+            this.storeSettingsButton.Click += new EventHandler(this.StoreSettingsClick);
             // 
             // boxCalGroupBox
             // 

@@ -34,8 +34,8 @@ namespace BrisaVo.Core.Sessions
         {
             ISessionStore res;
             // Calibration session data is returned unchanged and never rebuilt.
-            bool sessionDataRawDataRaw = store.DataRaw is CalibrationSessionData;
-            if (sessionDataRawDataRaw)
+            bool isCalibrationData = store.DataRaw is CalibrationSessionData;
+            if (isCalibrationData)
             {
                 res = store;
             } else

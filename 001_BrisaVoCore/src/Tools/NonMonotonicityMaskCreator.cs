@@ -21,7 +21,7 @@ namespace BrisaVo.Core.Tools
 			}
 
 			var mask = new DrawnMask(data.FrameSize, Color.Crimson, DrawnMask.NON_MONOTONICITY);
-			var queue = new bool[data.FrameSize.Capacity()];
+			var seenNonZero = new bool[data.FrameSize.Capacity()];
 
 			for (int x = 0; x < data.FrameSize.Width; x++)
 			{
@@ -33,10 +33,10 @@ namespace BrisaVo.Core.Tools
 					{
 						if (data.GetFrame(i).Get(x, y) > 0)
 						{
-							queue[y * data.FrameSize.Width + x] = true;
+							seenNonZero[y * data.FrameSize.Width + x] = true;
 						}
 
-						if (!queue[y * data.FrameSize.Width + x])
+						if (!seenNonZero[y * data.FrameSize.Width + x])
 						{
 							break;
 						}

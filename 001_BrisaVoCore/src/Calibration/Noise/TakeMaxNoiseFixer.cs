@@ -31,12 +31,12 @@ namespace BrisaVo.Core.Calibration.Noise
             return result;
         }
 
-        public ICalibrationComponent Fix(ICalibrationComponent сalibration, FrameMask mask)
+        public ICalibrationComponent Fix(ICalibrationComponent component, FrameMask mask)
         {
             // The drawn mask is OR-ed with the active mask, so the points taken are those of
             // either mask.
-            var newMask = FrameMask.Or(сalibration.GetActiveMask(), mask);
-            var result = SetMaxFromFirstIfNoise(сalibration, newMask);
+            var newMask = FrameMask.Or(component.GetActiveMask(), mask);
+            var result = SetMaxFromFirstIfNoise(component, newMask);
             return result;
         }
 

@@ -14,27 +14,27 @@ namespace BrisaVo.Core.Calibration.Zero
         /// </summary>
         public void FixCurve(IList<ICalibrationFrame> cal)
         {
-            var places = cal.Select(x => x.GetArray()).ToArray();
+            var frameValues = cal.Select(x => x.GetArray()).ToArray();
 
-            ushort[] d0 = places.First();
+            ushort[] d0 = frameValues.First();
             for (int i = 0; i < d0.Length; i++)
             {
                 ushort value = d0[i];
                 const double Persantage = 0.6666666666666666;
 
-                for (int j = 0; j < places.Length - 1; j++)
+                for (int j = 0; j < frameValues.Length - 1; j++)
                 {
                     // A point counts as under the curve when the zero value is below 2/3 of the
                     // next frame plus 1/3 of the current one.
-                    bool isUnderCurve = value < (Persantage * (places[j + 1][i]) + (1d / 3) * places[j][i]);
+                    bool isUnderCurve = value < (Persantage * (frameValues[j + 1][i]) + (1d / 3) * frameValues[j][i]);
                     if (isUnderCurve)
                     {
                         for (int k = 1; k <= j; k++)
                         {
                             // Frames 1..j are replaced by a straight line from the zero value to
                             // frame j+1, scaled by Psi.
-                            double val = value + ((places[j + 1][i] - value) / cal[j + 1].Psi * cal[k].Psi);
-                            places[k][i] = val.ToUShort();
+                            double val = value + ((frameValues[j + 1][i] - value) / cal[j + 1].Psi * cal[k].Psi);
+                            frameValues[k][i] = val.ToUShort();
                         }
 
                         break;

@@ -352,21 +352,21 @@ namespace BrisaVo.Core.Painters.Charts
         private PointD GetCoord(PointF e)
         {
             var graph = zedGraphControl.MasterPane.FindChartRect(e);
-            PointD coordsGoat;
+            PointD coords;
             if (graph != null)
             {
                 double value1;
                 double value2;
                 graph.ReverseTransform(e, out value1, out value2);
-                coordsGoat = new PointD(value1, value2);
+                coords = new PointD(value1, value2);
             }
             else
             {
                 // A click outside any chart rect maps to time 0.
-                coordsGoat = new PointD(0, 0);
+                coords = new PointD(0, 0);
             }
 
-            return coordsGoat;
+            return coords;
         }
 
         private void SetCurrFrameNo(int frameNo)

@@ -274,10 +274,10 @@ namespace BrisaVo.Core.Painters.Charts
 
             var fromFrameNo = currnetFrameNo - frames;
 
-            const int maxFrameNo = 0;
-            if (fromFrameNo < maxFrameNo)
+            const int firstFrameNo = 0;
+            if (fromFrameNo < firstFrameNo)
             {
-                fromFrameNo = maxFrameNo;
+                fromFrameNo = firstFrameNo;
             }
 
             var result = new Range(fromFrameNo, currnetFrameNo);

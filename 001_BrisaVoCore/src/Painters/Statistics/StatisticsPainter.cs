@@ -291,7 +291,7 @@ namespace BrisaVo.Core.Painters.Statistics
         {
             FrameMask PerentMask = new FrameMask(sessionData.FrameSize);
             FrameMask logMask = new FrameMask(sessionData.FrameSize);
-            bool inerator = false;
+            bool anySelectionActive = false;
 
             // for main loop
             foreach (DrawnMask selection in sessionData.Selections)
@@ -313,7 +313,7 @@ namespace BrisaVo.Core.Painters.Statistics
                             }
                         }
                     }
-                    inerator = true;
+                    anySelectionActive = true;
 
                     // set name
                     PerentMask.SetName(selection.Name);
@@ -324,7 +324,7 @@ namespace BrisaVo.Core.Painters.Statistics
             }
 
             // sprawdź, czy jakakolwiek maska użyta (daj tyle masek ile chcesz) inaczej użyj pierwszej
-            if (!inerator)
+            if (!anySelectionActive)
             {
                 // No selection is active, so the first one is reported.
                 PerentMask = sessionData.Selections[0];
@@ -370,8 +370,8 @@ namespace BrisaVo.Core.Painters.Statistics
         {
             int x = 0, y = 0;
             double totalForceAllFrames = 0;
-            // costam holds the reference force of Selections[0], the base for the percentage.
-            double costam = 0;
+            // The reference force of Selections[0] is the base for the percentage.
+            double referenceForce = 0;
 
             statisticsValues = this.Analysis(mask, false, frames);
             contactAreaInfo = this.GetLoadingDistribution(mask);
@@ -394,11 +394,11 @@ namespace BrisaVo.Core.Painters.Statistics
                 totalForceAllFrames = statisticsValues.Average * this.contactAreaInfo.Area;
                 // GetTotalMaskForce overwrites statisticsValues and contactAreaInfo, so
                 // totalForceAllFrames must be taken before this call.
-                costam = this.GetTotalMaskForce(frames);
+                referenceForce = this.GetTotalMaskForce(frames);
             }
             // The value is a percentage of the first selection's force: 300 against 1200 gives
             // 25.00%. A zero reference gives 0.
-            double result = costam != 0 ? ((totalForceAllFrames / costam) * 100) : 0;
+            double result = referenceForce != 0 ? ((totalForceAllFrames / referenceForce) * 100) : 0;
 
             StatisticItems Item = new StatisticItems(
                 mask.GetName(),
@@ -438,8 +438,8 @@ namespace BrisaVo.Core.Painters.Statistics
             string maxRes = string.Empty;
             string minRes = string.Empty;
             string aveRage = string.Empty;
-            string Ttfsa = string.Empty;
-            string csqFsa = string.Empty;
+            string totalForceText = string.Empty;
+            string contactAreaText = string.Empty;
             string innerPressureArea = string.Empty;
 
             statisticsValues = this.Analysis(mask, false, frames);
@@ -470,14 +470,14 @@ namespace BrisaVo.Core.Painters.Statistics
             if (contactAreaInfo != null)
             {
                 minValue = statisticsValues.Average * this.contactAreaInfo.Area;
-                Ttfsa = minValue.ToString("N");
+                totalForceText = minValue.ToString("N");
 
                 minValue = this.contactAreaInfo.Square * 100;
                 string squarePercent = minValue.ToString("N2");
                 minValue = this.contactAreaInfo.Area;
                 // The unit suffix follows MeasurementUnits: true gives mm², otherwise square
                 // inches.
-                csqFsa = squarePercent + "%" + " on " + minValue.ToString("N") + (playerSettings.MeasurementUnits ? "mm²" : "″²");
+                contactAreaText = squarePercent + "%" + " on " + minValue.ToString("N") + (playerSettings.MeasurementUnits ? "mm²" : "″²");
 
                 innerPressureArea = contactAreaInfo.PressedSensels.ToString();
             }
@@ -498,8 +498,8 @@ namespace BrisaVo.Core.Painters.Statistics
                 aveRage,
                 maxLastRes,
                 minLastRes,
-                Ttfsa,
-                csqFsa,
+                totalForceText,
+                contactAreaText,
                 innerPressureArea
             );
             this.Items.Add(item);
