@@ -743,8 +743,8 @@ namespace EvnoVan
 					}
 					break;
 			}
-			// Any value outside 0 to 10 is pulled back to the full count.
-			if (progress > 10 || progress < 0) { _progress = MAX_COUNTER_STEPS; }
+			// Any value outside 0 to MAX_COUNTER_STEPS is pulled back to the full count.
+			if (progress > MAX_COUNTER_STEPS || progress < 0) { _progress = MAX_COUNTER_STEPS; }
 		}
 
 		/// <summary>
