@@ -64,7 +64,7 @@ namespace BrisaVo.Core.Calibration.Noise
                     // The per-point maximum of the two frames: values 12 and 30 give 30. It fits
                     // in ushort when both inputs are ushort readings.
                     var newValue = Math.Max(result.Get(point), firstFrame.Get(point));
-                    result.Set(point, (ushort) newValue);
+                    result.Set(point, newValue);
                 }
 
             return result;

@@ -183,8 +183,7 @@ namespace BrisaVo.Core.Calibration.WeightCorrection
 
         private ISession CutSession(ISession session, IList<Range> ranges)
         {
-            var sessionPreCalibr = this.sessionFactory;
-            var newSession = sessionPreCalibr.Create(
+            var newSession = this.sessionFactory.Create(
                 session.Device.Clone(),
                 session.Data.DeviceInfo,
                 session.Name,

@@ -44,7 +44,7 @@ namespace BrisaVo.Core.Calibration.Zero
 
                 var halfway = (zeroFramePlates[i] + (allHalfway / 2d)).ToUShort();
                 // Max keeps the result from dropping below zero after rounding.
-                resultPlates[i] = (ushort)(System.Math.Max(zeroFramePlates[i], halfway));
+                resultPlates[i] = System.Math.Max(zeroFramePlates[i], halfway);
             }
 
             return result;

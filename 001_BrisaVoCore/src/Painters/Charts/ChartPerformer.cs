@@ -471,7 +471,7 @@ namespace BrisaVo.Core.Painters.Charts
                 
             // Period is truncated to whole seconds and never drops below 1 s. Example: 60 s with
             // ZoomCoef 2 becomes 30 s.
-            var period = (int)preferences.PeriodSec;
+            var period = preferences.PeriodSec;
             
             preferences.PeriodSec = Math.Max(1, (int)(period / preferences.ZoomCoef));
             player.ReDraw();

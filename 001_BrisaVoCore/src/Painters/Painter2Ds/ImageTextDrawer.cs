@@ -35,7 +35,6 @@ internal class ImageTextDrawer {
 		int width  = frame.Width;
 		int height = frame.Height;
 		int i, j, row, col;
-		var _mask = mask;
 		// Undoes the frame's own scale, then applies the unit factor. For example, a scale of 10
 		// and a factor of 2 give 0.2 per raw count.
 		double mult = 1d / (frame.Scale / _mult);
@@ -43,7 +42,7 @@ internal class ImageTextDrawer {
 			if (draw.RotateDegree == 0) {
 				for (i = 0; i < height; i++)
 					for (j = 0; j < width; j++)
-						if (_mask == null || _mask.Get(width - j - 1, i)) {
+						if (mask == null || mask.Get(width - j - 1, i)) {
 							// The mask is always read at the same source cell as the value, so a
 							// masked cell draws nothing, whatever the orientation.
 							var v = mult * frame.Get(width - j - 1, i);
@@ -52,14 +51,14 @@ internal class ImageTextDrawer {
 			} else if (draw.RotateDegree == 180) {
 				for (row = 0; row < height; row++)
 					for (col = 0; col < width; col++)
-						if (_mask == null || _mask.Get(col, height - row - 1)) {
+						if (mask == null || mask.Get(col, height - row - 1)) {
 							var v = mult * frame.Get(col, height - row - 1);
 							drawText(BUFFER, (int)(col * drawSize.Width), (int)(row * drawSize.Height + drawHalf), v, p);
 						}
 			} else if (draw.RotateDegree == 90) {
 				for (row = 0; row < height; row++)
 					for (col = 0; col < width; col++)
-						if (_mask == null || _mask.Get(width - col - 1, height - row - 1)) {
+						if (mask == null || mask.Get(width - col - 1, height - row - 1)) {
 							var v = mult * frame.Get(width - col - 1, height - row - 1);
 							// For 90 and 270 degrees, rows and columns swap on screen: the frame
 							// row sets x and the column sets y.
@@ -68,7 +67,7 @@ internal class ImageTextDrawer {
 			} else if (draw.RotateDegree == 270) {
 				for (row = 0; row < height; row++)
 					for (col = 0; col < width; col++)
-						if (_mask == null || _mask.Get(col, row)) {
+						if (mask == null || mask.Get(col, row)) {
 							var v = mult * frame.Get(col, row);
 							drawText(BUFFER, (int)(row * drawSize.Width), (int)(col * drawSize.Height + drawHalf), v, p);
 						}
@@ -77,28 +76,28 @@ internal class ImageTextDrawer {
 			if (draw.RotateDegree == 0) {
 				for (row = 0; row < height; row++)
 					for (col = 0; col < width; col++)
-						if (_mask == null || _mask.Get(col, row)) {
+						if (mask == null || mask.Get(col, row)) {
 							var v = mult * frame.Get(col, row);
 							drawText(BUFFER, (int)(col * drawSize.Width), (int)(row * drawSize.Height + drawHalf), v, p);
 						}
 			} else if (draw.RotateDegree == 180) {
 				for (row = 0; row < height; row++)
 					for (col = 0; col < width; col++)
-						if (_mask == null || _mask.Get(width - col - 1, height - row - 1)) {
+						if (mask == null || mask.Get(width - col - 1, height - row - 1)) {
 							var v = mult * frame.Get(width - col - 1, height - row - 1);
 							drawText(BUFFER, (int)(col * drawSize.Width), (int)(row * drawSize.Height + drawHalf), v, p);
 						}
 			} else if (draw.RotateDegree == 90) {
 				for (row = 0; row < height; row++)
 					for (col = 0; col < width; col++)
-						if (_mask == null || _mask.Get(col, height - row - 1)) {
+						if (mask == null || mask.Get(col, height - row - 1)) {
 							var v = mult * frame.Get(col, height - row - 1);
 							drawText(BUFFER, (int)(row * drawSize.Width), (int)(col * drawSize.Height + drawHalf), v, p);
 						}
 			} else if (draw.RotateDegree == 270) {
 				for (row = 0; row < height; row++)
 					for (col = 0; col < width; col++)
-						if (_mask == null || _mask.Get(width - col - 1, row)) {
+						if (mask == null || mask.Get(width - col - 1, row)) {
 							var v = mult * frame.Get(width - col - 1, row);
 							drawText(BUFFER, (int)(row * drawSize.Width), (int)(col * drawSize.Height + drawHalf), v, p);
 						}

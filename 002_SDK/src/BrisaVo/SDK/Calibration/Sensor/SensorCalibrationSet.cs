@@ -98,7 +98,7 @@ namespace BrisaVo.SDK.Calibration.Sensor {
                     string.Format("Sensor Size ({0},{1}) and location (({2},{3})) do not fit to working size.",
                         cal.Size.Width, cal.Size.Height, p.X, p.Y));
             if (cal is SensorCalibration) {
-                AddCalibrationPart((ISensorCalibration) cal, p);
+                AddCalibrationPart(cal, p);
             } else {
                 // Any calibration that is not a SensorCalibration is cast to a set, and its parts
                 // are added with their own locations shifted by p.
@@ -494,7 +494,7 @@ namespace BrisaVo.SDK.Calibration.Sensor {
                                 throw new EldedexSerializationException(string.Format("Scales are different: {0}, {1}. Probably calibration was read from wrong DataSource or FileSet.", scale, frame.Scale));
                             }
                             frame.Scale = scale;
-                            if (units != (BrisaVoDataUnits)frame.Units) {
+                            if (units != frame.Units) {
                                 throw new EldedexSerializationException("Units are different.");
                             }
                         }
