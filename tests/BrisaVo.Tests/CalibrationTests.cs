@@ -106,6 +106,24 @@ namespace BrisaVo.Tests
         }
 
         [Fact]
+        public void SensorCalibrationSetHoldsTheAreaOfEachPart()
+        {
+            var part = new Size(1, 1);
+            var gainDelay = new GainDelay { Gain = 1, Delay = 1 };
+            Func<ushort, SensorCalibration> Part = area => new SensorCalibration(new[]
+            {
+                new CalibrationFrame(part, new ushort[] { 0 }, 10, CalibrationFrameType.Up, 0, gainDelay) { Units = BrisaVoDataUnits.uS },
+                new CalibrationFrame(part, new ushort[] { 400 }, 10, CalibrationFrameType.Up, 10, gainDelay) { Units = BrisaVoDataUnits.uS }
+            }) { AreaFrame = new CalibrationFrame(part, new[] { area }, 1, CalibrationFrameType.Area, 0, gainDelay) };
+            var set = new SensorCalibrationSet(Size);
+
+            set.AddCalibration(Part(50), new Point(0, 0));
+            set.AddCalibration(Part(250), new Point(1, 0));
+
+            Assert.Equal(new ushort[] { 50, 250 }, set.AreaFrame.GetArray());
+        }
+
+        [Fact]
         public void CreepCompensatorFollowsTheCurveOfItsCalibrationFrames()
         {
             // Creep frames at 0, 60, 180 and 300 s; the one at 180 s is the ideal one, so the curve

@@ -54,6 +54,8 @@ namespace BrisaVo.Tests
             var second = CsvFieldParser.Parse(header, lines[2]);
 
             Assert.Equal(new[] { "plate, left", "12", "3.5" }, new CsvParser().Parse(lines[1]));
+            // A doubled quote inside quotes stands for one quote.
+            Assert.Equal(new[] { "say \"hi\"", "2" }, new CsvParser().Parse("\"say \"\"hi\"\"\",2"));
             Assert.Equal(12, first.GetInt("gain"));
             Assert.Equal(3.5, first.GetNullableDouble("PSI"));
             Assert.Null(second.GetNullableDouble("Psi"));

@@ -148,7 +148,9 @@ namespace BrisaVo.Tests
         public void SessionSavedToMxsLoadsBackWithFramesMasksAndComments()
         {
             var player = Player(new RecordingPainter());
-            var recorded = player.PrepareToRecord(Device("udp://127.0.0.1"), "Saved").Session;
+            var device = Device("udp://127.0.0.1");
+            device.FileName = "plate";
+            var recorded = player.PrepareToRecord(device, "Saved").Session;
             recorded.AcceptFrames(new[] { Frame(1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12), Frame(0, 0, 0, 0, 0, 9, 9, 0, 0, 0, 0, 0) });
             string path = Path.Combine(Path.GetTempPath(), "session_test.mxs");
 
@@ -169,6 +171,7 @@ namespace BrisaVo.Tests
                 Assert.Equal("left foot first", loaded.Data.Comments);
                 Assert.Equal(Size, loaded.FrameSize);
                 Assert.Equal(2, loaded.FramesCount);
+                Assert.Equal("plate", loaded.Device.FileName);
                 Assert.Equal(data.GetFrame(0).ToArray(), loaded.GetFrame(0).ToArray());
                 Assert.Equal(data.GetFrame(1).ToArray(), loaded.GetFrame(1).ToArray());
                 Assert.Equal(new[] { data.Selections[0].Name, "Heel" }, loaded.Masks.Select(m => m.Name));
