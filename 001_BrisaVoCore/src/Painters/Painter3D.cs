@@ -92,7 +92,7 @@ namespace BrisaVo.Core.Painters
             preferences = sessionDevice.SettingsPack.DrawPrefs3D;
             frameHeight = Session.FrameSize.Height;
             frameWidth = Session.FrameSize.Width;
-            frameMask = ((IDevice) sessionDevice).Settings.Cal?.ActiveMask;
+            frameMask = sessionDevice.Settings.Cal?.ActiveMask;
             if (IsActive)
             {
                 EnsureDevice();
@@ -122,10 +122,10 @@ namespace BrisaVo.Core.Painters
             vertexBuffer = GetVertexBuffer();
             // The blur writes into the clone so the session's own frame is left unchanged.
             var blurred = e.Clone();
-            if (((DrawPreferences) preferences).UseBlur)
+            if (preferences.UseBlur)
             {
-                var mask = ((IDevice) sessionDevice).Settings.Cal?.ActiveMask;
-                new GaussianBlur().ubGaussSmoothing8u(e, blurred, ((DrawPreferences) preferences).BlurCoefficient, mask);
+                var mask = sessionDevice.Settings.Cal?.ActiveMask;
+                new GaussianBlur().ubGaussSmoothing8u(e, blurred, preferences.BlurCoefficient, mask);
             }
 
             var result = blurred;
@@ -412,8 +412,8 @@ namespace BrisaVo.Core.Painters
 
         private CustomVertex.PositionColored[] CreateVertices()
         {
-            var aspectY = (float) ((DrawPreferences) preferences).AspectY;
-            var aspectX = (float) ((DrawPreferences) preferences).AspectX;
+            var aspectY = (float) preferences.AspectY;
+            var aspectX = (float) preferences.AspectX;
             var size = GetGridSize();
             sceneHeight = size.Height * aspectY;
             sceneWidth = size.Width * aspectX;
@@ -575,7 +575,7 @@ namespace BrisaVo.Core.Painters
                 SetVerticalAngle(preferences.AngleZ);
             }
 
-            SetZoom(((DrawPreferences) preferences).ZoomCoef);
+            SetZoom(preferences.ZoomCoef);
             var projection = Matrix.PerspectiveFovLH(fieldOfView,
                 (float) ContentPanel.Width / ContentPanel.Height, nearPlane,
                 farPlane);
@@ -738,9 +738,9 @@ namespace BrisaVo.Core.Painters
             }
         }
 
-        private void ZoomOut() => SetZoom(((DrawPreferences) preferences).ZoomCoef / ((DrawPreferences) preferences).ZoomMinUnit);
+        private void ZoomOut() => SetZoom(preferences.ZoomCoef / preferences.ZoomMinUnit);
 
-        private void ZoomIn() => SetZoom(((DrawPreferences) preferences).ZoomCoef * ((DrawPreferences) preferences).ZoomMinUnit);
+        private void ZoomIn() => SetZoom(preferences.ZoomCoef * preferences.ZoomMinUnit);
 
         private void SetZoom(double e)
         {
@@ -773,7 +773,7 @@ namespace BrisaVo.Core.Painters
 
             if (preferences != null)
             {
-                ((DrawPreferences) preferences).ZoomCoef = e;
+                preferences.ZoomCoef = e;
             }
 
             cameraChanged = true;

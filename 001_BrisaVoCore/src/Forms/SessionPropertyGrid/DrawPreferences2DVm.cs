@@ -374,12 +374,10 @@ namespace BrisaVo.Core.Forms.SessionPropertyGrid
 			SplitPoint = e.SplitPoint;
 			UseInterpolation = e.UseInterpolation;
 			DrawText = e.DrawText;
-			// The casts reach the DrawPreferences members directly, presumably so that members of
-			// the same name on DrawPreferences2D are bypassed.
-			ZoomCoef = ((DrawPreferences)e).ZoomCoef;
-			ZoomMinUnit = ((DrawPreferences)e).ZoomMinUnit;
-			UseBlur = ((DrawPreferences)e).UseBlur;
-			BlurCoefficient = ((DrawPreferences)e).BlurCoefficient;
+			ZoomCoef = e.ZoomCoef;
+			ZoomMinUnit = e.ZoomMinUnit;
+			UseBlur = e.UseBlur;
+			BlurCoefficient = e.BlurCoefficient;
 		}
 
 		public override void FillModel(object e)
@@ -401,10 +399,10 @@ namespace BrisaVo.Core.Forms.SessionPropertyGrid
 			e.SplitPoint = SplitPoint;
 			e.UseInterpolation = UseInterpolation;
 			e.DrawText = DrawText;
-			((DrawPreferences)e).ZoomCoef = ZoomCoef;
-			((DrawPreferences)e).ZoomMinUnit = ZoomMinUnit;
-			((DrawPreferences)e).UseBlur = UseBlur;
-			((DrawPreferences)e).BlurCoefficient = BlurCoefficient;
+			e.ZoomCoef = ZoomCoef;
+			e.ZoomMinUnit = ZoomMinUnit;
+			e.UseBlur = UseBlur;
+			e.BlurCoefficient = BlurCoefficient;
 		}
 	}
 }
