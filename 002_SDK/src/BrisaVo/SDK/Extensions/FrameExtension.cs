@@ -93,8 +93,7 @@ namespace BrisaVo.SDK.Extensions
             {
                 return 0;
             }
-            // Throws InvalidCastException when the frame does not also implement IFrame<ushort>.
-            IFrame<ushort> values = (IFrame<ushort>)frame;
+            IFrame<ushort> values = frame;
             int num = (mask == null) ? values.Sum() : values.Sum(mask);
             // Convert.ToUInt16 rounds to the nearest value, with ties going to the even number.
             return Convert.ToUInt16((double)num / (double)frame.Size.Capacity());

@@ -34,7 +34,7 @@ namespace BrisaVo.SDK.Models
         public FrameMask(IDataFrame frm)
             : this(frm.Size)
         {
-            IFrame<ushort> values = (IFrame<ushort>)frm;
+            IFrame<ushort> values = frm;
             for (int y = 0; y < this.Height; y++)
             {
                 for (int x = 0; x < this.Width; x++)
