@@ -69,9 +69,9 @@ namespace BrisaVo.Core {
             for (int i = 0; i < labels.Count; i++)
             {
                 // Leaves a 12 px margin on each side and centres each label on its slot. With
-                // Width 224 and 3 labels the centres fall at 12, 112 and 212. At least two labels
-                // are required, because the divisor is labels.Count - 1.
-                labels[i].Location = new System.Drawing.Point(12 + (this.Width - 24) * i / (labels.Count - 1) - labels[i].Width / 2,
+                // Width 224 and 3 labels the centres fall at 12, 112 and 212. A single label is
+                // centred at 12.
+                labels[i].Location = new System.Drawing.Point(12 + (this.Width - 24) * i / System.Math.Max(1, labels.Count - 1) - labels[i].Width / 2,
                                                               this.Height * 7 / 12);
             }
         }

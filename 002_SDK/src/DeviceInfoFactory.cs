@@ -32,17 +32,16 @@ internal sealed class DeviceInfoFactory
     /// <param name="version">Версия</param>
     private void ThrowOnErrors(string data, string stm32Uid, string version)
     {
-        // The device reply must contain one of two markers: a run of twenty 0xFF bytes or the text
-        // header. ASCII decoding turns each 0xFF byte into '?'.
+        // A reply that holds either of two markers is an error: a run of twenty 0xFF bytes from an
+        // abnormal device, or the logger's text header. ASCII decoding turns each 0xFF byte into
+        // '?'.
         var abnormalDevice =
             Encoding.ASCII.GetString(new []{ 255, 255, 255, 255,255 ,255,255,255,255,255,255,255,255,255,255,255,255,255,255,255 }.Select(x=>(byte)x).ToArray());
 
-        // If neither marker appears, the reply is rejected, even after the ID and version have
-        // been parsed.
         var loggerDevice = "????-??-?? ??:?? ? - <" + Environment.NewLine;
 
-        if (data.IndexOf(abnormalDevice, StringComparison.Ordinal) == -1 &&
-            data.IndexOf(loggerDevice, StringComparison.Ordinal) == -1)
+        if (data.IndexOf(abnormalDevice, StringComparison.Ordinal) != -1 ||
+            data.IndexOf(loggerDevice, StringComparison.Ordinal) != -1)
         {
             throw new EldedexException("Invalid version string.");
         }

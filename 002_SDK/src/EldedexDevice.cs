@@ -873,15 +873,14 @@ public partial class EldedexDevice : AAcquisitionDevice, IEldedexDevice, IDispos
                 timeStamp = _startTime.AddMilliseconds(_timer.ElapsedMilliseconds).Ticks;
             }
 
-            // This loop only exits when the state leaves Started, and then false ends StreamUsb.
-            // Returning true instead makes StreamUsb retry.
+            // This loop exits when the state leaves Started, and then false ends StreamUsb, or on a
+            // failed read, whose E2002 is logged below and returns true, so StreamUsb retries.
             while (DeviceState == AcquisitionDeviceState.Started)
             {
                 var (failed, bytesRead) = _usbDevices.ReadFrames(matrix);
                 if (failed)
                 {
-                    var ex = new DeviceErrorException(ErrorCode.E2002, _usbDevices.BuildErrorMessage(ErrorCode.E2002, new object[] { bytesRead }));
-                    LogBridge.LogErrorException(ex);
+                    throw new DeviceErrorException(ErrorCode.E2002, _usbDevices.BuildErrorMessage(ErrorCode.E2002, new object[] { bytesRead }));
                 }
                 else
                 {

@@ -181,33 +181,34 @@ internal sealed class SerializationTypes
         }
         _guidToTypeMapping = new Dictionary<Guid, System.Type>();
 
-        // Only assemblies whose manifest module has SerializationAssemblyAttribute are scanned,
-        // ordered by their Version compared as text. Because Add throws on a duplicate GUID, the
-        // order decides which assembly fails when two of them declare the same GUID.
-        var loadedAssemblies = AppDomain.CurrentDomain.GetAssemblies().Where(x => x.ManifestModule.GetCustomAttributes(typeof(SerializationAssemblyAttribute), false).Length > 0).OrderBy(x => x.GetCustomAttribute<SerializationAssemblyAttribute>().Version.ToString(), StringComparer.InvariantCultureIgnoreCase).ToArray();
-        // A ReflectionTypeLoadException ends the scan of every remaining assembly. The table is
-        // already non-null by then, so it stays partly filled for the rest of the application
-        // domain.
-        try
+        // Only assemblies that have SerializationAssemblyAttribute are scanned, ordered by their
+        // Version compared as text. Because Add throws on a duplicate GUID, the order decides
+        // which assembly fails when two of them declare the same GUID.
+        var loadedAssemblies = AppDomain.CurrentDomain.GetAssemblies().Where(x => x.GetCustomAttributes(typeof(SerializationAssemblyAttribute), false).Length > 0).OrderBy(x => x.GetCustomAttribute<SerializationAssemblyAttribute>().Version.ToString(), StringComparer.InvariantCultureIgnoreCase).ToArray();
+        // An assembly with a type that fails to load still maps the types that loaded, and the
+        // scan goes on with the remaining assemblies.
+        foreach (Assembly assembly in loadedAssemblies)
         {
-            foreach (Assembly assembly in loadedAssemblies)
+            Type[] loadedTypes;
+            try
             {
-                Type[] loadedTypes = assembly.GetTypes();
-                foreach (System.Type type in loadedTypes)
-                {
-                    var guid = GetSerializationGuid(type);
-                    if (!Guid.Empty.Equals(guid))
-                    {
-                        _guidToTypeMapping.Add(guid, type);
-                    }
-                }
+                loadedTypes = assembly.GetTypes();
             }
-        }
-        catch (ReflectionTypeLoadException ex)
-        {
-            foreach (System.Exception e in ex.LoaderExceptions)
+            catch (ReflectionTypeLoadException ex)
             {
-                Console.Write(e.Message);
+                foreach (System.Exception e in ex.LoaderExceptions)
+                {
+                    Console.Write(e.Message);
+                }
+                loadedTypes = ex.Types.Where(t => t != null).ToArray();
+            }
+            foreach (System.Type type in loadedTypes)
+            {
+                var guid = GetSerializationGuid(type);
+                if (!Guid.Empty.Equals(guid))
+                {
+                    _guidToTypeMapping.Add(guid, type);
+                }
             }
         }
     }

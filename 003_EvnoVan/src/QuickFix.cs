@@ -68,11 +68,14 @@ namespace EvnoVan
                 var recorder = player.PrepareToRecord(device, "QFS");
                 var session = recorder.Session;
 
+                var recordingTask = recorder.StartRecording();
+
                 var timerTask = Task.Run(async () =>
                 {
                     // This is polled once a second, so the count can overshoot by about a second
-                    // of frames. At 200 fps, 10000 frames take roughly 50 seconds.
-                    while (session.FramesCount < MAX_NUMBER_OF_FRAMES_IN_FIX_SESSION)
+                    // of frames. At 200 fps, 10000 frames take roughly 50 seconds. A recording that
+                    // ends or faults sooner ends the wait too.
+                    while (session.FramesCount < MAX_NUMBER_OF_FRAMES_IN_FIX_SESSION && !recordingTask.IsCompleted)
                     {
                         await Task.Delay(1000).ConfigureAwait(false);
                     }
@@ -80,8 +83,6 @@ namespace EvnoVan
                     // tasks.
                     player.Stop();
                 });
-
-                var recordingTask = recorder.StartRecording();
 
                 await Task.WhenAll(recordingTask, timerTask);
 
@@ -126,7 +127,7 @@ namespace EvnoVan
                 };
                 // The backup is copied only once, so repeated fixes keep the first one. For
                 // example, "run.mxd" is copied to "run_original.mxd".
-                var originalFileName = _fileName.Replace(".mxd", "_original.mxd");
+                var originalFileName = Path.ChangeExtension(_fileName, null) + "_original" + Path.GetExtension(_fileName);
                 if (!File.Exists(originalFileName))
                 {
                     File.Copy(_fileName, originalFileName);
@@ -153,21 +154,22 @@ namespace EvnoVan
                 catch (Exception e)
                 {
                     Logger.Error(e);
+                    return false;
                 }
             }
             else
             {
-                // With zero or several calibrations nothing is saved, and the error is only
-                // logged.
+                // With zero or several calibrations nothing is saved: the error is logged and the
+                // fix fails.
                 try
                 {
-                    throw new NotSupportedException("Too many calibrations!");
+                    throw new NotSupportedException("Expected one calibration, found " + actualCalibrations.Calibrations.Count + ".");
                 }
                 catch (Exception e)
                 {
                     Logger.Error(e);
                 }
-
+                return false;
             }
             return true;
         }

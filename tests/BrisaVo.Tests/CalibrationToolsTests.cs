@@ -190,6 +190,9 @@ namespace BrisaVo.Tests
         public void DevicePropertyGridWritesEditedGroupsToDeviceAndSavesIt()
         {
             var device = NewDevice("grid");
+            // A frame away from the origin opens in the grid, is copied and is saved as it is.
+            device.Settings.FrameSize = new Size(2, 2);
+            device.Settings.FrameLocation = new Point(1, 1);
             var presenter = new DevicePropertyGridPresenter { Form = new DevicePropertyGridForm() };
             var form = presenter.Form;
 
@@ -207,6 +210,9 @@ namespace BrisaVo.Tests
             Assert.Equal(33, device.SettingsPack.HistogramPrefs.BarsQt);
             var saved = (IEldedexDevice)Load(device);
             Assert.Equal(7, ((EldedexSettings)saved.Settings).Gain);
+            var copy = (DeviceSettings)saved.Settings.CloneSettings();
+            Assert.Equal(new Point(1, 1), copy.FrameLocation);
+            Assert.Equal(new Size(2, 2), copy.FrameSize);
         }
 
         [Fact]
@@ -258,6 +264,31 @@ namespace BrisaVo.Tests
             Assert.Equal(new ushort[] { 300, 300 }, frames[2].GetArray());
             Assert.NotNull(adjusted.ActiveMask);
             Assert.Equal(new ushort[] { 100, 100 }, set.Calibrations[0].GetCalFrames().First(f => f.Psi == 0).GetArray());
+        }
+
+        [Fact]
+        public void SlopeAnalyzerHealsDefectPointsAndCurveAdjusterTakesProcessedPairs()
+        {
+            // Inside a 3x3 plate the middle sensel falls from 250 to 200: it is replaced by the
+            // mean of its neighbours in each frame.
+            var size = new Size(3, 3);
+            var gd = new GainDelay { Gain = 1, Delay = 1 };
+            var start = DateTime.Now;
+            ushort[] Values(int n) => Enumerable.Range(0, 9).Select(i => (ushort)(i == 4 ? new[] { 100, 250, 200, 400 }[n] : 100 * (n + 1))).ToArray();
+            var frames = Enumerable.Range(0, 4).Select(n => (ICalibrationFrame)new CalibrationFrame(size, Values(n), 1, CalibrationFrameType.Common, 10 * n, gd) { TimeStamp = start.AddSeconds(n) }).ToList();
+
+            var healed = new SlopeAnalyzer(new SteepnessAnalyzer(), new MonotonocityAnalyzer(), new PerimeterAnalyzer()).Fix(frames, null);
+
+            Assert.Equal(new ushort[] { 100, 200, 300, 400 }, healed.OrderBy(f => f.TimeStamp).Select(f => f.Get(1, 1)));
+            Assert.Equal(250, frames[1].Get(1, 1));
+
+            // A pair that holds only a processed frame: the creep frame becomes the lowest port
+            // frame and is taken out.
+            var processed = new CalibrationPair(new CalibrationFrame(new Size(2, 1), new ushort[] { 100, 100 }, 1, CalibrationFrameType.PORT, 10, gd) { Units = BrisaVoDataUnits.LogUs });
+            var creep = new CalibrationPair(new CalibrationFrame(new Size(2, 1), new ushort[] { 50, 50 }, 1, CalibrationFrameType.CREEP, 5, gd));
+            var pairs = new System.Collections.ObjectModel.ObservableCollection<CalibrationPair> { processed, creep };
+            new CurveAdjuster().Adjust(pairs, null);
+            Assert.Equal(new[] { processed }, pairs);
         }
 
         [Fact]
@@ -340,6 +371,8 @@ namespace BrisaVo.Tests
         public void QuickFixWritesTheZeroOfAStandInRecordingIntoADriverThatLoads()
         {
             var size = new Size(4, 2);
+            object quickFix;
+            ISession session;
             using (StandInPlate.Start(size, 1, 1, Enumerable.Repeat((ushort)75, 8).ToArray(), out string port))
             {
                 var original = WeighingDevice(size, port);
@@ -351,9 +384,9 @@ namespace BrisaVo.Tests
                 // As QuickFix records: box calibration only.
                 device.Settings.UseBoxCalibration = true;
                 device.Settings.UseSensorCalibration = false;
-                var session = RecordFromStandIn(device, 20);
+                session = RecordFromStandIn(device, 20);
 
-                var quickFix = Activator.CreateInstance(Type.GetType("EvnoVan.QuickFix, EvnoVan"));
+                quickFix = Activator.CreateInstance(Type.GetType("EvnoVan.QuickFix, EvnoVan"));
                 string output = Path.Combine(Path.GetTempPath(), "quickfix_fixed.mxd");
                 foreach (var field in new[] { ("_fileName", (object)original.FileName), ("_outputFileName", output), ("_originalFps", 50) })
                     quickFix.GetType().GetField(field.Item1, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(quickFix, field.Item2);
@@ -367,7 +400,27 @@ namespace BrisaVo.Tests
                 Assert.All(cal.GetCalFrames().First(f => f.Psi == 0).GetArray(), v => Assert.InRange(v, 260, 270));
                 Assert.True(loaded.Settings.UseSensorCalibration);
                 Assert.True(File.Exists(Path.Combine(Path.GetTempPath(), "quickfix_original.mxd")));
+
+                // A driver that cannot be written, or a set without exactly one calibration, fails.
+                // The backup of a driver with an upper-case extension is a file of its own.
+                string upper = Path.Combine(Path.GetTempPath(), "QUICKFIX.MXD"), backup = Path.Combine(Path.GetTempPath(), "QUICKFIX_original.MXD");
+                File.Copy(original.FileName, upper, true);
+                File.Delete(backup);
+                var fix = quickFix.GetType().GetMethod("fix", BindingFlags.NonPublic | BindingFlags.Instance);
+                foreach (var field in new[] { ("_fileName", upper), ("_outputFileName", Path.Combine(Path.GetTempPath(), "missing", "quickfix.mxd")) })
+                    quickFix.GetType().GetField(field.Item1, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(quickFix, field.Item2);
+                Assert.False((bool)fix.Invoke(quickFix, new object[] { session }));
+                Assert.True(File.Exists(backup));
+                session.Device.Settings.Cal = new SensorCalibrationSet(size);
+                Assert.False((bool)fix.Invoke(quickFix, new object[] { session }));
             }
+
+            // The plate is gone: the recording faults and QuickFix ends with false.
+            var player = new SessionPlayer(action => action(), new DummyDispatcher());
+            player.Replay(session).Wait();
+            var applied = (Task<bool>)quickFix.GetType().GetMethod("ApplyQuickFix").Invoke(quickFix, new object[] { player, session.Device.FileName, "", 50 });
+            Assert.True(applied.Wait(TimeSpan.FromSeconds(30)), "QuickFix did not end");
+            Assert.False(applied.Result);
         }
 
         // ---- helpers ----

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using BrisaVo.SDK.Devices;
+using BrisaVo.SDK.Exceptions;
 using BrisaVo.SDK.Serialization;
 using Xunit;
 
@@ -34,6 +35,15 @@ namespace BrisaVo.Tests
             Assert.Equal(7, back.Latency);
             // A new plate's read buffer holds four frames of its 32x32 matrix.
             Assert.Equal(4 * 32 * 32 * 2, new EldedexSettings().ReadBufferSize);
+        }
+
+        [Fact]
+        public void VersionReplyOfAPlateIsReadAndOneWithTheLoggersHeaderRefused()
+        {
+            var factory = new DeviceInfoFactory();
+
+            Assert.Equal("1.2.3", factory.CreateDeviceInfo("V_USB: 1.2.3 SPI1: 1").FirmwareVersion);
+            Assert.Throws<EldedexException>(() => factory.CreateDeviceInfo("????-??-?? ??:?? ? - <" + System.Environment.NewLine + "V_USB: 1.2.3 SPI1: 1"));
         }
     
 

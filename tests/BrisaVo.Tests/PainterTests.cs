@@ -248,7 +248,8 @@ namespace BrisaVo.Tests
             var olderStatisticsPanel = AddPanel();
             var strip = new StatusStrip();
             form.Controls.Add(strip);
-            player.AddPainter(new HistogramPainter(histogramPanel, dispatcher));
+            var histogram = new HistogramPainter(histogramPanel, dispatcher);
+            player.AddPainter(histogram);
             player.AddPainter(new StatisticsPlayerPerformer(statisticsPanel));
             player.AddPainter(new StatisticsPainter(olderStatisticsPanel, dispatcher));
             player.AddPainter(new StatusBarPainter(strip));
@@ -276,6 +277,18 @@ namespace BrisaVo.Tests
             var max = strip.ContextMenuStrip.Items.Cast<ToolStripItem>().First(i => i.Text.StartsWith("Max"));
             Raise(strip.ContextMenuStrip, "OnItemClicked", new ToolStripItemClickedEventArgs(max));
             Assert.Contains(labels, l => l.Text.StartsWith("Max") && l.Text.EndsWith(" " + Peak));
+
+            // The histogram's menu resets the bar count to 10, raises it and lowers it.
+            var menu = new ContextMenuStrip();
+            typeof(HistogramPainter).GetMethod("HChart_ContextMenuBuilder", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(histogram, new object[] { Find<ZedGraphControl>(histogramPanel).Single(), menu, Point.Empty, ZedGraphControl.ContextMenuObjectState.Background });
+            var prefs = session.Device.SettingsPack.HistogramPrefs;
+            prefs.BarsQt = 20;
+            foreach (var (text, count) in new[] { ("Set Bars", 10), ("Increase", 11), ("Decrease", 10) })
+            {
+                menu.Items.Cast<ToolStripItem>().Single(i => i.Text.StartsWith(text)).PerformClick();
+                Assert.Equal(count, prefs.BarsQt);
+            }
         }
 
         [Fact]
@@ -298,6 +311,9 @@ namespace BrisaVo.Tests
             bar.tbCurrentPosition.Text = "80";
             Raise(bar.tbCurrentPosition, "OnKeyDown", new KeyEventArgs(Keys.Return));
             Assert.Equal(FramesCount - 1, player.CurrentPosition);
+
+            // A track bar with labels takes a single label too.
+            new TrackBarWithLabels { Width = 200 }.setLabels(new[] { "0" });
 
             var comments = Find<CommentsControl>(commentsPanel).Single().txtComments;
             Assert.Equal("recorded", comments.Text);

@@ -231,6 +231,21 @@ namespace BrisaVo.Tests
         }
 
         [Fact]
+        public void StoreThatTookAnotherStoresDataKeepsTakingFrames()
+        {
+            var factory = new SessionStoreFactory(new BrisaVo.Core.Sessions.FrameProcessorFactory());
+            var device = new EldedexDevice(new EldedexSettings { Port = "COM3", DeviceSize = Size, UseBoxCalibration = false });
+            var store = (UniversalSessionStore)factory.Create(device);
+            var other = factory.Create(device);
+
+            store.AcceptStore(other);
+            store.AcceptFrame(Frame(new ushort[12]));
+
+            Assert.Same(other.Data, store.Data);
+            Assert.Equal(1, store.Data.FramesCount);
+        }
+
+        [Fact]
         public void FormulasGiveCentreOfGravityAndTotalPressureInsideTheMask()
         {
             // row 0: 0 2 0 / row 1: 4 0 6; the mask leaves out (0,1).

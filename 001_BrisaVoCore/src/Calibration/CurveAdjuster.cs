@@ -113,7 +113,7 @@ namespace BrisaVo.Core.Calibration
         {
             // Any non-port frame at zero psi means a zero frame already exists, so nothing is
             // converted.
-            if (pairs.Select(p => p.Raw).Any(f => f.Psi == 0 && f.Type != CalibrationFrameType.PORT))
+            if (pairs.Select(p => p.Frame).Any(f => f.Psi == 0 && f.Type != CalibrationFrameType.PORT))
             {
                 return false;
             }
@@ -143,9 +143,9 @@ namespace BrisaVo.Core.Calibration
         private FrameMask GetZeroFrame(IEnumerable<CalibrationPair> pairs)
         {
             // Uses the first pair carrying a mask; null means no point is excluded later.
-            var firstWithMask = pairs.FirstOrDefault(p => p.Raw.Type == CalibrationFrameType.Mask);
+            var firstWithMask = pairs.FirstOrDefault(p => p.Frame.Type == CalibrationFrameType.Mask);
             
-            return firstWithMask == null ? null : new FrameMask(firstWithMask.Raw);
+            return firstWithMask == null ? null : new FrameMask(firstWithMask.Frame);
         }
     }
 }

@@ -130,6 +130,13 @@ namespace BrisaVo.Core.Calibration
             // Saving is optional: a null saver skips it.
             defectPointsSaver?.Save(defectPoints, frameMask, commonFrames.First().Size);
 
+            // Each defect point of the clones is replaced by the mean of its regular neighbours.
+            var defectMask = new FrameMask(commonFrames.First().Size);
+            foreach (var point in defectPoints)
+                defectMask.Set(point, true);
+            foreach (var frame in commonFrames)
+                new BrisaVo.SDK.PointHealer().Heal(defectMask, frame);
+
             var result = allFrames.Replace(new[]
             {
                 CalibrationFrameType.Common,

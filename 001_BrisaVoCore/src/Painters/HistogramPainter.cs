@@ -243,21 +243,21 @@ namespace BrisaVo.Core.Painters
                 {
                     ShortcutKeyDisplayString = "Ctrl+0"
                 };
-                item.Click += IncreaseBarsQtMenuItem_Click;
+                item.Click += ResetToDefaultMenuItem_Click;
                 menuStrip.Items.Add(item);
 
                 item = new ToolStripMenuItem("Increase Bars qt by 1")
                 {
                     ShortcutKeyDisplayString = "Ctrl+=-"
                 };
-                item.Click += DecreaseBarsQtMenuItem_Click;
+                item.Click += IncreaseBarsQtMenuItem_Click;
                 menuStrip.Items.Add(item);
 
                 item = new ToolStripMenuItem("Decrease Bars qt by 1")
                 {
                     ShortcutKeyDisplayString = "Ctrl+-"
                 };
-                item.Click += ResetToDefaultMenuItem_Click;
+                item.Click += DecreaseBarsQtMenuItem_Click;
                 menuStrip.Items.Add(item);
             }
         }

@@ -217,13 +217,20 @@ namespace BrisaVo.Core.Painters
         }
 
         // Two clones are made because the shown bitmap is handed to the UI thread while the other
-        // one is written to the file. The grabbed bitmap is not kept.
+        // one is written to the file. The grabbed bitmap is not kept; the written one and the
+        // image it replaces on screen are disposed.
         var bitmap = (Bitmap)out_bitmap.Clone();
         var shownBitmap = (Bitmap)out_bitmap.Clone();
         videoBox
-          .ExecuteInUiAsync(() => videoBox.Image = shownBitmap);
+          .ExecuteInUiAsync(() =>
+          {
+            var replaced = videoBox.Image;
+            videoBox.Image = shownBitmap;
+            replaced?.Dispose();
+          });
 
         AddBitmapToStream(bitmap);
+        bitmap.Dispose();
       }
     }
 

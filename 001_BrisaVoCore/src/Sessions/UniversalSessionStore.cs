@@ -42,9 +42,8 @@ namespace BrisaVo.Core.Sessions
         {
             SetData(store.Data);
             SetDataRaw(store.DataRaw);
-            // After accepting another store's contents the appender is cleared, so AcceptFrame or
-            // AcceptFrames then throws NullReferenceException.
-            _appender = null;
+            // Later frames go through the accepted store, into the data now held here.
+            _appender = frame => store.AcceptFrames(new[] { frame });
         }
         public void AcceptFrame([NotNull] IDataFrame frame)
         {

@@ -80,11 +80,11 @@ namespace BrisaVo.Core.Tools
                     // bars, bar 3 starts at 60.
                     int curXPos = width - (width - width / x * i);
                     int curWidth = width / x;
-                    // Bar 0 is coloured at pressure 0 and bar i at (i + 0.5) steps of (maxPress -
-                    // minPress) / x: with range 0..10 and 10 bars, bar 2 uses 2.5 while its label
-                    // reads 2.000.
-                    double pressure = i == 0 ? 0 : (i + 0.5) * ((maxPress - minPress) / x);
-                    string subsectionPress = (maxPress * i / x).ToString("F3");
+                    // Bar 0 is coloured at minPress and bar i at (i + 0.5) steps of (maxPress -
+                    // minPress) / x above it: with range 0..10 and 10 bars, bar 2 uses 2.5 while
+                    // its label reads 2.000.
+                    double pressure = minPress + (i == 0 ? 0 : (i + 0.5) * ((maxPress - minPress) / x));
+                    string subsectionPress = (minPress + (maxPress - minPress) * i / x).ToString("F3");
                     using (SolidBrush brs = new SolidBrush(Color.FromArgb(palette.getArgbColor(pressure))))
                     {
                         g.DrawRectangle(p_white, curXPos, 0, curWidth, height);

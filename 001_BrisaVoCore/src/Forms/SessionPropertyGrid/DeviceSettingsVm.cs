@@ -364,9 +364,8 @@ namespace BrisaVo.Core.Forms.SessionPropertyGrid
 			set
 			{
 				// The location must keep the current frame inside the device. Example: on a
-				// 32-wide device with a 10-wide frame, X can be at most 22. Because the
-				// constructor sets the location before the frame size, this check uses the frame
-				// size already set by the DeviceSize step.
+				// 32-wide device with a 10-wide frame, X can be at most 22. The constructor sets
+				// the frame size first, so this check uses the stored frame size.
 				if (value.X >= 0 && value.Y >= 0 && value.Y + frameSize.Height <= deviceSize.Height && value.X + frameSize.Width <= deviceSize.Width)
 				{
 					frameLocation = value;
@@ -538,8 +537,9 @@ namespace BrisaVo.Core.Forms.SessionPropertyGrid
 		}
 
 		/// <summary>
-		/// The order is important: DeviceSize must come before FrameLocation and FrameSize, because
-		/// both setters check against deviceSize. Stored values outside the ranges above make this
+		/// The order is important: DeviceSize must come before FrameSize and FrameLocation, because
+		/// both setters check against deviceSize, and FrameSize before FrameLocation, which checks
+		/// against the frame size. Stored values outside the ranges above make this
 		/// constructor throw.
 		/// </summary>
 		public DeviceSettingsVm(DeviceSettings e)
@@ -562,8 +562,8 @@ namespace BrisaVo.Core.Forms.SessionPropertyGrid
 			MaxRawValue = e.MaxRawValue;
 			DeviceSize = e.DeviceSize;
 			DevicePhysSize = e.DevicePhysSize;
-			FrameLocation = e.FrameLocation;
 			FrameSize = e.FrameSize;
+			FrameLocation = e.FrameLocation;
 			ReadingMode = e.ReadingMode;
 			BatchModeFps = e.BatchModeFps;
 		}

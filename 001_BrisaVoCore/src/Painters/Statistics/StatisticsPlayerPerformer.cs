@@ -143,11 +143,11 @@ namespace BrisaVo.Core.Painters.Statistics
 
         private void UpdateStatistics(int position)
         {
-            IDataFrame[] frames = GetFrames(position);
             // Items are rebuilt on every draw, so rows from an earlier position never carry over.
             items = new List<StatisticItems>();
             try
             {
+                IDataFrame[] frames = GetFrames(position);
                 CollectStatistics(frames);
                 DataTable table = CreateTable(items);
                 painterControl.UpdateControls(sessionPlayer, table);

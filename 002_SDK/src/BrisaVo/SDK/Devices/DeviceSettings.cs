@@ -150,8 +150,8 @@ namespace BrisaVo.SDK.Devices
             // back to the whole matrix at the origin.
             try
             {
-                FrameLocation = new Point(frameLocationX, frameLocationY);
                 FrameSize = new Size(frameSizeWidth, frameSizeHeight);
+                FrameLocation = new Point(frameLocationX, frameLocationY);
             }
             catch (EldedexSerializationException)
             {
@@ -210,8 +210,8 @@ namespace BrisaVo.SDK.Devices
             // The matrix size is set before the frame, so the frame setters validate against the
             // new matrix.
             DeviceSize = new Size(setts.DeviceSize.Width, setts.DeviceSize.Height);
-            FrameLocation = new Point(setts.FrameLocation.X, setts.FrameLocation.Y);
             FrameSize = new Size(setts._frameSize.Width, setts.FrameSize.Height);
+            FrameLocation = new Point(setts.FrameLocation.X, setts.FrameLocation.Y);
             MaxRawValue = setts.MaxRawValue;
             MinRawValue = setts.MinRawValue;
             ReadingMode = setts.ReadingMode;
