@@ -384,6 +384,14 @@ namespace BrisaVo.Tests
             Assert.Equal(videos.OrderBy(v => v), Directory.GetFiles(Config.Folder.Temp, "*.avi").Except(earlier).OrderBy(v => v));
             Assert.All(videos, v => Assert.True(new AviFile.AviManager(v, true).GetVideoStream().CountFrames >= 1));
             videos.ForEach(File.Delete);
+
+            // A painter disposed while it records closes its file.
+            dispatcher.Dispatch(Act.RECORDING_STARTED);
+            Pump(() => session.PathToVideo != videos.Last());
+            Wait(150);
+            painter.Dispose();
+            using (new FileStream(session.PathToVideo, FileMode.Open, FileAccess.ReadWrite, FileShare.None)) { }
+            File.Delete(session.PathToVideo);
         }
 
         private static Bitmap Snapshot(Control control)

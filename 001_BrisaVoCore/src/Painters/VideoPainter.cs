@@ -289,10 +289,8 @@ namespace BrisaVo.Core.Painters
  
     public void Dispose()
     {
-      if (camera != null)
-      {
-        camera.Stop();
-      }
+      // Stops the camera and closes the file of a recording or replay still open.
+      StopRec();
 
       if (videoBox != null)
         videoBox.Dispose();

@@ -20,6 +20,10 @@ namespace BrisaVo.SDK.Calibration.Sensor
 	public class SensorCalibration : IMxSerializable, ISensorCalibration
 	{
 		private readonly BoxCalibration _boxCalibration;
+		// Each box-calibrated frame with its copy from before, which is what is saved, since
+		// loading calibrates it again with the saved mask.
+		private readonly Dictionary<ICalibrationFrame, ICalibrationFrame> _unboxedFrames = new Dictionary<ICalibrationFrame, ICalibrationFrame>();
+		private TransformationMask _transformationMask;
 		private readonly List<ICalibrationFrame> _calibrationFrames;
 		private readonly int _scale;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -118,8 +122,14 @@ namespace BrisaVo.SDK.Calibration.Sensor
             _scale = 100;
 			_calibrationFrames = new List<ICalibrationFrame>();
 			foreach (var fr in cb._calibrationFrames)
-				_calibrationFrames.Add((ICalibrationFrame)fr.Clone());
+			{
+				var copy = (ICalibrationFrame)fr.Clone();
+				_calibrationFrames.Add(copy);
+				if (cb._unboxedFrames.TryGetValue(fr, out var unboxed))
+					_unboxedFrames[copy] = unboxed;
+			}
 			_boxCalibration = cb._boxCalibration;
+			_transformationMask = cb._transformationMask;
 			_mmode = cb.Mmode;
 			Location = cb.Location;
 			
@@ -137,9 +147,13 @@ namespace BrisaVo.SDK.Calibration.Sensor
 		private void recalc_box(IBoxCalibration boxCalibration, TransformationMask transformationMask, IEnumerable<IDataFrame> frames, Mmode newMode)
 		{
 			if (boxCalibration == null) return;
+			_transformationMask = transformationMask;
 			var array = frames.Where(f => f is CalibrationFrame);
 			foreach (var fr in array)
+			{
+				_unboxedFrames[(ICalibrationFrame)fr] = (ICalibrationFrame)fr.Clone();
 				boxCalibration.Calibrate(fr, transformationMask, newMode);
+			}
 		}
 
 		private void Init()
@@ -516,12 +530,14 @@ namespace BrisaVo.SDK.Calibration.Sensor
 		public void GetObjectData(MxSerializationInfo info)
 		{
 			info.AddValue(nameof(_scale), _scale);
-			info.AddValue(nameof(_calibrationFrames), _calibrationFrames.ToArray());
+			info.AddValue(nameof(_calibrationFrames), _calibrationFrames.Select(f => _unboxedFrames.TryGetValue(f, out var unboxed) ? unboxed : f).ToArray());
 			info.AddValue(nameof(Name), _name);
 			info.AddValue(nameof(Mmode), (int)Mmode);
 			info.WriteApplicationVersion();
 			if (_boxCalibration != null)
 				info.AddValue(nameof(_boxCalibration), _boxCalibration);
+			if (_boxCalibration != null && _transformationMask != null)
+				info.AddValue(nameof(TransformationMask), _transformationMask);
 		}
 
 		/// <summary>
